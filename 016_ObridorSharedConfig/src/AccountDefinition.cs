@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.Xml.XPath;
 using System.Xml.Xsl;
-using System.Xml.Xsl.Runtime;
+
 using System.Xml.Serialization;
 using log4net;
 

@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using System.Xml.Xsl.Runtime;
+
 using System.Reflection;
 using Obridor.Languages.Core;
 using System.Linq;

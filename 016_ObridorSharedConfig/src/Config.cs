@@ -465,9 +465,9 @@ namespace Obridor.Shared.Config
             set
             {
                 _sourceRootDir = value;
-                // A trailing backslash is always added, so paths can be joined directly. An empty
-                // string becomes "\". A null value throws.
-                if (!_sourceRootDir.EndsWith("\\")) _sourceRootDir += "\\";
+                // A trailing separator (a backslash on Windows) is always added, so paths can be joined directly. An empty
+                // string becomes the separator alone. A null value throws.
+                if (!_sourceRootDir.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) _sourceRootDir += System.IO.Path.DirectorySeparatorChar;
             }
         }
         [Testable(Type = "String")]

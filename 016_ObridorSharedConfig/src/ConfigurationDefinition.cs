@@ -509,7 +509,7 @@ namespace Obridor.Shared.Config
             {
                 // An empty value is ignored. A value starting with "http" only marks the config
                 // external and leaves the path unchanged. Otherwise a trailing backslash is
-                // ensured, so "C:\x" becomes "C:\x\". A null value throws.
+                // ensured (the system's separator), so "C:\x" becomes "C:\x\". A null value throws.
                 if (value.Length > 0)
                 {
                     if (value.StartsWith("http"))
@@ -517,12 +517,12 @@ namespace Obridor.Shared.Config
                         isExternal = true;
                         return;
                     }
-                    else if (value.EndsWith("\\"))
+                    else if (value.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                     {
                         _rootPath = value;
                         return;
                     }
-                    _rootPath = value + "\\";
+                    _rootPath = value + System.IO.Path.DirectorySeparatorChar;
                 }
             }
         }

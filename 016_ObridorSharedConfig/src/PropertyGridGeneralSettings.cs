@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using Obridor.Shared.Converters;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using System.ComponentModel;
 using Obridor.Shared.Config;
-using Obridor.Shared.Localisation;
 
 namespace Obridor.Shared.Config
 {

@@ -109,7 +109,7 @@ namespace Obridor.Shared.Config
 		[Description("Absolute path to the wkhtmltopdf.exe file")]
 		[Editor(typeof(FileEditor), typeof(UITypeEditor))]
 		[FileTypes(new[] {"Applications"}, new[] {"*.exe"})]
-		[DefaultFolder("programFiles")]
+		[DefaultFolder("programFiles", "")]
 		public string Wkhtmltopdf {
 			get { return App.Config.External.Wkhtmltopdf; }
 			set { App.Config.External.Wkhtmltopdf = value; }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Obridor.Shared.Utilities;
 using Obridor.Languages;
 using System.Resources;
-using Obridor.Shared.Config.PropertyGrid;
 
 namespace Obridor.Shared.Config
 {

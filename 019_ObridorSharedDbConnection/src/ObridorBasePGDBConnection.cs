@@ -683,8 +683,10 @@ ORDER BY nspname, proname;
             string password = "";
 
             // The pgpass.conf file is read from the per-user ApplicationData folder, under a
-            // postgresql subfolder.
-            string dest = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "postgresql"), "pgpass.conf");
+            // postgresql subfolder; on Unix it is ~/.pgpass, as libpq reads it.
+            string dest = Environment.OSVersion.Platform == PlatformID.Unix
+                ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".pgpass")
+                : Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "postgresql"), "pgpass.conf");
 
             if (File.Exists(dest))
             {
@@ -821,7 +823,7 @@ ORDER BY nspname, proname;
             //try load the serialisation types
             try
             {
-                NpgsqlConnection.GlobalTypeMapper.UseNpgsqlSerializableTypes();
+                // UseNpgsqlSerializableTypes() is a type-mapper plugin that no registry serves: not loaded.
             }
             catch (System.Reflection.ReflectionTypeLoadException rtlEx)
             {

@@ -1,7 +1,7 @@
 using Npgsql;
 using System;
 using System.Xml.Linq;
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 
 namespace Obridor.Shared.DbConnection
 {

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using Obridor.Shared.Core;
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using log4net;
 
 namespace Obridor.Shared.DbConnection

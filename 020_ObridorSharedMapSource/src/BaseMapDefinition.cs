@@ -1,4 +1,4 @@
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Drawing.Design;

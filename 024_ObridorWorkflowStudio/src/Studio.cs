@@ -1,5 +1,5 @@
 using log4net;
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -9,7 +9,7 @@ using Obridor.iShareData.Lib;
 using Obridor.iShareMaps.Studio;
 using Obridor.iShareMaps.Studio.About;
 using Obridor.iShareMaps.Studio.Interfaces;
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using Obridor.Shared.Core;
 using Obridor.Workflow.Connections;
 using Obridor.Workflow.ConnectionTypes;

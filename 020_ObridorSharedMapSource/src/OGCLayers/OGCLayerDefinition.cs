@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using System.Xml.Linq;
 using Obridor.Shared.Core;
 using Obridor.Shared.Core.GeometryTables;
-using Obridor.Shared.Config.App;
+using static Obridor.Shared.Config.App;
 using Obridor.Shared.MapSource.Definitions;
 using Obridor.Core.Workflows.Connections;
 using Obridor.Shared.DbConnection;
