@@ -22,6 +22,6 @@ namespace Obridor.Tests
         /// <summary>Moves the working folder to the repository root; call before App is first used.</summary>
         public static void Enter() { Environment.CurrentDirectory = Path; }
 
-        public const string ConnectionString = "Server=localhost;Port=5432;Database=obridor;User Id=obridor;Password=obridor;";
+        public const string ConnectionString = "Provider=PostgreSQL OLE DB Provider;Data Source=localhost;location=obridor;User ID=obridor;password=obridor;Extended Properties=5432";
     }
 }
