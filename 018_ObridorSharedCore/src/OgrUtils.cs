@@ -788,7 +788,7 @@ namespace Obridor.Shared.Core
 
         // A path containing ":\" is taken as absolute; anything else is resolved against the
         // assembly's folder.
-        if (commpath.IndexOf(":\\") != -1)
+        if (Path.IsPathRooted(commpath))
         {
           bAbsPath = true;
         }
@@ -807,12 +807,12 @@ namespace Obridor.Shared.Core
         {
           commpath = commpath.Substring(6);
         }
-        if (commpath[commpath.Length - 1] != '\\')
+        if (commpath[commpath.Length - 1] != Path.DirectorySeparatorChar)
         {
-          commpath = commpath + @"\";
+          commpath = commpath + Path.DirectorySeparatorChar;
         }
 
-        if (!File.Exists(commpath + command))
+        if (!File.Exists(MakePathedFileNameExe(commpath, command)))
         {
           log.Info($"Executable is not found at the specified path: {commpath}");
           bFileNotFound = true;
@@ -820,7 +820,7 @@ namespace Obridor.Shared.Core
 
         if (!bFileNotFound)
         {
-          p.StartInfo.FileName = commpath + command;
+          p.StartInfo.FileName = MakePathedFileNameExe(commpath, command);
           p.StartInfo.Arguments = query;
           p.Start();
 
@@ -927,7 +927,7 @@ namespace Obridor.Shared.Core
         // GDAL neccessities will be found if application runs
         // from the installation folder itself. C:\Obridor\RangeGIS
 
-        p.StartInfo.EnvironmentVariables["PATH"] = p.StartInfo.EnvironmentVariables["PATH"] + ";" + GdalCore + ";";
+        p.StartInfo.EnvironmentVariables["PATH"] = p.StartInfo.EnvironmentVariables["PATH"] + Path.PathSeparator + GdalCore + Path.PathSeparator;
 
         log.Info($"Executing with command: \"{pathExe}\" {sParams}");
         p.Start();
@@ -1005,15 +1005,14 @@ namespace Obridor.Shared.Core
     }
 
     /// <summary>
-    /// sPath must be non-empty, or indexing its last character throws. For example, "C:\gdal" and
-    /// "ogrinfo" give "C:\gdal\ogrinfo.exe".
+    /// For example, "C:\gdal" and "ogrinfo" give "C:\gdal\ogrinfo.exe"; where programs have no
+    /// .exe (Linux), "/usr/bin" and "ogrinfo.exe" give "/usr/bin/ogrinfo".
     /// </summary>
     private string MakePathedFileNameExe(string sPath, string sFileName)
     {
-      string pathName=sPath;
-      if (sPath[sPath.Length - 1] != '\\') pathName = pathName + "\\";
-      pathName = pathName + sFileName;
+      string pathName = Path.Combine(sPath, sFileName);
       if (!sFileName.ToLower().EndsWith(".exe")) pathName = pathName + ".exe";
+      if (Path.DirectorySeparatorChar == '/') pathName = pathName.Substring(0, pathName.Length - 4);
       return pathName;
     } // MakePathedFileNameExe
 
@@ -1030,7 +1029,7 @@ namespace Obridor.Shared.Core
 
       bool bAbsPath = false;
 
-      if (commpath.IndexOf(":\\") != -1)
+      if (Path.IsPathRooted(commpath))
       {
         bAbsPath = true;
       }
@@ -1047,12 +1046,12 @@ namespace Obridor.Shared.Core
       {
         commpath = commpath.Substring(6);
       }
-      if (commpath[commpath.Length - 1] != '\\')
+      if (commpath[commpath.Length - 1] != Path.DirectorySeparatorChar)
       {
-        commpath = commpath + @"\";
+        commpath = commpath + Path.DirectorySeparatorChar;
       }
 
-      if (!File.Exists(commpath + "ogrinfo.exe"))
+      if (!File.Exists(MakePathedFileNameExe(commpath, "ogrinfo.exe")))
       {
         found = false;
       }

@@ -1,7 +1,7 @@
 namespace Obridor.Workflow.Console
 {
     using Obridor.iShareData.Lib;
-    using Obridor.Shared.Config.App;
+    using static Obridor.Shared.Config.App;
     using Obridor.Shared.Core;
     using Obridor.Workflow.Connections;
     using Obridor.Workflow.Core;
@@ -123,6 +123,8 @@ namespace Obridor.Workflow.Console
         [STAThread]
         private static int Main(string[] args)
         {
+            // log4net takes its settings from the log4net section of ConsoleApp.exe.config
+            log4net.Config.XmlConfigurator.Configure();
             var app = new ConsoleApp(args);
             return app.Start();
         }
@@ -705,7 +707,8 @@ namespace Obridor.Workflow.Console
 
             _projlibFolder = Config.External.ProjLib;
 
-            _sDataShareConsolePath = Config.Workflow.SyncAppPath;
+            // A full path, as Mono starts no program by a relative path holding folders.
+            _sDataShareConsolePath = string.IsNullOrEmpty(Config.Workflow.SyncAppPath) ? string.Empty : Path.GetFullPath(Config.Workflow.SyncAppPath);
 
             _sTo = Config.Workflow.Email.To;
 

@@ -64,6 +64,25 @@ namespace Obridor.Workflow.Core
         public const int ERROR_ERROR = 9999;
 
         /// <summary>
+        /// The task result codes by kind of failure; each equals its ERROR_* code so ErrorMessage
+        /// finds its text.
+        /// </summary>
+        public enum enWorkflowErrors
+        {
+            eSTORED_PROC_USER_ERROR = ERROR_CONSOLE_NO_CONNECTION,
+            eSTORED_PROC_SQL_ERROR = ERROR_CONSOLE_SPTASK_ERROR,
+            eSTORED_PROC_ERROR = ERROR_CONSOLE_SPTASK_EXCEPTION,
+            eSDT_V5_DB_ACCESS_ERROR = ERROR_CONSOLE_OGR2OGR_SCHEMA_PERMISSION,
+            eSDT_V6_DB_ACCESS_ERROR = ERROR_CONSOLE_SPTASK_EXCEPTION_SCHEMA_PERMISSION,
+            eVBS_USER_ERROR = ERROR_CONSOLE_VBS_FILENOTFOUND,
+            eVBS_RUNTIME_ERROR = ERROR_CONSOLE_VBS_ERROR,
+            eEXE_USER_ERROR = ERROR_CONSOLE_EXE_FILENOTFOUND,
+            eEXE_RUNTIME_ERROR = ERROR_CONSOLE_EXE_ERROR,
+            eEXTERNAL_SHELL_USER_ERROR = ERROR_CONSOLE_SHELLEXECUTE_FAILURE,
+            eOK_WITH_WARNINGS = ERROR_CONSOLE_OGRINFO_WARNING
+        }
+
+        /// <summary>
         /// Returns a human readable error message given an error code.
         /// </summary>
         /// <param name="iErrorNumber">Error code (constants ERROR_*).</param>

@@ -253,9 +253,8 @@ namespace Obridor.Workflow.Core
             {
                 Process process = new Process();
 
-                // Throws when the path contains no backslash; the exception happens outside the
-                // try and is not turned into an error code.
-                string workingDirectory = exetask.Filename.Substring(0, exetask.Filename.LastIndexOf('\\'));
+                // The program's own folder is its working directory.
+                string workingDirectory = Path.GetDirectoryName(Path.GetFullPath(exetask.Filename));
 
                 process.StartInfo.FileName = exetask.Filename;
                 process.StartInfo.Arguments = exetask.AdditionalParams;

@@ -167,7 +167,7 @@ namespace Obridor.Workflow.Jobs
                     string ap = Application.ExecutablePath;
                     // Makes the log path relative to the executable's folder, e.g.
                     // "C:\App\app.exe" gives "C:\App\logs\ConsoleApp.log".
-                    sLog = ap.Substring(0, ap.LastIndexOf("\\") + 1) + sLog;
+                    sLog = Path.Combine(Path.GetDirectoryName(ap), sLog.Replace('\\', Path.DirectorySeparatorChar));
                     ViewLog(ctl, sLog);
                 }
             }

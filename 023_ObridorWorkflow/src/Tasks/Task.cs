@@ -156,7 +156,7 @@ namespace Obridor.Workflow.Tasks
                     // sLog is treated as relative to the executable's folder, so
                     // "logs\\Studio.log" next to "C:\\App\\Studio.exe" becomes
                     // "C:\\App\\logs\\Studio.log".
-                    sLog = sCurExe.Substring(0, sCurExe.LastIndexOf("\\")+1) + sLog;
+                    sLog = Path.Combine(Path.GetDirectoryName(sCurExe), sLog.Replace('\\', Path.DirectorySeparatorChar));
                     ViewLog(ctl, sLog);
                 }
             }
