@@ -339,13 +339,13 @@ namespace Obridor.Languages.Core
 			this.InnerList.Add(new LanguageInstance(_baseKeys, string.Empty, _xslFilename, string.Empty));
 
 			// now the others:
-			string appstartPath = Path.GetDirectoryName(rootMapSourcePath) + "\\";
+			string appstartPath = Path.GetDirectoryName(rootMapSourcePath) + Path.DirectorySeparatorChar;
 			XmlNodeList nodeList = configNode.SelectNodes("Language");
 			foreach (XmlNode n in nodeList)
 			{
 				string displayName = GetValue(n, "DisplayName");
 				// A missing LanguageDefinition node yields an empty string, giving a path ending
-				// in "\.xml".
+				// in the separator and ".xml".
 				string fileName = appstartPath + GetValue(n, "LanguageDefinition") + ".xml";
 
 				// Overrides without a name or without a file are skipped with a warning and do not

@@ -15,11 +15,13 @@ namespace Obridor.Shared.Core
 	/// </summary>
 	public class GeometryTables
 	{
+        // The other spellings are aliases of the same stored values; in this order Enum.GetName
+        // gives Point, Polygon and LineString.
         public enum GeometryTypeEnum
         {
-            POINT = 0,
-            POLYGON,
-            LINE,
+            POINT = 0, point = POINT, Point = POINT,
+            POLYGON, polygon = POLYGON, Area = POLYGON, Polygon = POLYGON,
+            LINE, line = LINE, LineString = LINE, Line = LINE,
             GEOMETRY,
             UNKNOWN = 9999
         }

@@ -9,7 +9,7 @@ namespace Obridor.Shared.Core
     {
         private static readonly ILog logger = LogManager.GetLogger("SqlQueryUtils");
         public static GeometryTables GeometryTables = new GeometryTables();
-        public enum SqlTypeEnum { TABLE, VIEW, STATEMENT = 9999, UNKNOWN = 10000 };
+        public enum SqlTypeEnum { TABLE, POSTGRESTABLE = TABLE, VIEW, STATEMENT = 9999, SQL = STATEMENT, UNKNOWN = 10000 };
 
         /// <summary>
         /// Tokenise a query

@@ -1,4 +1,4 @@
-using static Obridor.Shared.Config.App;
+using Obridor.Shared.Config;
 using Obridor.Shared.MapSource.SecurityWebService;
 using log4net;
 using System;

@@ -304,7 +304,8 @@ namespace Obridor.Shared.MapSource
       private XmlDocument UpdateLanguages(XmlDocument doc)
       {
           var sb = new StringBuilder();
-          string folder = App.Config.GetLanguagesFolderPath().ToLowerInvariant();
+          // The language files are read from beside the root map source (LanguagesCollection).
+          string folder = Path.GetDirectoryName(App.Config.GetRootMapSourcePath()).ToLowerInvariant();
           foreach (LanguageInstance language in App.Languages)
           {
               if (String.IsNullOrEmpty(language.OverrideFilename) || String.IsNullOrEmpty(language.Name))

@@ -28,8 +28,7 @@ namespace Obridor.Shared.MapSource
 		}
 
 		/// <summary>
-		/// Each BaseMapSource's MapName is loaded from "config\" + name + ".xml" under the root
-		/// dir, so sRootDir must end in a path separator.
+		/// Each BaseMapSource's MapName is loaded from config/&lt;name&gt;.xml under the root dir.
 		/// </summary>
 		private void ProcessXML()
 		{
@@ -55,7 +54,7 @@ namespace Obridor.Shared.MapSource
 				bmsNode = node.SelectSingleNode("MapName");
 
 				oMapSourceConfigXml = new XmlDocument();
-				oMapSourceConfigXml.Load(this._sRootDir + "config\\" + bmsNode.InnerText + ".xml");
+				oMapSourceConfigXml.Load(Path.Combine(this._sRootDir, "config", bmsNode.InnerText + ".xml"));
 				oMapSourceConfig = new MapSourceConfig(oMapSourceConfigXml);
 				this._baseMapSourceConfigs.Add(oMapSourceConfig);
 			}
@@ -85,7 +84,7 @@ namespace Obridor.Shared.MapSource
 		public void Save()
 		{
 			Directory.CreateDirectory(this._tileCachePath);
-			TextWriter tcTextWriter = new StreamWriter(this._tileCachePath + @"\tilecache.cfg");
+			TextWriter tcTextWriter = new StreamWriter(Path.Combine(this._tileCachePath, "tilecache.cfg"));
 			try
 			{
 				tcTextWriter.WriteLine("[cache]");
@@ -97,7 +96,7 @@ namespace Obridor.Shared.MapSource
 					tcTextWriter.WriteLine("[" + msConfig.BaseMapDef.Name + "]");
 					tcTextWriter.WriteLine("type=" + msConfig.BaseMapDef.BaseMapType);
 					// Backslashes are doubled, e.g. "C:\maps\a.map" becomes "C:\\maps\\a.map".
-					tcTextWriter.WriteLine("url=" + msConfig.BaseMapDef.URI + msConfig.MapName.Replace("\\", "\\\\"));
+					tcTextWriter.WriteLine("url=" + (msConfig.BaseMapDef.URI.Count > 0 ? msConfig.BaseMapDef.URI[0] : "") + msConfig.MapName.Replace("\\", "\\\\"));
 					tcTextWriter.WriteLine("layers=" + msConfig.BaseMapDef.Name);
 					tcTextWriter.WriteLine("resolutions=" + this.ConvertScaleListToResolutionList(msConfig.BaseMapDef.Scales));
 					// Keeps the text after the first "/", e.g. "image/png" becomes "png"; with no

@@ -7,14 +7,12 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using Obridor.Shared.Core;
-using Obridor.Shared.Core.GeometryTables;
-using static Obridor.Shared.Config.App;
-using Obridor.Shared.MapSource.Definitions;
-using Obridor.Core.Workflows.Connections;
+using static Obridor.Shared.Core.GeometryTables;
+using Obridor.Shared.Config;
 using Obridor.Shared.DbConnection;
 using Obridor.Shared.MapSource.Layers;
 using System.Text.RegularExpressions;
-using Obridor.Shared.Core.Security;
+using static Obridor.Shared.Core.Security;
 
 namespace Obridor.Shared.MapSource.OGCLayers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using Obridor.Shared.Core;
 using Obridor.Shared.MapSource.Layers;
-using Obridor.Shared.Core.GeometryTables;
+using static Obridor.Shared.Core.GeometryTables;
 
 namespace Obridor.Shared.MapSource.OGCLayers
 {
