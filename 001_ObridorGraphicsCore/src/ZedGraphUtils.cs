@@ -161,6 +161,85 @@ namespace Obridor.Graphics.Core
 		}
 
 		/// <summary>
+		/// Adds one series (xColumn against yColumn) to the chart in the given graph type: Line,
+		/// Line-Symbol-Fill, Line-Symbol-Band (a band from bandMin to bandMax behind the line),
+		/// Bar, Bar-Pic (bars filled with the picture at picUrl) or Pie (one pane per call).
+		/// yStep is the number of major steps on the Y axis (0 leaves it automatic).
+		/// </summary>
+		public void AddLinePlot(ref DataTable table, string sPlotTitle, string xColumn, string yColumn, Color plotColor, bool XDate, string graphType, double bandMin, double bandMax, int lineWidth, bool smooth, uint yStep, string picUrl){
+			this._sGraphType = graphType;
+			fieldType XfieldType = DetermineFieldType(table.Columns[xColumn].DataType.ToString(), this._graphPane, "X", XDate);
+			fieldType YfieldType = DetermineFieldType(table.Columns[yColumn].DataType.ToString(), this._graphPane, "Y", XDate);
+			if (graphType == "Pie"){
+				this.GraphPanes.Add(DrawPieInPane(ref table, sPlotTitle, xColumn, yColumn, this._showLegend, XDate, XfieldType, YfieldType));
+				return;
+			}
+			PointPairList points = new PointPairList();
+			string[] labels = new string[table.Rows.Count];
+			for (int i = 0; i < table.Rows.Count; i++){
+				double x;
+				if (XfieldType == fieldType.Date)
+					x = new XDate(Convert.ToDateTime(table.Rows[i][xColumn]));
+				else if (XfieldType == fieldType.String)
+					x = i + 1;
+				else
+					x = Convert.ToDouble(table.Rows[i][xColumn]);
+				labels[i] = table.Rows[i][xColumn].ToString();
+				double y = Convert.ToDouble(table.Rows[i][yColumn]);
+				if (this.GraphPanes.Count == 0 && i == 0){
+					this.Xgmin = this.Xgmax = x;
+					this.Ygmin = this.Ygmax = y;
+				}
+				this.Xgmin = Math.Min(this.Xgmin, x); this.Xgmax = Math.Max(this.Xgmax, x);
+				this.Ygmin = Math.Min(this.Ygmin, y); this.Ygmax = Math.Max(this.Ygmax, y);
+				points.Add(x, y);
+			}
+			if (XfieldType == fieldType.String)
+				this._graphPane.XAxis.Scale.TextLabels = labels;
+			if (XfieldType == fieldType.Date)
+				this._iNumXDatePoints = table.Rows.Count;
+
+			switch (graphType){
+				case "Bar":
+				case "Bar-Pic":
+					BarItem bar = this._graphPane.AddBar(sPlotTitle, points, plotColor);
+					if (graphType == "Bar-Pic" && File.Exists(picUrl))
+						bar.Bar.Fill = new Fill(Image.FromFile(picUrl), System.Drawing.Drawing2D.WrapMode.Tile);
+					else
+						bar.Bar.Fill = new Fill(plotColor);
+					break;
+				case "Line-Symbol-Fill":
+					LineItem filled = this._graphPane.AddCurve(sPlotTitle, points, plotColor, SymbolType.Circle);
+					filled.Symbol.Fill = new Fill(Color.White);
+					filled.Line.Fill = new Fill(Color.White, plotColor, 90F);
+					filled.Line.Width = lineWidth;
+					filled.Line.IsSmooth = smooth;
+					break;
+				case "Line-Symbol-Band":
+					LineItem banded = this._graphPane.AddCurve(sPlotTitle, points, plotColor, SymbolType.Circle);
+					banded.Symbol.Fill = new Fill(plotColor);
+					banded.Line.Width = lineWidth;
+					banded.Line.IsSmooth = smooth;
+					if (bandMax > bandMin){
+						BoxObj band = new BoxObj(0, bandMax, 1, bandMax - bandMin, Color.Empty, Color.FromArgb(60, plotColor));
+						band.Location.CoordinateFrame = CoordType.XChartFractionYScale;
+						band.ZOrder = ZOrder.E_BehindCurves;
+						this._graphPane.GraphObjList.Add(band);
+					}
+					break;
+				default:
+					LineItem line = this._graphPane.AddCurve(sPlotTitle, points, plotColor, SymbolType.None);
+					line.Line.Width = lineWidth;
+					line.Line.IsSmooth = smooth;
+					break;
+			}
+			if (yStep > 0 && this.Ygmax > this.Ygmin)
+				this._graphPane.YAxis.Scale.MajorStep = Math.Ceiling((this.Ygmax - this.Ygmin) / yStep);
+			if (!this.GraphPanes.Contains(this._graphPane))
+				this.GraphPanes.Add(this._graphPane);
+		}
+
+		/// <summary>
 		/// Replaces both panes and resets the stored axis limits to zero so that the next chart
 		/// starts from defaults.
 		/// </summary>

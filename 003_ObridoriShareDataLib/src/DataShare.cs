@@ -385,9 +385,9 @@ namespace Obridor.iShareData.Lib
                 dataSourceinfo.queryRecursionLimit = _recursionLimit;
 
                 DataSourceTypes dsType = dataSourceinfo.DSType;
-				if (dsType == DataSourceTypes.DS_BrightView ||
+				if (dsType == DataSourceTypes.DS_InternalExec ||
 					dsType == DataSourceTypes.DS_Internal ||
-					dsType == DataSourceTypes.DS_MSSQL ||
+					dsType == DataSourceTypes.DS_InternalFunction ||
 					dsType == DataSourceTypes.DS_InternalMerged
 				)
 				{

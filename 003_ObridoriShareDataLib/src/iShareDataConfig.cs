@@ -5,7 +5,6 @@ using System.Configuration;
 using System.IO;
 using System.Xml;
 using log4net;
-using TransformationRule = Obridor.iShareData.Transformation.TransformationRule;
 using System.Xml.Linq;
 using Obridor.iShareData.Search;
 using Obridor.Shared.DbConnection;

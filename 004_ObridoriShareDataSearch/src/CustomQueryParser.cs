@@ -1,4 +1,5 @@
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Util;
 using Lucene.Net.Analysis;
 using Lucene.Net.Index;
 using Lucene.Net.Documents;
@@ -8,7 +9,7 @@ namespace Obridor.iShareData.Search
 {
     public class CustomQueryParser : QueryParser
     {
-        public CustomQueryParser(string f, Analyzer analyser) : base(f, analyser)
+        public CustomQueryParser(string f, Analyzer analyser) : base(LuceneVersion.LUCENE_48, f, analyser)
         {
         }
     }

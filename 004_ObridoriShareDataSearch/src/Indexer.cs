@@ -4,7 +4,7 @@ using System.Data;
 using System.Xml;
 using Lucene.Net.Index;
 using Lucene.Net.Documents;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Util;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Store;
@@ -55,7 +55,7 @@ namespace Obridor.iShareData.Search
         public bool CreateIndex(bool bDiskOnly)
         {
 
-            var analyser = new StandardAnalyzer();
+            var analyser = new StandardAnalyzer(LuceneVersion.LUCENE_48);
             DataTable myData = null;
             FSDirectory fsDir = null;
             var tempDirFolder = string.Empty;
@@ -69,11 +69,11 @@ namespace Obridor.iShareData.Search
                 myData = GetData();
                 logger.Debug("Datatable created with " + myData.Rows.Count.ToString() + " rows");
 
-                // The trailing backslash is needed because the temporary folder path is built by
+                // The trailing separator is needed because the temporary folder path is built by
                 // appending "tmp" straight onto this path.
-                if (!_FilePath.EndsWith(@"\"))
+                if (!_FilePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
-                    _FilePath += @"\";
+                    _FilePath += Path.DirectorySeparatorChar;
                 }
 
                 // Create folder if required
@@ -84,7 +84,7 @@ namespace Obridor.iShareData.Search
 
                 if (System.IO.Directory.Exists(_FilePath))
                 {
-                    fsDir = FSDirectory.GetDirectory(_FilePath, false);
+                    fsDir = FSDirectory.Open(_FilePath);
                     Lucene.Net.Store.Directory ramDir = null;
 
                     if (bDiskOnly)
@@ -103,7 +103,7 @@ namespace Obridor.iShareData.Search
                             System.IO.Directory.CreateDirectory(tempDirFolder); 
                         }
 
-                        ramDir = FSDirectory.GetDirectory(tempDirFolder, false);
+                        ramDir = FSDirectory.Open(tempDirFolder);
                         logger.Debug("Creating index in " + tempDirFolder);
                     }
                     else
@@ -132,7 +132,7 @@ namespace Obridor.iShareData.Search
 
                         // Only the first chunk creates the temporary index. Later chunks append to
                         // it, so this flag must stay tied to chunkStart == 0.
-                        IndexWriter indexWriter = new IndexWriter(ramDir, analyser, chunkStart == 0); // Overwrite index of first chunk
+                        IndexWriter indexWriter = new IndexWriter(ramDir, new IndexWriterConfig(LuceneVersion.LUCENE_48, analyser) { OpenMode = chunkStart == 0 ? OpenMode.CREATE : OpenMode.CREATE_OR_APPEND }); // Overwrite index of first chunk
                         logger.Debug("Temporary indexWriter created, overwrite = " + Convert.ToString(chunkStart == 0));
 
                         for (int i = chunkStart; i < chunkEnd; i++)
@@ -164,7 +164,7 @@ namespace Obridor.iShareData.Search
                                     {
                                         // Create raw version of highlightable fields - raw fields are not tokenised, 
                                         // so values will be displayed as tokenised if present
-                                        Field rf = new Field(sf.IndexName + "RAW", sData, Field.Store.YES, Field.Index.UN_TOKENIZED, Field.TermVector.NO);
+                                        Field rf = new Field(sf.IndexName + "RAW", sData, Field.Store.YES, Field.Index.NOT_ANALYZED, Field.TermVector.NO);
                                         doc.Add(rf);
                                         rf = null;
                                     }
@@ -178,7 +178,7 @@ namespace Obridor.iShareData.Search
                             }
 
                             // Every document gets this constant marker field, whatever its data.
-                            Field a = new Field("is_indexed", "1", Field.Store.YES, Field.Index.UN_TOKENIZED, Field.TermVector.NO);
+                            Field a = new Field("is_indexed", "1", Field.Store.YES, Field.Index.NOT_ANALYZED, Field.TermVector.NO);
                             doc.Add(a);
                             a = null;
                     
@@ -187,9 +187,9 @@ namespace Obridor.iShareData.Search
 
                         }
 
-                        logger.Info(indexWriter.DocCount().ToString() + " documents added to temporary indexWriter");
+                        logger.Info(indexWriter.NumDocs.ToString() + " documents added to temporary indexWriter");
 
-                        indexWriter.Close();
+                        indexWriter.Dispose();
                         indexWriter = null;
                         logger.Debug("Temporary indexWriter closed");
 
@@ -203,7 +203,7 @@ namespace Obridor.iShareData.Search
                     logger.Info("Indexes built");
 
                     // Load indexes into final file directory
-                    IndexWriter finalWriter = new IndexWriter(fsDir, analyser, true);
+                    IndexWriter finalWriter = new IndexWriter(fsDir, new IndexWriterConfig(LuceneVersion.LUCENE_48, analyser) { OpenMode = OpenMode.CREATE });
                     logger.Debug("Final indexWriter created");
                     
                     finalWriter.AddIndexes(new[] { ramDir });
@@ -211,16 +211,16 @@ namespace Obridor.iShareData.Search
 
                     // Optimize merges the added segments into one. This can take a long time on
                     // large indexes.
-                    finalWriter.Optimize();
+                    finalWriter.ForceMerge(1);
                     logger.Debug("Final indexWriter optimized");
 
-                    logger.Debug("Final indexWrite contains " + finalWriter.DocCount().ToString() + " documents");
+                    logger.Debug("Final indexWrite contains " + finalWriter.NumDocs.ToString() + " documents");
 
-                    finalWriter.Close();
+                    finalWriter.Dispose();
                     finalWriter = null;
                     logger.Debug("Final indexWriter closed");
 
-                    ramDir.Close();
+                    ramDir.Dispose();
                     ramDir = null;
 
                     // The tmp folder is removed only on success. After a failure it stays, and the
@@ -247,7 +247,7 @@ namespace Obridor.iShareData.Search
             {
                 // Closes the disk directory and disposes the table on every path, including after
                 // an exception is rethrown.
-                fsDir?.Close();
+                fsDir?.Dispose();
                 myData?.Dispose();
             }
         }
@@ -258,7 +258,7 @@ namespace Obridor.iShareData.Search
         /// </summary>
         public RAMDirectory CreateIndexInRAM()
         {
-            var analyser = new StandardAnalyzer();
+            var analyser = new StandardAnalyzer(LuceneVersion.LUCENE_48);
             DataTable myData = null;
 
             try
@@ -266,7 +266,7 @@ namespace Obridor.iShareData.Search
                 myData = GetData();
 
                 var ramDir = new RAMDirectory();
-                var writer = new IndexWriter(ramDir, analyser, true);
+                var writer = new IndexWriter(ramDir, new IndexWriterConfig(LuceneVersion.LUCENE_48, analyser) { OpenMode = OpenMode.CREATE });
 
                 foreach (DataRow dr in myData.Rows)
                 {
@@ -289,7 +289,7 @@ namespace Obridor.iShareData.Search
                         {
                             if (sf.RegExp != null)
                             {
-                                Field rf = new Field(sf.IndexName + "RAW", sData, Field.Store.YES, Field.Index.UN_TOKENIZED, Field.TermVector.NO);
+                                Field rf = new Field(sf.IndexName + "RAW", sData, Field.Store.YES, Field.Index.NOT_ANALYZED, Field.TermVector.NO);
                                 doc.Add(rf);
                                 rf = null;
                             }
@@ -300,7 +300,7 @@ namespace Obridor.iShareData.Search
                         f = null;
                     }
 
-                    Field a = new Field("is_indexed", "1", Field.Store.YES, Field.Index.UN_TOKENIZED, Field.TermVector.NO);
+                    Field a = new Field("is_indexed", "1", Field.Store.YES, Field.Index.NOT_ANALYZED, Field.TermVector.NO);
                     doc.Add(a);
                     a = null;
 
@@ -308,8 +308,8 @@ namespace Obridor.iShareData.Search
                     doc = null;
                 }
 
-                writer.Optimize();
-                writer.Close();
+                writer.ForceMerge(1);
+                writer.Dispose();
 
                 return ramDir;
 
@@ -335,7 +335,7 @@ namespace Obridor.iShareData.Search
             const string sqlstart = "SELECT ";
 
             var sqlfields = string.Empty;
-            foreach (var sf in _Config.searchFields)
+            foreach (SearchField sf in _Config.searchFields)
             {
                 if (!string.IsNullOrEmpty(sf.FieldName))
                 {

@@ -46,7 +46,7 @@ namespace Obridor.iShareData.Search
             bTermVector = GetXmlAttributeValue(xIndex, "TermVector").ToUpper() == "YES";
 
             StoreInIndex = bStoreInIndex ? Field.Store.YES : Field.Store.NO;
-            Tokenized = bTokenized ? Field.Index.TOKENIZED : Field.Index.UN_TOKENIZED;
+            Tokenized = bTokenized ? Field.Index.ANALYZED : Field.Index.NOT_ANALYZED;
             TermVector = bTermVector ? Field.TermVector.YES : Field.TermVector.NO;
         }
 

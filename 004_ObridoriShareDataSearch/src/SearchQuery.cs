@@ -8,7 +8,11 @@ using System.Text.RegularExpressions;
 using log4net;
 
 using Lucene.Net.Analysis;
+using Lucene.Net.Analysis.Core;
 using Lucene.Net.Analysis.Standard;
+using Lucene.Net.Analysis.TokenAttributes;
+using Lucene.Net.Util;
+using Lucene.Net.Util.Automaton;
 using Lucene.Net.Index;
 using Lucene.Net.Search;
 
@@ -71,7 +75,7 @@ namespace Obridor.iShareData.Search
             Query searchQuery = null;
 
             // THE stop words are not inly english. 
-            List<string> stopWords = new List<string>(StopAnalyzer.ENGLISH_STOP_WORDS);
+            List<string> stopWords = new List<string>(StopAnalyzer.ENGLISH_STOP_WORDS_SET);
 
             string strWhereClauses = _sSearchText;
             _config = config;
@@ -157,7 +161,7 @@ namespace Obridor.iShareData.Search
                                 // field is FILTERMATCH.
                                 if (StringUtils.IsValidAlphaNumeric(strWord) || field.SearchType == "FILTERMATCH")
                                 {
-                                    queryFields.Add(new TermQuery(new Term(field.IndexName, strWord)), BooleanClause.Occur.MUST);
+                                    queryFields.Add(new TermQuery(new Term(field.IndexName, strWord)), Occur.MUST);
                                 }
                             }
                         }
@@ -177,29 +181,29 @@ namespace Obridor.iShareData.Search
                     // becomes null, which leaves the range open at that end. Both ends are
                     // inclusive.
                     string upperBound = _htRangeFields[field.FieldName].ToString().Split('~')[1];
-                    ConstantScoreRangeQuery rangeQuery;
+                    TermRangeQuery rangeQuery;
                     if (lowerBound == string.Empty)
                     {
                         // Null lower bound (not provided) 
-                        rangeQuery = new ConstantScoreRangeQuery(field.IndexName, null, upperBound, true, true);
-                        queryFields.Add(rangeQuery, BooleanClause.Occur.MUST);
+                        rangeQuery = TermRangeQuery.NewStringRange(field.IndexName, null, upperBound, true, true);
+                        queryFields.Add(rangeQuery, Occur.MUST);
                     }
                     else if (upperBound == string.Empty)
                     {
                         // Null high bound (not provided) 
-                        rangeQuery = new ConstantScoreRangeQuery(field.IndexName, lowerBound, null, true, true);
-                        queryFields.Add(rangeQuery, BooleanClause.Occur.MUST);
+                        rangeQuery = TermRangeQuery.NewStringRange(field.IndexName, lowerBound, null, true, true);
+                        queryFields.Add(rangeQuery, Occur.MUST);
                     }
                     else
                     {
                         // Both were provided 
-                        rangeQuery = new ConstantScoreRangeQuery(field.IndexName, lowerBound, upperBound, true, true);
-                        queryFields.Add(rangeQuery, BooleanClause.Occur.MUST);
+                        rangeQuery = TermRangeQuery.NewStringRange(field.IndexName, lowerBound, upperBound, true, true);
+                        queryFields.Add(rangeQuery, Occur.MUST);
                     }
 
                     // The boost applies to the whole group of clauses for this field, not to the
                     // range alone.
-                    queryFields.SetBoost(5);
+                    queryFields.Boost = 5;
                     filterIsMust = true;
                     useCloseMatch = true;
                 }
@@ -211,15 +215,15 @@ namespace Obridor.iShareData.Search
                         {
                             if (exactMatch)
                             {
-                                queryWords.Add(new TermQuery(new Term(field.IndexName, word)), BooleanClause.Occur.MUST);
+                                queryWords.Add(new TermQuery(new Term(field.IndexName, word)), Occur.MUST);
                             }
                             else if (wildCardMatch)
                             {
-                                queryWords.Add(new WildcardQuery(new Term(field.IndexName, word + "*")), BooleanClause.Occur.SHOULD);
+                                queryWords.Add(new WildcardQuery(new Term(field.IndexName, word + "*")), Occur.SHOULD);
                             }
                             else if (fuzzyMatch)
                             {
-                                queryWords.Add(new FuzzyQuery(new Term(field.IndexName, word + "~"), App.Config.Search.FuzzyDistance), BooleanClause.Occur.SHOULD);
+                                queryWords.Add(new FuzzyQuery(new Term(field.IndexName, word + "~"), FuzzyQuery.SingleToEdits(App.Config.Search.FuzzyDistance, word.Length + 1)), Occur.SHOULD);
                             }
                             else
                             {
@@ -227,11 +231,11 @@ namespace Obridor.iShareData.Search
 
                                 if (word.Length >= App.Config.Search.WildcardFuzzyThreshold) //e.g. fuzzy for word NORWAY not NORW
                                 {
-                                    queryWords.Add(new FuzzyQuery(new Term(field.IndexName, word + "~"), App.Config.Search.FuzzyDistance), BooleanClause.Occur.SHOULD);
+                                    queryWords.Add(new FuzzyQuery(new Term(field.IndexName, word + "~"), FuzzyQuery.SingleToEdits(App.Config.Search.FuzzyDistance, word.Length + 1)), Occur.SHOULD);
                                 }
                                 else //e.g. wildcard for word NORT
                                 {
-                                    queryWords.Add(new WildcardQuery(new Term(field.IndexName, word + "*")), BooleanClause.Occur.SHOULD);
+                                    queryWords.Add(new WildcardQuery(new Term(field.IndexName, word + "*")), Occur.SHOULD);
                                 }
                             }
                         }
@@ -245,7 +249,7 @@ namespace Obridor.iShareData.Search
                         //if there are no terms, the query will not be added
                         if (queryWords.GetClauses().GetLength(0) > 0)
                         {
-                            queryFilters.Add(queryWords, BooleanClause.Occur.MUST);
+                            queryFilters.Add(queryWords, Occur.MUST);
                             queryWords = new BooleanQuery();//need to reset to null after each field to avoid adding all words to each field query
                         }
                     }
@@ -259,12 +263,12 @@ namespace Obridor.iShareData.Search
                         // raises the score.
                         if (exactMatch)
                         {
-                            queryFields.Add(searchQuery, BooleanClause.Occur.MUST);
+                            queryFields.Add(searchQuery, Occur.MUST);
                             filterIsMust = true;
                         }
                         else
                         {
-                            queryFields.Add(searchQuery, BooleanClause.Occur.SHOULD);
+                            queryFields.Add(searchQuery, Occur.SHOULD);
                         }
                     }
                 }
@@ -274,21 +278,21 @@ namespace Obridor.iShareData.Search
                     // Boost the sort column heavily to make sure it is considered first when sorting
                     if (field.IndexName == sortCol)
                     {
-                        queryFields.SetBoost(5);
+                        queryFields.Boost = 5;
                     }
 
                     // Ensure that all these terms must match to the one field 
                     if (exactMatch & filterIsMust)
                     {
-                        queryFilters.Add(queryFields, BooleanClause.Occur.MUST);
+                        queryFilters.Add(queryFields, Occur.MUST);
                     }
                     else if (useCloseMatch)
                     {
-                        queryFilters.Add(queryFields, BooleanClause.Occur.MUST);
+                        queryFilters.Add(queryFields, Occur.MUST);
                     }
                     else
                     {
-                        queryFilters.Add(queryFields, BooleanClause.Occur.SHOULD);
+                        queryFilters.Add(queryFields, Occur.SHOULD);
                     }
 
                     queryFields = new BooleanQuery();//need to reset to null after each field to avoid adding all words to each field query
@@ -302,17 +306,17 @@ namespace Obridor.iShareData.Search
             {
                 if (config.AllMatch)
                 {
-                    queryFilters.Add(queryWords, BooleanClause.Occur.MUST);
+                    queryFilters.Add(queryWords, Occur.MUST);
                 }
                 else
                 {
-                    queryFilters.Add(queryWords, BooleanClause.Occur.SHOULD);
+                    queryFilters.Add(queryWords, Occur.SHOULD);
                 }
             }
             // There are no tokens in the user search that correspond to SearchFields
             else if (config.searchFields.Count > 0)
             {
-                Filter filter = new QueryFilter(new TermQuery(new Term("is_indexed", "1")));
+                Filter filter = new QueryWrapperFilter(new TermQuery(new Term("is_indexed", "1")));
                 logger.Info("No of whole query clauses : " + queryFilters.GetClauses().Length);
 
                 if (queryFilters.GetClauses().Length != 0)
@@ -320,7 +324,7 @@ namespace Obridor.iShareData.Search
                     // The filter is wrapped in ConstantScoreQuery so that it limits the results
                     // without changing their scores.
                     ConstantScoreQuery constantQuery = new ConstantScoreQuery(filter);
-                    queryFilters.Add(constantQuery, BooleanClause.Occur.MUST);
+                    queryFilters.Add(constantQuery, Occur.MUST);
                 }
             }
             logger.Info("Original search: " + _origSearchText + " translates to " + queryFilters.ToString());
@@ -330,7 +334,7 @@ namespace Obridor.iShareData.Search
 
         private string RemoveStopWords(string sInputText)
         {
-            foreach (string word in StandardAnalyzer.STOP_WORDS)
+            foreach (string word in StandardAnalyzer.STOP_WORDS_SET)
             {
                 sInputText = sInputText.Replace(" " + word + " ", " ");
             }
@@ -357,16 +361,17 @@ namespace Obridor.iShareData.Search
             if (sInputText.Length > 0)
             {
                 Term term = new Term(sFieldName, sInputText + "*");
-                WildcardTermEnum ft = new WildcardTermEnum(_indexReader, term);
-                if (!ft.EndEnum())
+                Terms fieldTerms = MultiFields.GetTerms(_indexReader, sFieldName);
+                TermsEnum ft = fieldTerms == null ? null : new CompiledAutomaton(WildcardQuery.ToAutomaton(term)).GetTermsEnum(fieldTerms);
+                if (ft != null && ft.Next() != null)
                 {
                     // we have found the associated terms
                     termsList = new ArrayList();
                     do
                     {
-                        termsList.Add(ft.Term());
-                        Console.WriteLine("Field: " + sFieldName + " Value = " + ft.Term().text);
-                    } while (ft.Next());
+                        termsList.Add(new Term(sFieldName, ft.Term.Utf8ToString()));
+                        Console.WriteLine("Field: " + sFieldName + " Value = " + ft.Term.Utf8ToString());
+                    } while (ft.Next() != null);
                 }
             }
 
@@ -386,15 +391,17 @@ namespace Obridor.iShareData.Search
         private string ApplyPorterStem(string sInputText)
         {
             string strOutputText = string.Empty;
-            StandardAnalyzer analyzer = new StandardAnalyzer();
-            TokenStream tokenStream = analyzer.TokenStream("colname", new StringReader(sInputText));
+            StandardAnalyzer analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_48);
+            TokenStream tokenStream = analyzer.GetTokenStream("colname", new StringReader(sInputText));
+            ICharTermAttribute token = tokenStream.AddAttribute<ICharTermAttribute>();
 
-            Token token = tokenStream.Next();
-            while (token != null)
+            tokenStream.Reset();
+            while (tokenStream.IncrementToken())
             {
-                strOutputText += token.TermText() + " ";
-                token = tokenStream.Next();
+                strOutputText += token.ToString() + " ";
             }
+            tokenStream.End();
+            tokenStream.Dispose();
             strOutputText = strOutputText.TrimEnd(' '); // remove trailing space
 
             return strOutputText;

@@ -5,11 +5,11 @@ using System.Collections;
 using Lucene.Net.Search;
 using Lucene.Net.Documents;
 using Lucene.Net.Store;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Util;
 using Lucene.Net.Index;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.Highlight;
+using Lucene.Net.Search.Highlight;
 using Obridor.Shared.Core;
 
 using System.IO;
@@ -83,13 +83,13 @@ namespace Obridor.iShareData.Search
                 }
                 else
                 {
-                    dirSearch = FSDirectory.GetDirectory(_FilePath, false);
+                    dirSearch = FSDirectory.Open(_FilePath);
                 }
 
                 var dt = new DataTable();
-                fsSearch = new IndexSearcher(dirSearch); // Register index searcher (file or memory)
+                fsSearch = new IndexSearcher(DirectoryReader.Open(dirSearch)); // Register index searcher (file or memory)
 
-                SearchQuery sq = new SearchQuery(_SearchText, fsSearch.GetIndexReader());
+                SearchQuery sq = new SearchQuery(_SearchText, fsSearch.IndexReader);
 
                 var isRawset = false;
                 var rawfieldname = string.Empty;
@@ -128,7 +128,7 @@ namespace Obridor.iShareData.Search
                 Sort mySort;
                 if (isRawset)
                 {
-                    mySort = new Sort(new SortField(rawfieldname, SortField.STRING, !ascending));
+                    mySort = new Sort(new SortField(rawfieldname, SortFieldType.STRING, !ascending));
                 }
                 else
                 {
@@ -137,12 +137,12 @@ namespace Obridor.iShareData.Search
 
                 bool _AllTerms = true;
                 Query qry = sq.BuildSearchQuery(_Config, _AllTerms, rawfieldname);
-                Hits results = fsSearch.Search(qry, mySort);
+                TopDocs results = fsSearch.Search(qry, null, Math.Max(1, fsSearch.IndexReader.MaxDoc), mySort, true, false);
 
                 logger.Debug("ExactMatchOnly=" + _Config.ExactMatchOnly);
                 logger.Debug("ThreePassSearch=" + _Config.ThreePassSearch);
 
-                if (results.Length() == 0)
+                if (results.TotalHits == 0)
                 {
 
                     // The looser second pass runs only when neither ExactMatchOnly nor
@@ -151,18 +151,18 @@ namespace Obridor.iShareData.Search
                     if (!_Config.ExactMatchOnly && !_Config.ThreePassSearch)  // If full match fails try no match all
                     {
                         _AllTerms = false;
-                        sq = new SearchQuery(_SearchText, fsSearch.GetIndexReader());
+                        sq = new SearchQuery(_SearchText, fsSearch.IndexReader);
                         qry = sq.BuildSearchQuery(_Config, _AllTerms, rawfieldname);
 
-                        results = fsSearch.Search(qry, mySort);
-                        logger.Info(results.Length() + " Second query search:" + qry);
+                        results = fsSearch.Search(qry, null, Math.Max(1, fsSearch.IndexReader.MaxDoc), mySort, true, false);
+                        logger.Info(results.TotalHits + " Second query search:" + qry);
                     }
 
                     dt.ExtendedProperties["ExactMatch"] = false;
                 }
                 else
                 {
-                    logger.Info(results.Length() + " Exact query search:" + qry);
+                    logger.Info(results.TotalHits + " Exact query search:" + qry);
                     dt.ExtendedProperties["ExactMatch"] = true;
                 }
 
@@ -172,25 +172,25 @@ namespace Obridor.iShareData.Search
                 {
 
                     Query BQ = qry;
-                    BQ.SetBoost(100);
+                    BQ.Boost = 100;
                     var BQ1 = sq.BuildSearchQuery(_Config, false,true,false,rawfieldname);
-                    BQ1.SetBoost(10);
+                    BQ1.Boost = 10;
                     var BQ2 = sq.BuildSearchQuery(_Config, false,false, true,rawfieldname);
                     var BQ3 = new BooleanQuery();
-                    BQ3.Add(BQ, BooleanClause.Occur.SHOULD);
-                    BQ3.Add(BQ1, BooleanClause.Occur.SHOULD);
-                    BQ3.Add(BQ2, BooleanClause.Occur.SHOULD);
-                    results = fsSearch.Search(BQ3, mySort);
-                    logger.Info(results.Length() + " Three pass search:" + BQ3);
+                    BQ3.Add(BQ, Occur.SHOULD);
+                    BQ3.Add(BQ1, Occur.SHOULD);
+                    BQ3.Add(BQ2, Occur.SHOULD);
+                    results = fsSearch.Search(BQ3, null, Math.Max(1, fsSearch.IndexReader.MaxDoc), mySort, true, false);
+                    logger.Info(results.TotalHits + " Three pass search:" + BQ3);
                     dt.ExtendedProperties["ExactMatch"] = false;
                 }
 
-                StandardAnalyzer _StdAnalyzer = new StandardAnalyzer();
+                StandardAnalyzer _StdAnalyzer = new StandardAnalyzer(LuceneVersion.LUCENE_48);
 
-                Formatter formatter = new SimpleHTMLFormatter(@"<span class='match'>", @"</span>");
+                IFormatter formatter = new SimpleHTMLFormatter(@"<span class='match'>", @"</span>");
 
-                dt.ExtendedProperties["Total"] = results.Length();
-                int length = results.Length();
+                dt.ExtendedProperties["Total"] = results.TotalHits;
+                int length = results.TotalHits;
                 // For example, page 3 with 20 per page gives rows 40 to 59. Pages past the end
                 // return an empty table, with Total still set.
                 int start = (pageNumber - 1) * recordsPerPage;
@@ -199,7 +199,7 @@ namespace Obridor.iShareData.Search
                 if (start < length)
                 {
                     end = Math.Min(end, length);
-                    StandardAnalyzer analyzer = new StandardAnalyzer();
+                    StandardAnalyzer analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_48);
                     Hashtable highlighters = new Hashtable();
                     string highlightFields = string.Empty;
                     string datefields = string.Empty;
@@ -208,7 +208,7 @@ namespace Obridor.iShareData.Search
                     // copy is missing there gets no highlighting on any row.
                     foreach (SearchField sf in _Config.searchFields)
                     {
-                        Document d = results.Doc(0);
+                        Document d = fsSearch.Doc(results.ScoreDocs[0].Doc);
                         if (sf.Highlight && d.GetField(sf.IndexName + "RAW") != null)
                         {
                             Highlighter h = GetHighlighter(qry, formatter, sf.IndexName + "RAW", 200);
@@ -223,7 +223,7 @@ namespace Obridor.iShareData.Search
 
                     for (int i = start; i < end; i++)
                     {
-                        Document doc = results.Doc(i);
+                        Document doc = fsSearch.Doc(results.ScoreDocs[i].Doc);
 
                         DataRow dr = dt.NewRow();
 
@@ -239,7 +239,7 @@ namespace Obridor.iShareData.Search
 
                                 string theval = doc.Get(dc.Caption + "RAW");
 
-                                TokenStream ts = analyzer.TokenStream(dc.Caption, new StringReader(theval));
+                                TokenStream ts = analyzer.GetTokenStream(dc.Caption, new StringReader(theval));
                                 string frag = ((Highlighter)highlighters[dc.Caption + "RAW"]).GetBestFragments(ts, theval, 1, "...");
                                 if (frag != "")
                                 {
@@ -280,7 +280,7 @@ namespace Obridor.iShareData.Search
                         }
 
                         // Scores are shown scaled by 100 and stored as text.
-                        dr[sc.ColumnName] = Convert.ToString(results.Score(i) * 100);
+                        dr[sc.ColumnName] = Convert.ToString(results.ScoreDocs[i].Score * 100);
                         dt.Rows.Add(dr);
                     }
                 }
@@ -294,8 +294,8 @@ namespace Obridor.iShareData.Search
             }
             finally
             {
-                dirSearch?.Close();
-                fsSearch?.Close();
+                fsSearch?.IndexReader.Dispose();
+                dirSearch?.Dispose();
             }
                 
         }
@@ -318,7 +318,7 @@ namespace Obridor.iShareData.Search
             return result;
         }
 
-        private static Highlighter GetHighlighter(Query query, Formatter formatter, string field, int fragmentSize)
+        private static Highlighter GetHighlighter(Query query, IFormatter formatter, string field, int fragmentSize)
         {
 
             BooleanQuery myQuery = new BooleanQuery();
@@ -338,8 +338,8 @@ namespace Obridor.iShareData.Search
 
                 foreach (var sTerm in qterms)
                 {
-                    TermQuery copyTQ = new TermQuery(new Term(field, sTerm.GetTerm()));
-                    myQuery.Add(copyTQ, BooleanClause.Occur.SHOULD);
+                    TermQuery copyTQ = new TermQuery(new Term(field, sTerm.Term));
+                    myQuery.Add(copyTQ, Occur.SHOULD);
                 }
 
                 scorer = new QueryScorer(myQuery);
@@ -351,7 +351,7 @@ namespace Obridor.iShareData.Search
 
             var highlighter = new Highlighter(formatter, scorer);
             var fragmenter = new SimpleFragmenter(fragmentSize);
-            highlighter.SetTextFragmenter(fragmenter);
+            highlighter.TextFragmenter = fragmenter;
 
             return highlighter;
         }
@@ -367,8 +367,8 @@ namespace Obridor.iShareData.Search
             DateTime timer = System.DateTime.Now;
 
             // Setup Lucene search framework
-            var searcher = new IndexSearcher(FSDirectory.GetDirectory(_FilePath, false));
-            SearchQuery sq = new SearchQuery(_SearchText, searcher.GetIndexReader());
+            var searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(_FilePath)));
+            SearchQuery sq = new SearchQuery(_SearchText, searcher.IndexReader);
 
             // Execute search for detailed results
             var dt = new DataTable();
@@ -380,17 +380,17 @@ namespace Obridor.iShareData.Search
                 }
             }
 
-            var sortOrder = new Sort(dt.Columns[0].Caption);
-            var results = searcher.Search(sq.BuildSearchQuery(_Config, true, ""), sortOrder);
+            var sortOrder = new Sort(new SortField(dt.Columns[0].Caption, SortFieldType.STRING));
+            var results = searcher.Search(sq.BuildSearchQuery(_Config, true, ""), Math.Max(1, searcher.IndexReader.MaxDoc), sortOrder);
 
             // Record results
-            Console.WriteLine("Hits = " + results.Length().ToString());
+            Console.WriteLine("Hits = " + results.TotalHits.ToString());
             Console.WriteLine();
             int count = 0;
 
-            for (int i = 0; i < results.Length(); i++)
+            for (int i = 0; i < results.TotalHits; i++)
             {
-                Document doc = results.Doc(i);
+                Document doc = searcher.Doc(results.ScoreDocs[i].Doc);
                 string items = string.Empty;
                 foreach (DataColumn dc in dt.Columns)
                 {

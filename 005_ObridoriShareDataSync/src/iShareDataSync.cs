@@ -53,10 +53,10 @@ namespace Obridor.iShareData.Sync
                 return;
             }
 
-            // Only Database and WebAPI sources are copied into PostgreSQL; any other type reaches
-            // only the search index step.
-            if (dataSource.DSType == DataSourceTypes.Database ||
-                dataSource.DSType == DataSourceTypes.WebAPI)
+            // Only DS_Standard and DS_RSS sources are copied into PostgreSQL, and not in index-only
+            // mode; any other type reaches only the search index step.
+            if (!_onlyIndex && (dataSource.DSType == DataSourceTypes.DS_Standard ||
+                dataSource.DSType == DataSourceTypes.DS_RSS))
             {
                 SyncDataSource(dataSource);
             }
@@ -198,7 +198,7 @@ namespace Obridor.iShareData.Sync
             // across runs; two syncs of one source on the same day can still draw the same number.
             var temptableName = $"{dataSource.sName}_{DateTime.Today.Year}_{DateTime.Today.Month}_{DateTime.Today.Day}_{randomNumber.Next(10000)}";
             int recordCount;
-            if (dataSource.DSType == DataSourceTypes.WebAPI)
+            if (dataSource.DSType == DataSourceTypes.DS_RSS)
             {
                 recordCount = ReadDataXml(dataSource, temptableName);
             }
@@ -747,7 +747,7 @@ namespace Obridor.iShareData.Sync
         {
             // Staging files go under a Temp folder in the current working directory, which is
             // created on first use.
-            string fileDir = Directory.GetCurrentDirectory() + "\\Temp\\";
+            string fileDir = Path.Combine(Directory.GetCurrentDirectory(), "Temp") + Path.DirectorySeparatorChar;
             if (!Directory.Exists(fileDir))
                 Directory.CreateDirectory(fileDir);
 
@@ -807,7 +807,7 @@ namespace Obridor.iShareData.Sync
                 {
                     try
                     {
-                        xmlString = XmlUtils.PerformXslTransformation(new Uri(XmlTransform), xmlString);
+                        xmlString = XmlUtils.PerformXslTransformation(new Uri(new Uri(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar), XmlTransform), xmlString);
                     }
                     catch (Exception e)
                     {

@@ -328,7 +328,8 @@ namespace Obridor.Shared.Config
         
         /// <summary>
         /// Resolution order: add ".xml" when there is no extension, then for a relative name prefer
-        /// RootPath\config\name when that file exists, else place it under RootMapSourcePath.
+        /// the file relative to the working folder, then RootPath\config\name when that file exists,
+        /// else place it under RootMapSourcePath.
         /// </summary>
         public string GetDataShareRootPath()
         {
@@ -343,7 +344,12 @@ namespace Obridor.Shared.Config
                 if (!Path.IsPathRooted(dataShareFile))
                 {
                     var parentPath = Path.Combine(RootPath, "config", dataShareFile);
-                    if (File.Exists(parentPath))
+                    // A name relative to the working folder (the shipped settings) is taken as it is.
+                    if (File.Exists(dataShareFile))
+                    {
+                        dataShareFile = Path.GetFullPath(dataShareFile);
+                    }
+                    else if (File.Exists(parentPath))
                     {
                         dataShareFile = parentPath;
                     }

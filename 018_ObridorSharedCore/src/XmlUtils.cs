@@ -505,6 +505,11 @@ namespace Obridor.Shared.Core
             return PerformXslTransformation(xslFile, sXml, sDebugFile, bThrowException, oArguments);
         }
 
+        public static string PerformXslTransformation(Uri xslFile, string sXml)
+        {
+            return PerformXslTransformation(xslFile, sXml, "", true);
+        }
+
         public static string PerformXslTransformation(Uri xslFile, string sXml, string sDebugFile, bool bThrowException)
         {
             return PerformXslTransformation(xslFile, sXml, sDebugFile, bThrowException, null);
@@ -571,7 +576,7 @@ namespace Obridor.Shared.Core
                 else if (Uri.IsWellFormedUriString(sXslFile, UriKind.Absolute))
                 {
                     // this will be a valid file path of an XSL that is in a different location.  We will set this to be the base path for the document() function, just in case
-                    XmlUrlResolver resolver = new ObridorXmlUrlResolver(Path.GetDirectoryName(sXslFile));
+                    XmlUrlResolver resolver = new ObridorXmlUrlResolver(new Uri(new Uri(sXslFile), ".").AbsoluteUri.TrimEnd('/'));
                     xslTransform.Load(sXslFile, xsltSettings, resolver);
                 }
                 else
@@ -639,7 +644,7 @@ namespace Obridor.Shared.Core
                 sXML = sXML.Replace("utf-16", "utf-8");
                 string sXmlFilePath = System.IO.Directory.GetCurrentDirectory();
                 // put this in the Temp folder under the current directory
-                sXmlFilePath += @"\Temp\";
+                sXmlFilePath += Path.DirectorySeparatorChar + "Temp" + Path.DirectorySeparatorChar;
                 if (!System.IO.Directory.Exists(sXmlFilePath))
                 {
                     System.IO.Directory.CreateDirectory(sXmlFilePath);
@@ -663,7 +668,7 @@ namespace Obridor.Shared.Core
 
         #region XPath methods
 
-        public static string GetValueWithXPath(XmlDocument doc, string query)
+        public static string GetValueWithXPath(this XmlDocument doc, string query)
         {
             if (doc == null || string.IsNullOrEmpty(query))
             {

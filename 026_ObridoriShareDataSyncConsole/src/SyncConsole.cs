@@ -3,6 +3,8 @@ using System;
 
 using Obridor.Shared.Version;
 
+[assembly: log4net.Config.XmlConfigurator]
+
 
 
 namespace Obridor.iShareData.SyncConsole

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Web;
+using Npgsql;
+using Obridor.iShareData.Lib;
+using Obridor.Tests;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Obridor.DataShare.Tests
+{
+    /// <summary>
+    /// The DataShare jobs through their own entry points with the shipped settings
+    /// (config/datashare/iShareData.xml, sample sources from 005_ObridoriShareDataSync/sql).
+    /// </summary>
+    public class DataShareTests
+    {
+        private const string Config = "config/datashare/iShareData.xml";
+        private const string Pg = "Server=localhost;Port=5432;Database=obridor;User Id=obridor;Password=obridor;";
+        private static readonly string SyncOutput;
+
+        // One sync of every shipped source, from empty target tables, for all tests.
+        static DataShareTests()
+        {
+            RepoRoot.Enter();
+            Sql("DROP TABLE IF EXISTS datashare.places, datashare.news, datashare.population");
+            SyncOutput = RunConsole("-f", Config, "-s", "places,news,population");
+        }
+
+        private static object Sql(string sql)
+        {
+            using (var conn = new NpgsqlConnection(Pg))
+            {
+                conn.Open();
+                return new NpgsqlCommand(sql, conn).ExecuteScalar();
+            }
+        }
+
+        private static string RunConsole(params string[] args)
+        {
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(output);
+            try { System.Reflection.Assembly.Load("iShareDataSyncConsole").EntryPoint.Invoke(null, new object[] { args }); }
+            finally { Console.SetOut(stdout); }
+            return output.ToString();
+        }
+
+        private static string[] Names(System.Data.DataTable t) => t.Rows.Cast<System.Data.DataRow>().Select(r => r["name"].ToString()).ToArray();
+        private static string Plain(string s) => s.Replace("<span class='match'>", "").Replace("</span>", "");
+
+        [Fact]
+        public void SyncCopiesPostgresAndRssSourcesIntoTheDataShare()
+        {
+            Assert.Contains("Datasource: news synchronised successfully.", SyncOutput);
+            Assert.Equal(6L, Sql("SELECT count(*) FROM datashare.places"));
+            Assert.Equal("Castle Park playground reopens", Sql("SELECT title FROM datashare.news WHERE link = 'http://localhost/news/2'"));
+            // The previous live table is parked in _working; the new one carries its index on the QueryField
+            Assert.Equal(1L, Sql("SELECT count(*) FROM pg_indexes WHERE schemaname = 'datashare' AND indexname = 'idx_places_id'"));
+        }
+
+        [Fact]
+        public void IndexOnlyBuildFindsExactAndFuzzyWords()
+        {
+            Directory.Delete("Temp/index/places", true);
+            Sql("DROP TABLE IF EXISTS _working.\"datashare__news_LASTUPDATE\"");
+            RunConsole("-buildsearchindexonly", "-f", Config, "-s", "places,news");
+            // index only: nothing was copied
+            Assert.Equal(0L, Sql("SELECT count(*) FROM pg_tables WHERE schemaname = '_working' AND tablename = 'datashare__news_LASTUPDATE'"));
+
+            var exact = DataShareClient.Active.Search("places", "^name^ ILIKE '%library%'", 1, 10)[0].RawTableContent;
+            Assert.True((bool)exact.ExtendedProperties["ExactMatch"]);
+            Assert.Equal(new[] { "Northgate <span class='match'>Library</span>", "Riverside <span class='match'>Library</span>" }, Names(exact).OrderBy(n => n));
+
+            var fuzzy = DataShareClient.Active.Search("places", "^name^ ILIKE '%norwey%'", 1, 10)[0].RawTableContent;
+            Assert.False((bool)fuzzy.ExtendedProperties["ExactMatch"]);
+            Assert.Equal("Norway House", Plain(Assert.Single(Names(fuzzy))));
+        }
+
+        [Fact]
+        public void SearchRulesFilterSortAndPage()
+        {
+            var client = DataShareClient.Active;
+            // an equals filter is a MUST term on the untokenised field
+            var filtered = client.Search("places", "^category^= 'Museum'^", 1, 10)[0].RawTableContent;
+            Assert.Equal("Norway House", Plain(Assert.Single(Names(filtered))));
+            // sorted on the RAW copy of name, paged: page 2 at 1 per page; descending reverses it
+            var page = client.Search("places", "^name^ ILIKE '%library%'", "name", true, 2, 1)[0].RawTableContent;
+            Assert.Equal(2, page.ExtendedProperties["Total"]);
+            Assert.Equal("Riverside Library", Plain(Assert.Single(Names(page))));
+            Assert.Equal("Northgate Library", Plain(Names(client.Search("places", "^name^ ILIKE '%library%'", "name", false, 2, 1)[0].RawTableContent).Single()));
+        }
+
+        [Fact]
+        public void ConsoleArgumentsUsageAndVersion()
+        {
+            Assert.Contains("ERROR: Invalid usage.  Use '-help' for proper usage", RunConsole("-f", Config));
+            Assert.Contains("iShareDataSyncConsole: ", RunConsole("-version"));
+            Assert.Contains("-buildsearchindexonly to build a search index", RunConsole("-help"));
+        }
+
+        [Fact]
+        public void ConfigRemoveAndSaveAsRoundTrip()
+        {
+            var config = new iShareDataConfig(Config);
+            config.RemoveDataSource("Population");
+            string path = Path.Combine(Path.GetTempPath(), "datashare-saveas.xml");
+            config.SaveAs(path);
+
+            var saved = new iShareDataConfig(path);
+            Assert.Equal(new[] { "places", "news" }, saved.iShareDataSources.Cast<iShareDataSource>().Select(d => d.sName));
+            Assert.Equal("config/datashare/xsl/rss.xslt", saved.GetDataSource("News").XmlTransform);
+            Assert.True(saved.GetDataSource("Places").bSearchable);
+        }
+
+        [Theory]
+        [InlineData("PopulationLine")]
+        [InlineData("PopulationBar")]
+        public void DoChartDrawsThePngOfAViewChart(string chart)
+        {
+            bool needStream = false;
+            byte[] png = null;
+            string error = new iShareDataChart().DoChart(ref needStream, new[] { "datasource=population", "chartname=" + chart }, ref png);
+
+            Assert.True(needStream, error);
+            Directory.CreateDirectory("Temp/charts");
+            File.WriteAllBytes("Temp/charts/" + chart + ".png", png);
+            using (var image = System.Drawing.Image.FromFile("Temp/charts/" + chart + ".png"))
+                Assert.Equal(500, image.Width);
+        }
+
+        [Fact]
+        public void PublisherTemplateRendersSearchResults()
+        {
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/getdata.aspx", ""), new HttpResponse(new StringWriter()));
+            var html = new PublisherTemplate("config/datashare/templates/places.tmplt", "^name^ ilike '%library%'", "",
+                "http://localhost/", "", "getdata.aspx", 10, 1, 100, true, new NameValueCollection()).Render();
+
+            Assert.Contains("(Library): Branch library with a children's section</li>", html);
+            Assert.Contains("Riverside", html);
+            Assert.DoesNotContain("##", html);
+        }
+    }
+}
