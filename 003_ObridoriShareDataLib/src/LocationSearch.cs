@@ -407,6 +407,10 @@ namespace Obridor.iShareData.Lib
                         sFind = GetSmartFindStringAllMetaphone(bNumbers, bWords, bPostcode, bUseOriginal);
                         break;
                 }
+                if (iType == SEARCH_ALL_METAPHONE && sDataType != "")
+                {
+                    sDataType = "AND type='" + sDataType + "'";
+                }
                 sFind1 = GetFormatString(sSearchType, true); //get totals
                 if (bGetTotals)
                 {
@@ -418,10 +422,6 @@ namespace Obridor.iShareData.Lib
                 }
                 if (sFind1.Length > 0)
                 {
-                    if (iType == SEARCH_ALL_METAPHONE && sDataType != "")
-                    {
-                        sDataType = "AND type='" + sDataType + "'";
-                    }
                     sFind1 = GetFormatString(sSearchType, false); //get results
                     if (sFind1.Length > 0)
                     {
