@@ -437,7 +437,7 @@ namespace Obridor.Shared.ConfigReader
             log.DebugFormat("Start local metadata search at time: {0}", HighResolutionTimer.ToString(stopWatch.GetIntervalTimespan("LocalMetadataSearch")));
 
             // Load the Workspaces config
-            WorkspacesCollection workspaces = new WorkspacesCollection();
+            Config.WorkspacesCollection workspaces = new Config.WorkspacesCollection();
 
             SearchMapSourceCollection results = new SearchMapSourceCollection();
             log.DebugFormat("Instantiated ConfigReader MapSources for local metadata search: {0}", HighResolutionTimer.ToString(stopWatch.GetIntervalTimespan("LocalMetadataSearch")));
@@ -798,7 +798,7 @@ namespace Obridor.Shared.ConfigReader
             // of the CSW service now cached. Re-applying the same settings does not reload
             // anything.
             if (string.IsNullOrEmpty(Config.App.Config.CatalogueService.URI.Value) ||
-                Config.App.Config.CatalogueService.URI.Equals(CSWService.ServiceUri))
+                Config.App.Config.CatalogueService.URI.Value.Equals(CSWService.ServiceUri))
             {
                 // Don't refresh, either not configured for metadata, or the URI hasnt changed
                 log.Debug("ConfigReader detected change in configuration, but will not populate static data due to not having one or more URI");

@@ -21,7 +21,8 @@ namespace DataShareClientExample
             iShareDataConfig config = new DataShare(rootConfig).GetActiveConfig();
             DataShareClient client = new DataShareClient(config, config.ClientConnection);
 
-            Print("Search " + dataSource + " '" + term + "'", client.Search(dataSource, term, 1, 5));
+            string query = "^name^ ILIKE '%" + term + "%'";
+            Print("Search " + dataSource + " " + query, client.Search(dataSource, query, 1, 5));
             Print("LocationSearch 'high st' (Property)", client.LocationSearch("high st", "Property", "Location", 0, 5));
 
             string uid = "EX-" + DateTime.Now.ToString("yyyyMMddHHmmss");

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web.Script.Serialization;
 
 namespace Obridor.Shared.ConfigReader.BaseClasses
 {
@@ -38,6 +39,24 @@ namespace Obridor.Shared.ConfigReader.BaseClasses
             {
                 return this.list[index];
             }
+        }
+
+        /// <summary>
+        /// As a converter, a collection reads and writes the service's list shape,
+        /// {"objects": [...]}, each item going through its own converter.
+        /// </summary>
+        public override IEnumerable<Type> SupportedTypes { get { return new Type[] { GetType() }; } }
+
+        public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
+        {
+            return new Dictionary<string, object> { { "objects", ((ConfigReaderCollection<T>)obj).ToArray() } };
+        }
+
+        public override object Deserialize(IDictionary<string, object> dictionary, Type type, JavaScriptSerializer serializer)
+        {
+            var collection = (ConfigReaderCollection<T>)Activator.CreateInstance(type);
+            collection.AddRange(GetSerialisedValue<List<T>>(dictionary, serializer, "objects"));
+            return collection;
         }
 
 #region ICollection<T> Members
