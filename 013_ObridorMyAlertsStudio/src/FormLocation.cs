@@ -11,7 +11,7 @@ using Obridor.Shared.Core;
 using Obridor.iShareMaps.Studio.Interfaces;
 
 using Obridor.MyAlerts.UserManager;
-using Obridor.MyAlerts.UserManager.UserManagerStructures;
+using static Obridor.MyAlerts.UserManager.UserManagerStructures;
 
 namespace Obridor.MyAlerts.Studio
 {

@@ -572,7 +572,7 @@ namespace Obridor.MyAlerts.Studio
               tn.SelectedImageIndex = tn.ImageIndex;
 
               StudioTreeNode stn = new StudioTreeNode();
-              stn.Type = StudioTreeNodeType.StudioTreeNodeType_MyAlertsUsers;
+              stn.Type = StudioTreeNodeType.MyAlertsUserList;
               stn.Tag = "Users";
               stn.TypeIndex = typeIndex;
               tn.Tag = stn;
@@ -650,7 +650,7 @@ namespace Obridor.MyAlerts.Studio
             _formStats.SelectedNode = _nodeSelected;
             _formStats.ActiveNodeIndex = _activeNodeIndex;
             _formStats.RootNode = _tnRoot;
-            _formRoot.CallingForm = this;
+            _formStats.CallingForm = this;
             _formStats.FillInForm(_studio);
             _currentform = _formStats;
             _shell.EnableToolbarButtons(_NodeModuleRoot);
@@ -661,7 +661,7 @@ namespace Obridor.MyAlerts.Studio
           int nIndex;
           switch ( stnType )
           {
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsUsers:
+            case StudioTreeNodeType.MyAlertsUserList:
               MakePanelVisible(panelUserList);
               _activeNodeIndex=0;
               _formUserList.Initialise();
@@ -673,7 +673,7 @@ namespace Obridor.MyAlerts.Studio
               _currentform = _formUserList;
               _shell.EnableToolbarButtons(_NodeFirst);
               break;
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsUser:
+            case StudioTreeNodeType.MyAlertsUser:
               MakePanelVisible(panelUser);
               _activeNodeIndex=0;
               // Index of the selected user among the children of the first top-level node, which
@@ -689,7 +689,7 @@ namespace Obridor.MyAlerts.Studio
               _currentform = _formUser;
               _shell.EnableToolbarButtons(_NodeFirst);
               break;
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsLocation:
+            case StudioTreeNodeType.MyAlertsLocation:
               MakePanelVisible(panelLocation);
               _activeNodeIndex=0;
               // Computed from the parent user node, but it is not passed to FillInForm in this
@@ -704,7 +704,7 @@ namespace Obridor.MyAlerts.Studio
               _currentform = _formLocation;
               _shell.EnableToolbarButtons(_NodeFirst);
               break;
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsNewsletter:
+            case StudioTreeNodeType.MyAlertsNewsletters:
               MakePanelVisible(panelNewsletter);
               _activeNodeIndex=0;
               nIndex=_tnRoot.Nodes[0].Nodes.IndexOf(_nodeSelected.Parent);
@@ -717,7 +717,7 @@ namespace Obridor.MyAlerts.Studio
               _currentform = _formNewsletter;
               _shell.EnableToolbarButtons(_NodeFirst);
               break;
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsEmail:
+            case StudioTreeNodeType.MyAlertsEmails:
               MakePanelVisible(panelEmails);
               _activeNodeIndex=1;
               _formEmails.Initialise();
@@ -729,7 +729,7 @@ namespace Obridor.MyAlerts.Studio
               _currentform = _formEmails;
               _shell.EnableToolbarButtons(_NodeFirst);
               break;
-            case StudioTreeNodeType.StudioTreeNodeType_MyAlertsEmailInfo:
+            case StudioTreeNodeType.MyAlertsEmailDetails:
               MakePanelVisible(panelEmailDetails);
               _activeNodeIndex=1;
               _formEmailDetails.Initialise();
@@ -884,11 +884,11 @@ namespace Obridor.MyAlerts.Studio
 
     private void menuAdd_Click(object sender, System.EventArgs e)
     {
-      // Sub nodes can be added only below a node of type StudioTreeNodeType_MyAlerts.
+      // Sub nodes can be added only below a node of type Module.
       if( _nodeSelected!=null && 
         _nodeSelected.Tag is StudioTreeNode &&
         ((StudioTreeNode)_nodeSelected.Tag).Type == 
-        StudioTreeNodeType.StudioTreeNodeType_MyAlerts )
+        StudioTreeNodeType.Module )
       {
         AddSubNode();
       }
@@ -934,7 +934,7 @@ namespace Obridor.MyAlerts.Studio
 
       // Set up the tag with a StudioTreeNode
       stn = new StudioTreeNode();
-      stn.Type = StudioTreeNodeType.StudioTreeNodeType_MyAlertsUserInfo;
+      stn.Type = StudioTreeNodeType.MyAlertsUser;
       stn.TypeIndex = ((StudioTreeNode)_tnRoot.Tag).TypeIndex;
       stn.Tag = "Sub Node";
       node.Tag = stn;
