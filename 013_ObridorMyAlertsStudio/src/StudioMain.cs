@@ -346,6 +346,7 @@ namespace Obridor.MyAlerts.Studio
       // 
       this.menuItem1.Index = 3;
       this.menuItem1.Text = "Se&ttings";
+      this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
       // 
       // menuItem3
       // 
@@ -595,6 +596,11 @@ namespace Obridor.MyAlerts.Studio
     /// If the user doesn't select a layer, then none of the sheets are shown.
     /// </summary>
     /// <param name="panelVisible"></param>
+    private void menuItem1_Click(object sender, System.EventArgs e)
+    {
+      MakePanelVisible(panelGeneral);
+    }
+
     private void MakePanelVisible( System.Windows.Forms.Panel panelVisible )
     {
       // Exactly one panel is visible, the one that was passed in. Passing null hides them all.
