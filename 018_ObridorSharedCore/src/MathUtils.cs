@@ -13,6 +13,9 @@ namespace Obridor.Shared.Core
 
         public static bool IsOdd(int value) { return value % 2 != 0; }
 
+        /// <summary>True when value lies between min and max, both included.</summary>
+        public static bool IsBetweenII(this int value, int min, int max) { return value >= min && value <= max; }
+
         /// <summary>A random whole number from 0 to max, both included.</summary>
         public static int GetRandomNumber(int max)
         {

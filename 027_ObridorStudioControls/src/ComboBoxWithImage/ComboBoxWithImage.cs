@@ -33,6 +33,9 @@ namespace Obridor.Studio.Controls.ComboBoxWithImage
         public ComboBoxWithImage()
             : base()
         {
+            // Under Mono base.Items only exists once ComboBox's constructor has run, after
+            // CreateControlsInstance, so the displayed list is taken again here.
+            _items.ItemsBase = base.Items;
             SelectedIndexChanged += ComboBoxWithImage_SelectedIndexChanged;
 
             // Items are only selectable, not typed, so header skipping below controls the choice.

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
-using Obridor.Shared.Core.GeometryTables;
+using static Obridor.Shared.Core.GeometryTables;
 using Obridor.Shared.Config;
 using System.Xml;
 using Obridor.Shared.Core;

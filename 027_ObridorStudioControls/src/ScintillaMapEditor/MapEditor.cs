@@ -81,8 +81,8 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
             if (!(Path.IsPathRooted(scintillaDefinitionPath)))
                 scintillaDefinitionPath = Path.Combine(Application.StartupPath, scintillaDefinitionPath);
 
-            if (!scintillaDefinitionPath.EndsWith("\\"))
-                scintillaDefinitionPath = string.Format("{0}\\", scintillaDefinitionPath);
+            if (!scintillaDefinitionPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                scintillaDefinitionPath = string.Format("{0}{1}", scintillaDefinitionPath, Path.DirectorySeparatorChar);
 
             if (Directory.Exists(scintillaDefinitionPath))
             {
@@ -1030,7 +1030,7 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
             {
                 try
                 {
-                    string[] splitPath = fileName.Replace(snippetsDir, "").Split(new char[] { '\\' });
+                    string[] splitPath = fileName.Replace(snippetsDir, "").Split(new char[] { Path.DirectorySeparatorChar });
 
                     //Open the xml document
                     XPathDocument myXPathDoc = null;
@@ -1433,7 +1433,7 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                         DomElement statusElement = statusElements[statusElements.Count - 1];
                         //Enabled value can be 'true', 'on', 'yes', '1', 'default'
 
-                        layer.Enabled = Regex.Match("^(true|on|yes|1|default)$", statusElement.Properties[0], RegexOptions.IgnoreCase).Success;
+                        layer.Enabled = Regex.Match(statusElement.Properties[0], "^(true|on|yes|1|default)$", RegexOptions.IgnoreCase).Success;
 
                         layer.StateLineNumber = statusElement.LineNumber;
                     }

@@ -110,9 +110,9 @@ namespace Obridor.Studio.Controls.ScintillaSldEditor
                 executingDirectory = Path.Combine(System.Windows.Forms.Application.StartupPath, executingDirectory);
             }
 
-            if (!executingDirectory.EndsWith(@"\"))
+            if (!executingDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                executingDirectory = $"{executingDirectory}\\";
+                executingDirectory = $"{executingDirectory}{Path.DirectorySeparatorChar}";
             }
 
             try

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Obridor.Studio.Controls.Webbrowser
+namespace Obridor.Studio.Helpers
 {
     public static class TypeExtensions
     {

@@ -138,7 +138,7 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
             HaloSize = 0;
             HaloColour = Color.Transparent;
             SetAnchorPoint("", "");
-            Displacement = Point.Empty;
+            Displacement = System.Drawing.Point.Empty;
         }
         public string Title
         {
@@ -382,13 +382,13 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
             }
         }
 
-        public Point Displacement
+        public System.Drawing.Point Displacement
         {
             get 
             {
                 if (!numDisplacementX.Enabled || !numDisplacementY.Enabled)
-                    return new Point(0, 0);
-                return new Point(Convert.ToInt32(numDisplacementX.Value), Convert.ToInt32(numDisplacementY.Value));
+                    return new System.Drawing.Point(0, 0);
+                return new System.Drawing.Point(Convert.ToInt32(numDisplacementX.Value), Convert.ToInt32(numDisplacementY.Value));
             }
             set
             {
@@ -481,7 +481,7 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
             // accept -500 to 500.
             int displacementX = 0, displacementY = 0;
             if (int.TryParse(displacementXAsString.Trim(), out displacementX) && int.TryParse(displacementYAsString.Trim(), out displacementY))
-                this.Displacement = new Point(displacementX, displacementY);
+                this.Displacement = new System.Drawing.Point(displacementX, displacementY);
 
             // Only six-digit hex colours such as "#1A2B3C" are applied. Anything else, including
             // an empty string, leaves the colour that ClearForm set.
