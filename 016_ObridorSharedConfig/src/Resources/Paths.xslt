@@ -1,7 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Splits the merged configuration (App.SaveConfiguration) back into the paths file: the settings
      that App.MergeConfigs takes from the paths file, and the root attributes. -->
-<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance">
   <xsl:output method="xml" indent="yes" encoding="utf-8"/>
   <xsl:template match="/ConfigurationDefinition">
     <ConfigurationDefinition>
