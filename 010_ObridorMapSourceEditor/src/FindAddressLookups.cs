@@ -54,8 +54,6 @@ namespace Obridor.MapSource.Editor
             set { _layerGroups = value; }
         }
 
-        public MapSourceEditor ParentContainer;
-
         public FindAddressLookups()
         {
             //
@@ -358,7 +356,7 @@ namespace Obridor.MapSource.Editor
  
                     if (plugin != null)
                     {
-                        lstDataSources.Items.Add(plugin);                        
+                        lstDataSources.Items.Add(plugin.DisplayName);
                     }
                     else
                     {
