@@ -33,7 +33,9 @@ namespace Obridor.iShareMaps.Studio{
    			// Throws InvalidCastException when the shell is not a Form. The module is hidden on
    			// the line above, so it stays out of sight in the parent until Activate is called.
    			MdiParent = (Form)shell;
-   			this.Dock = DockStyle.Fill;
+   			// Under Mono a docked, maximized MDI child resizes itself endlessly; maximized fills
+   			// the shell there already.
+   			if (Type.GetType("Mono.Runtime") == null) this.Dock = DockStyle.Fill;
 		}
 
 		/// <summary>

@@ -324,7 +324,7 @@ namespace Obridor.Languages.Studio
             {
                 // The trailing backslash makes the prefix test below match whole folder names
                 // only. For example, "C:\App\" does not match "C:\AppOld\x.csv".
-                string filePath = FileUtils.NormalisePath(Apps.studioAppDir + @"\");
+                string filePath = FileUtils.NormalizePath(Application.StartupPath + System.IO.Path.DirectorySeparatorChar);
 
                 openFileDialog1.InitialDirectory = filePath;
                 openFileDialog1.Filter = "Mapping files (*.csv)|*.csv|All files (*.*)|*.*";

@@ -97,7 +97,7 @@ namespace Obridor.Languages.Studio
                         // language definition
                         _languageDef.savefrmLangDef();
                         break;
-                    case StudioTreeNodeType.Language:
+                    case StudioTreeNodeType.Lang:
                         ((StudioMain)_myparent).frmLangLocal().btnApply_Click(null,null);
                         _languageDef.savefrmLangLocal(tn.Text);
                         break;
@@ -327,7 +327,7 @@ namespace Obridor.Languages.Studio
                             setNodeDirty(tn, bDirty);
                         }
                         break;
-                    case StudioTreeNodeType.Language:
+                    case StudioTreeNodeType.Lang:
                         // this is a language
                         setNodeDirty(tn, bDirty);
                         // Cleaning a language re-evaluates its parent, because other sibling

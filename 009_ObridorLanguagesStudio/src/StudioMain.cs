@@ -613,7 +613,7 @@ namespace Obridor.Languages.Studio
                         tn.SelectedImageIndex = 1;
 
                         iShareMaps.Studio.Interfaces.StudioTreeNode tnn = new iShareMaps.Studio.Interfaces.StudioTreeNode();
-                            tnn.Type = iShareMaps.Studio.Interfaces.StudioTreeNodeType.Custom;
+                            tnn.Type = iShareMaps.Studio.Interfaces.StudioTreeNodeType.Lang;
                             // "Lang" must match the case label in showPanel that opens the
                             // language panel.
                             tnn.Tag = "Lang";
@@ -658,7 +658,7 @@ namespace Obridor.Languages.Studio
 
                         this._currentform = this._frmLangDef;
 		                this._shell.EnableToolbarButtons(_NodeModuleRoot);
-                        if (((iShareMaps.Studio.Interfaces.StudioTreeNode)this._nodeSelected.Tag).Type == iShareMaps.Studio.Interfaces.StudioTreeNodeType.ModuleRoot)
+                        if (((iShareMaps.Studio.Interfaces.StudioTreeNode)this._nodeSelected.Tag).Type == iShareMaps.Studio.Interfaces.StudioTreeNodeType.Module)
                         {
                         }
                         else
@@ -872,9 +872,9 @@ namespace Obridor.Languages.Studio
         {
             if (_nodeSelected == null) return;
             if (!(_nodeSelected.Tag is iShareMaps.Studio.Interfaces.StudioTreeNode)) return;
-            // Only Custom nodes, the language nodes built in _initTreeNodes, can be deleted. The
+            // Only Lang nodes, the language nodes built in _initTreeNodes, can be deleted. The
             // root and other nodes return silently.
-            if ((((iShareMaps.Studio.Interfaces.StudioTreeNode)_nodeSelected.Tag)).Type != iShareMaps.Studio.Interfaces.StudioTreeNodeType.Custom) return;
+            if ((((iShareMaps.Studio.Interfaces.StudioTreeNode)_nodeSelected.Tag)).Type != iShareMaps.Studio.Interfaces.StudioTreeNodeType.Lang) return;
 			
 			string name = _nodeSelected.Text;
 
@@ -920,7 +920,7 @@ namespace Obridor.Languages.Studio
                 switch (((iShareMaps.Studio.Interfaces.StudioTreeNode)tn.Tag).Type)
                 {
 
-                    case iShareMaps.Studio.Interfaces.StudioTreeNodeType.ROOT:
+                    case iShareMaps.Studio.Interfaces.StudioTreeNodeType.LanguageDefinition:
 						// The same two items serve both node types. Only their visibility differs,
 						// so the root can only add and a language can only delete.
 						this.cmenu.MenuItems[0].Text = "Add New Language";
@@ -930,7 +930,7 @@ namespace Obridor.Languages.Studio
                         this.cmenu.MenuItems[1].Visible = false;
                         break;
 
-					case iShareMaps.Studio.Interfaces.StudioTreeNodeType.Custom:
+					case iShareMaps.Studio.Interfaces.StudioTreeNodeType.Lang:
 						this.cmenu.MenuItems[0].Text = "Add New Language";
 						this.cmenu.MenuItems[1].Text = "Delete Language";
                         this.cmenu.MenuItems[0].Visible = false;

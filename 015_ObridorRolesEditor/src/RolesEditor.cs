@@ -667,7 +667,7 @@ namespace Obridor.Roles.Editor
 			// The add should always provide a visual cue to the user of the action...
             if (_nodeSelected != null &&
                 _nodeSelected.Tag is StudioTreeNode &&
-                ((StudioTreeNode)_nodeSelected.Tag).Type == StudioTreeNodeType.CustomerRoot)
+                ((StudioTreeNode)_nodeSelected.Tag).Type == StudioTreeNodeType.Roles)
             {
                 AddSubNode();
             }

@@ -93,7 +93,19 @@ namespace Obridor.iShareMaps.Studio.Interfaces
         Roles,
         LayerMetadata,
 
-        MetadataAdmin
+        MetadataAdmin,
+
+        // Names added for modules whose nodes the enum had no member for
+        LanguageDefinition,
+        Customer,
+        JobEntry,
+        AdditionalTask,
+        Connections,
+        Connection,
+        Tasks,
+        Task,
+        Jobs,
+        Job
     }
 
     /// <summary>
