@@ -61,11 +61,12 @@ namespace Obridor.Roles.Editor
         }
 
         /// <summary>
-        /// Loads the root config and its map sources the first time.
+        /// Loads the root config and its map sources the first time, as the Studio's Security client user
+        /// (as the Map Source Editor does), so role-restricted map sources count in RoleIsInUse.
         /// </summary>
         public void Initialise()
         {
-            if (_mapSources == null) _mapSources = new MapSourcesCollection();
+            if (_mapSources == null) _mapSources = new MapSourcesCollection(Obridor.Shared.Config.App.Config.Security.ClientUserName, false);
         }
 
         public void FillInForm(string text)
