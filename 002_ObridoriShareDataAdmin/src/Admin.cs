@@ -1,7 +1,5 @@
 using System;
 using System.Data.Common;
-using System.Data.OleDb;
-using Npgsql;
 using Obridor.Shared.DbConnection;
 using Obridor.Shared.Core;
 using System.Windows.Forms;
@@ -9,10 +7,7 @@ using System.Text.RegularExpressions;
 
 using log4net;
 
-using Obridor.iShareData.Search.Admin;
-using Obridor.iShareMaps.Studio.About;
 using Obridor.iShareMaps.Studio.Interfaces;
-using System.CodeDom;
 
 namespace Obridor.iShareData.Admin
 {
@@ -95,13 +90,13 @@ namespace Obridor.iShareData.Admin
                     // node types without a case here return Unknown.
                     switch (((StudioTreeNode)node.Tag).Type)
                     {
-                        case StudioTreeNodeType.Fields: nRetVal = NodeType.Fields; break;
-                        case StudioTreeNodeType.Group: nRetVal = NodeType.Group; break;
-                        case StudioTreeNodeType.Scheduler: nRetVal = NodeType.Scheduler; break;
-                        case StudioTreeNodeType.ChartView: nRetVal = NodeType.ChartView; break;
-                        case StudioTreeNodeType.Newsletter: nRetVal = NodeType.Newsletter; break;
-                        case StudioTreeNodeType.SearchConfig: nRetVal = NodeType.SearchConfig; break;
-                        case StudioTreeNodeType.DataSource:
+                        case StudioTreeNodeType.DataShareFields: nRetVal = NodeType.Fields; break;
+                        case StudioTreeNodeType.DataShareGroup: nRetVal = NodeType.Group; break;
+                        case StudioTreeNodeType.DataShareScheduler: nRetVal = NodeType.Scheduler; break;
+                        case StudioTreeNodeType.DataShareViewChart: nRetVal = NodeType.ChartView; break;
+                        case StudioTreeNodeType.DataShareNewsletter: nRetVal = NodeType.Newsletter; break;
+                        case StudioTreeNodeType.DataShareSearch: nRetVal = NodeType.SearchConfig; break;
+                        case StudioTreeNodeType.DataShareChild:
                             nRetVal = NodeType.DataSource;
                             // A data source counts as nested only when its parent is a non-root
                             // data source; a data source directly under the root stays DataSource.

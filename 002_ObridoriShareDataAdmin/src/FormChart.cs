@@ -299,19 +299,19 @@ namespace Obridor.iShareData.Admin
                 labelTitle.Text = _datasource.sDisplayName + " > Chart Information"; 
 
                 // 1. Prepare the list of fields that are in the data
-                if (datasource.DSType == DataSourceTypes.StandardSQL) // 1
+                if (datasource.DSType == DataSourceTypes.DS_Standard) // 1
                 {
                     //Get a connection that takes the datasource's database as default
                     _dbInfo = new IShareDbInfo(datasource.sDSN);
                     _curSrcTableColumns = getFieldListStandard(_dbInfo, datasource.sSQL);
                 }
-                else if (datasource.DSType == DataSourceTypes.SratHotspot) // 2
+                else if (datasource.DSType == DataSourceTypes.DS_Internal) // 2
                 {
                     //SRAT hotspots are stored in the same database as the data sources - so use that as the default connection
                     _dbInfo = new IShareDbInfo(datashareConfig.Connection);
                     _curSrcTableColumns = getFieldListStandard(_dbInfo, datasource.sSQL);
                 }
-                else if (datasource.DSType == DataSourceTypes.ReallySimpleSyn) // 5
+                else if (datasource.DSType == DataSourceTypes.DS_RSS) // 5
                 {
                     // The feed is fetched only when no response is held. The result is kept on the
                     // data source, so later opens reuse it.
@@ -321,7 +321,7 @@ namespace Obridor.iShareData.Admin
                     }
                     _curSrcTableColumns = getFieldListRSS(datasource.XmlResponse);
                 }
-                else if (datasource.DSType == DataSourceTypes.InternalExcel) // 3
+                else if (datasource.DSType == DataSourceTypes.DS_InternalExec) // 3
                 {
                     // The table is loaded only once and then kept on the data source for later
                     // opens.
@@ -331,7 +331,7 @@ namespace Obridor.iShareData.Admin
                     }
                     _curSrcTableColumns = getFieldListFromDT(datasource.dtHold);
                 }
-                else if (datasource.DSType == DataSourceTypes.InternalFunction) // 4
+                else if (datasource.DSType == DataSourceTypes.DS_InternalFunction) // 4
                 {
                     if (datasource.dtHold == null)
                     {

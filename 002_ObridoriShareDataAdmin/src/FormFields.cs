@@ -504,19 +504,19 @@ namespace Obridor.iShareData.Admin
 				this.labelFieldTitle.Text = _datasource.sDisplayName + " > Field Information";
 
 				// getting the column names for the Source Table or SQL statement
-				if(datasource.DSType == DataSourceTypes.Standard)
+				if(datasource.DSType == DataSourceTypes.DS_Standard)
 				{
 					_dbInfo = new IShareDbInfo(datasource.sDSN);
 					_curSrcTableColumns = getFieldListStandard(_dbInfo, datasource.sSQL);
 				}					
 				// getting the column names for the Source Table or SQL statement
-				else if(datasource.DSType == DataSourceTypes.Standard2 || datasource.DSType == DataSourceTypes.Geoserver)
+				else if(datasource.DSType == DataSourceTypes.DS_Internal || datasource.DSType == DataSourceTypes.DS_InternalMerged)
 				{
 					_dbInfo = new IShareDbInfo(datashareConfig.Connection);
 					_curSrcTableColumns = getFieldListStandard(_dbInfo, datasource.sSQL);
 				}
 				// getting the column names for the Source Table or SQL statement
-				else if(datasource.DSType == DataSourceTypes.InternalSQL)
+				else if(datasource.DSType == DataSourceTypes.DS_InternalExec)
 				{
 					// The table is cached in dtHold and reused by refreshDataPreview until
 					// bNeedsUpdating is set.
@@ -526,14 +526,14 @@ namespace Obridor.iShareData.Admin
 					_curSrcTableColumns = getFieldListFromDT(datasource.dtHold);					
 				}
 				// getting the column names for the Source Table or SQL statement
-				else if(datasource.DSType == DataSourceTypes.InternalFn)
+				else if(datasource.DSType == DataSourceTypes.DS_InternalFunction)
 				{
 					if(datasource.dtHold == null)
 						datasource.dtHold = this.getDataTableIntFn(datasource.sName, datasource.sFunction, datasource.Params, datashareConfig.Connection);
 
 					_curSrcTableColumns = getFieldListFromDT(datasource.dtHold);					
 				}
-				else if (datasource.DSType == DataSourceTypes.DynamicPlugin)
+				else if (datasource.DSType == DataSourceTypes.DS_Dynamic)
 				{
 					List<string> allFields = new List<string>();
 					foreach (LinkFieldDefinition linkField in datasource.Fields)
@@ -542,7 +542,7 @@ namespace Obridor.iShareData.Admin
 					}
 					_curSrcTableColumns = allFields.ToArray();
 				}
-				else if(datasource.DSType == DataSourceTypes.RSS)
+				else if(datasource.DSType == DataSourceTypes.DS_RSS)
 				{
 					_dbInfo = new IShareDbInfo(datashareConfig.Connection);
 
@@ -563,7 +563,7 @@ namespace Obridor.iShareData.Admin
 						{
                             try
                             {
-                                datasource.XmlResponse = XmlUtils.PerformXslTransformation(new Uri(datasource.XmlTransform), datasource.XmlResponse, "", true);
+                                datasource.XmlResponse = XmlUtils.PerformXslTransformation(new Uri(new Uri(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar), datasource.XmlTransform), datasource.XmlResponse, "", true);
                             }
                             catch
                             {
@@ -786,12 +786,12 @@ namespace Obridor.iShareData.Admin
 		{			
 			DataTable dtPreview = null;
 			// getting data
-			if(_datasource.DSType == DataSourceTypes.Standard
-				|| _datasource.DSType == DataSourceTypes.Standard2 || _datasource.DSType == DataSourceTypes.Geoserver)
+			if(_datasource.DSType == DataSourceTypes.DS_Standard
+				|| _datasource.DSType == DataSourceTypes.DS_Internal || _datasource.DSType == DataSourceTypes.DS_InternalMerged)
 			{
 				dtPreview = _dbInfo.GetSampleData(_datasource.sSQL);
 			}
-			else if(_datasource.DSType == DataSourceTypes.RSS)
+			else if(_datasource.DSType == DataSourceTypes.DS_RSS)
 			{
 				// The RSS sample is built once and kept in dtHold until bNeedsUpdating is set.
 				if(_datasource.dtHold == null || _datasource.bNeedsUpdating)
@@ -801,7 +801,7 @@ namespace Obridor.iShareData.Admin
 				}
 				dtPreview = _datasource.dtHold;
 			}
-			else if(_datasource.DSType == DataSourceTypes.InternalSQL)
+			else if(_datasource.DSType == DataSourceTypes.DS_InternalExec)
 			{
 				if(_datasource.dtHold == null || _datasource.bNeedsUpdating)
 				{
@@ -810,7 +810,7 @@ namespace Obridor.iShareData.Admin
 				}
 				dtPreview = _datasource.dtHold;
 			}
-			else if(_datasource.DSType == DataSourceTypes.InternalFn)
+			else if(_datasource.DSType == DataSourceTypes.DS_InternalFunction)
 			{
 				if(_datasource.dtHold == null || _datasource.bNeedsUpdating)
 				{
@@ -820,7 +820,7 @@ namespace Obridor.iShareData.Admin
 				}
 				dtPreview = _datasource.dtHold;
 			}
-			else if (_datasource.DSType == DataSourceTypes.DynamicPlugin)
+			else if (_datasource.DSType == DataSourceTypes.DS_Dynamic)
 			{
 				if (_datasource.dtHold == null || _datasource.bNeedsUpdating)
 				{
