@@ -738,7 +738,7 @@ namespace Obridor.Workflow.Studio
                 SelectedImageIndex = omageIndex
             };
             StudioTreeNode myTagChild = new StudioTreeNode();
-            myTagChild.Type = StudioTreeNodeType.DataShareTask;
+            myTagChild.Type = StudioTreeNodeType.AdditionalTask;
             myTagChild.Tag = "DataShareTask";
             myTagChild.TypeIndex = imageIndexRoot;
             myTNChild.Tag = myTagChild;

@@ -1793,7 +1793,7 @@ namespace Obridor.Workflow.Studio
                 {
                     // The fallback is the folder holding the running executable.
                     string exe = System.Windows.Forms.Application.ExecutablePath;
-                    exe = exe.Substring(0, exe.LastIndexOf(@"\"));
+                    exe = exe.Substring(0, exe.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
                     txt = exe;
                 }
             }
@@ -1911,7 +1911,7 @@ namespace Obridor.Workflow.Studio
                 if (string.IsNullOrEmpty(txt))
                 {
                     string exe = System.Windows.Forms.Application.ExecutablePath;
-                    exe = exe.Substring(0, exe.LastIndexOf(@"\"));
+                    exe = exe.Substring(0, exe.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
                     txt = exe;
                 }
             }

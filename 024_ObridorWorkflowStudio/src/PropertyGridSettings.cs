@@ -10,7 +10,7 @@ namespace Obridor.Workflow.Studio
     /// Every property reads and writes the shared Config directly, so an edit in the grid changes
     /// the running configuration at once, with no copy to cancel back to.
     /// </summary>
-    [TypeConverter(typeof(PropertySorter))]
+    [TypeConverter(typeof(Obridor.Shared.Config.PropertyGridSettingsConverter))]
     public class PropertyGridSettings
     {
 

@@ -81,6 +81,8 @@ namespace Obridor.Workflow.Studio
     #endregion
 
         Obridor.iShareMaps.Studio.IShell _shell;
+        // The working folder the program started in (the settings paths are relative to it).
+        private static readonly string _startFolder = Directory.GetCurrentDirectory();
         private readonly System.Windows.Forms.Control _myparent;
 
         /// <summary>
@@ -118,10 +120,9 @@ namespace Obridor.Workflow.Studio
         {
             //because of the COM interops with iShareMaps.dll the workign folder can be changed to be the iShareMaps folder
             //We need to save the working folder and set it back so that the .NET filebrowser windows work.
-            string appPath = System.Windows.Forms.Application.ExecutablePath;
-            // Restores the working directory to the executable's folder before loading, because
-            // COM interop can move it and .NET file dialogs depend on it.
-            appPath = appPath.Substring(0, appPath.LastIndexOf(@"\"));
+            // Restores the working directory the program started in before loading, because COM
+            // interop can move it and the settings paths and .NET file dialogs depend on it.
+            string appPath = _startFolder;
             System.IO.Directory.SetCurrentDirectory(appPath);
 
             // Load the list of import encoding formats
@@ -258,7 +259,7 @@ namespace Obridor.Workflow.Studio
                 DBConnection con = Connections.GetDBConnection(i);
 
                 if (con.DBConType != null)
-                    if (con.DBConType.Direction == CONNECTION_DIRECTION.INOUT)
+                    if (con.DBConType.Direction == CONNECTION_DIRECTION.CON_INPUTOUTPUT)
                         form.AddConnection(Connections.GetDBConnection(i).Name);
             }
 
@@ -500,10 +501,9 @@ namespace Obridor.Workflow.Studio
             bool bGoodSave = true;
 
             // Set the app path so file opens/saves work (esp with GIS dll)
-            string appPath = System.Windows.Forms.Application.ExecutablePath;
             // Resets the working directory like LoadData, since relative file paths used for
             // saving depend on it.
-            appPath = appPath.Substring(0, appPath.LastIndexOf(@"\"));
+            string appPath = _startFolder;
             System.IO.Directory.SetCurrentDirectory(appPath);
 
             int iErr = this.Connections.Save();

@@ -2117,12 +2117,7 @@ namespace Obridor.Workflow.Studio
       {
         // The email and Python settings are copied into Config on every close attempt, before the
         // save prompt and even if the close is cancelled.
-        Config.Workflow.Email.From = _formNode.sFrom;
-        Config.Workflow.Email.To = _formNode.sTo;
-        Config.Workflow.Email.CC = _formNode.sCC;
-        Config.EmailServer.Host = _formNode.sSMTP;
-        Config.Workflow.Email.Subject = _formNode.sSubject;
-        Config.External.PythonPath = _formNode.sPythonPath;
+        CopySettingsToConfig();
         // With nothing dirty, dr stays No and the close proceeds without a prompt.
         if (IsDirty())
         {
@@ -2151,6 +2146,16 @@ namespace Obridor.Workflow.Studio
     }
 
     #region Save and set tagdirtyflags methods
+    private void CopySettingsToConfig()
+    {
+        Config.Workflow.Email.From = _formNode.sFrom;
+        Config.Workflow.Email.To = _formNode.sTo;
+        Config.Workflow.Email.CC = _formNode.sCC;
+        Config.EmailServer.Host = _formNode.sSMTP;
+        Config.Workflow.Email.Subject = _formNode.sSubject;
+        Config.External.PythonPath = _formNode.sPythonPath;
+    }
+
     public void setDirtyTag(bool bDirty)
     {
       // The value -1 means no group node is active. In that case neither the group nor the root
@@ -2257,6 +2262,9 @@ namespace Obridor.Workflow.Studio
       {
         ResetDirtyTags();
       }
+      // The e-mail and Python settings are written to the configuration with the workflow.
+      CopySettingsToConfig();
+      SaveConfiguration();
     }
 
     private void menuHelpObridorOnline_Click(object sender, System.EventArgs e)
@@ -2278,17 +2286,17 @@ namespace Obridor.Workflow.Studio
 
     private void menuViewLogsStudio_Click(object sender, EventArgs e)
     {
-      studio.ViewLog("logs\\Studio.log");
+      studio.ViewLog(Path.Combine("logs", "Studio.log"));
     }
 
     private void menuViewLogsDataShareConsoleApp_Click(object sender, EventArgs e)
     {
-      studio.ViewLog("logs\\iShareDataSyncConsole.log");
+      studio.ViewLog(Path.Combine("logs", "iShareDataSyncConsole.log"));
     }
 
     private void menuViewLogsConsoleApp_Click(object sender, EventArgs e)
     {
-      studio.ViewLog("logs\\ConsoleApp.log");
+      studio.ViewLog(Path.Combine("logs", "ConsoleApp.log"));
     }
 
     private void MoveTaskUp(TreeNode tn)

@@ -306,8 +306,9 @@ namespace Obridor.Workflow.Jobs
             string myWorkflowDir = Obridor.Shared.Config.App.Config.Workflow.ConsoleAppPath;        
 
             ShowFormRunning(frmRun);
-            // The job name is passed as the console program's only argument.
-            int iReturn = DoShellExecute(Name, myWorkflowDir, Name, true);
+            // The job name is passed as the console program's only argument. The path is made
+            // full, as Mono does not find a relative program path with folders in it.
+            int iReturn = DoShellExecute(Name, Path.GetFullPath(myWorkflowDir), Name, true);
             HideFormRunning(frmRun);
             // Runs after the form is hidden, so result dialogs are not covered by the running
             // form.

@@ -1,0 +1,90 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Obridor.iShareMaps.Studio;
+using Obridor.iShareMaps.Studio.Interfaces;
+using Obridor.Shared.Config;
+using Obridor.Workflow.Core;
+using Obridor.Workflow.Jobs;
+using Obridor.Workflow.Studio;
+using Xunit;
+
+namespace Obridor.Tests
+{
+    public class WorkflowStudioTests
+    {
+        public WorkflowStudioTests() { RepoRoot.Enter(); }
+
+        [Fact]
+        public void ShellShowsTheWorkflowAndFileSaveWritesItAndTheEmailSettings()
+        {
+            string paths = File.ReadAllText(App.PathsFile), data = File.ReadAllText(App.DataFile);
+            string workflow = Path.GetTempFileName();
+            File.Copy(App.Config.Workflow.Settings, workflow, true);
+            try
+            {
+                App.Config.Workflow.Settings = workflow;
+                App.Config.Workflow.Email.To = "studio-test@localhost";
+                using (var shell = new MainForm())
+                {
+                    Assert.Equal(3, shell.FindNodePath(@"Workflow\Jobs\Load places").Count);
+                    TreeNode root = shell.FindNodePath("Workflow")[0];
+                    var module = (WorkflowMain)shell.ActivateAndGetModule(((StudioTreeNode)root.Tag).TypeIndex, root);
+
+                    var job = new Job { Name = "Studio test" };
+                    job.myTaskList.Add(new TaskEntry { Name = "Count places" });
+                    module.studio.Jobs.Add(job);
+                    module.Save(root);
+                }
+
+                var saved = new JobCollection();
+                Assert.Equal(0, saved.Load(workflow));
+                Assert.Equal("Count places", saved["Studio test"].myTaskList[0].Name);
+                Assert.Contains("<To>studio-test@localhost</To>", File.ReadAllText(App.DataFile));
+            }
+            finally
+            {
+                File.WriteAllText(App.PathsFile, paths);
+                File.WriteAllText(App.DataFile, data);
+                App.LoadConfiguration();
+                File.Delete(workflow);
+            }
+        }
+
+        [Fact]
+        public void JobFormRefusesAJobNameInUse()
+        {
+            var studio = new Obridor.Workflow.Studio.Studio(null, null);
+            using (var form = new FormJobsEdit())
+            {
+                studio.EditJob("Failing load", form, null, -1, null, null);
+                Assert.Equal("This job name is already being used.", form.RenameJob("Load places"));
+                Assert.Equal("", form.ValidateJobName("Failing load again"));
+            }
+            Assert.NotNull(studio.Jobs["Failing load"]);
+        }
+
+        [Fact]
+        public void ScheduledTaskForAJobIsKeptFoundAndDeleted()
+        {
+            const string jobName = "Studio scheduler test";
+            var task = WorkflowScheduling.CreateDefaultTaskForJob(jobName, App.Config.Workflow.ConsoleAppPath);
+            try
+            {
+                var found = WorkflowScheduling.GetSingleTaskForJob(jobName);
+                Assert.Equal(jobName, found.Name);
+                Assert.Equal("\"Studio scheduler test\" -silent", ((Microsoft.Win32.TaskScheduler.ExecAction)found.Definition.Actions[0]).Arguments);
+                Assert.Equal(2, found.Definition.Triggers.Count);
+                using (var ts = Obridor.Shared.Core.Scheduling.GetTaskService())
+                {
+                    Assert.Equal(jobName + " - 1", WorkflowScheduling.IterateNameUntilUnique(ts, jobName));
+                }
+            }
+            finally
+            {
+                task.Folder.DeleteTask(task.Name, true);
+            }
+            Assert.Empty(WorkflowScheduling.GetTasksForJob(jobName));
+        }
+    }
+}
