@@ -738,7 +738,7 @@ namespace Obridor.Workflow.Studio
                 SelectedImageIndex = omageIndex
             };
             StudioTreeNode myTagChild = new StudioTreeNode();
-            myTagChild.Type = StudioTreeNodeType.AdditionalTask;
+            myTagChild.Type = StudioTreeNodeType.DataShareTask;
             myTagChild.Tag = "DataShareTask";
             myTagChild.TypeIndex = imageIndexRoot;
             myTNChild.Tag = myTagChild;

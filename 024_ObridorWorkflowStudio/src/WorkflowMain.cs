@@ -596,18 +596,18 @@ namespace Obridor.Workflow.Studio
       {
         switch (((StudioTreeNode)tn.Tag).Type)
         {
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Connections:
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Connection:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowConnectionParent:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowConnection:
             menuNewConnection.PerformClick();
             break;
 
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Tasks:
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Task:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowTaskParent:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowTask:
             menuNewTask.PerformClick();
             break;
 
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Jobs:
-          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.Job:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowJobParent:
+          case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.WorkflowJob:
           case Obridor.iShareMaps.Studio.Interfaces.StudioTreeNodeType.JobEntry:
             menuNewJob.PerformClick();
             break;
@@ -692,7 +692,7 @@ namespace Obridor.Workflow.Studio
             nodeConnection.ImageIndex = 20;  // 'the group icon'
             nodeConnection.SelectedImageIndex = 20;
             StudioTreeNode stnConnection = new StudioTreeNode();
-            stnConnection.Type = StudioTreeNodeType.Connections;
+            stnConnection.Type = StudioTreeNodeType.WorkflowConnectionParent;
             stnConnection.Tag = "Connections";
             stnConnection.TypeIndex = iWorkflowType;
             nodeConnection.Tag = stnConnection;
@@ -705,7 +705,7 @@ namespace Obridor.Workflow.Studio
                 nodeDBConnection.ImageIndex = 20;  // item icon
                 nodeDBConnection.SelectedImageIndex = 20;
                 stnConnection = new StudioTreeNode();
-                stnConnection.Type = StudioTreeNodeType.Connection;
+                stnConnection.Type = StudioTreeNodeType.WorkflowConnection;
                 stnConnection.Tag = "Connection";
                 stnConnection.TypeIndex = iWorkflowType;
                 nodeDBConnection.Tag = stnConnection;
@@ -717,7 +717,7 @@ namespace Obridor.Workflow.Studio
             nodeJobs.ImageIndex = 2; // 'the group icon'
             nodeJobs.SelectedImageIndex = 2;
             stnConnection = new StudioTreeNode();
-            stnConnection.Type = StudioTreeNodeType.Jobs;
+            stnConnection.Type = StudioTreeNodeType.WorkflowJobParent;
             stnConnection.Tag = "Jobs";
             stnConnection.TypeIndex = iWorkflowType;
             nodeJobs.Tag = stnConnection;
@@ -770,7 +770,7 @@ namespace Obridor.Workflow.Studio
           nodeJob.ImageIndex = 2;  // item icon
           nodeJob.SelectedImageIndex = 2;
           StudioTreeNode stnJob = new StudioTreeNode();
-          stnJob.Type = StudioTreeNodeType.Job;
+          stnJob.Type = StudioTreeNodeType.WorkflowJob;
           stnJob.Tag = "Job";
           stnJob.TypeIndex = iWorkflowType;
           nodeJob.Tag = stnJob;
@@ -961,7 +961,7 @@ namespace Obridor.Workflow.Studio
         nodeUnasignedTasks.ImageIndex = 21;  // 'the directory tasks icon'
         nodeUnasignedTasks.SelectedImageIndex = 21;
         StudioTreeNode stnTask = new StudioTreeNode();
-        stnTask.Type = StudioTreeNodeType.Tasks;
+        stnTask.Type = StudioTreeNodeType.WorkflowTaskParent;
         stnTask.Tag = "UnassignedTasks";
         stnTask.TypeIndex = iWorkflowType;
         nodeUnasignedTasks.Tag = stnTask;
@@ -1034,7 +1034,7 @@ namespace Obridor.Workflow.Studio
       treeNode.ImageIndex = iIconImageIndex;  // item icon
       treeNode.SelectedImageIndex = iIconImageIndex;
       StudioTreeNode stn = new StudioTreeNode();
-      stn.Type = StudioTreeNodeType.Task;
+      stn.Type = StudioTreeNodeType.WorkflowTask;
       stn.Tag = task.Type;
       stn.TypeIndex = iWorkflowType;
       treeNode.Tag = stn;
@@ -1053,7 +1053,7 @@ namespace Obridor.Workflow.Studio
       treeNode.SelectedImageIndex = iIconImageIndex;
 
       StudioTreeNode stn = new StudioTreeNode();
-      stn.Type = StudioTreeNodeType.AdditionalTask;
+      stn.Type = StudioTreeNodeType.DataShareTask;
       stn.Tag = "DataShareTask";
       stn.TypeIndex = iWorkflowType;
       treeNode.Tag = stn;
@@ -1302,7 +1302,7 @@ namespace Obridor.Workflow.Studio
       {
         // The parent node's text is the job name. A task under "Unassigned tasks" has no job entry
         // to rename.
-        if (stn.Type == StudioTreeNodeType.Task || stn.Type == StudioTreeNodeType.AdditionalTask)
+        if (stn.Type == StudioTreeNodeType.WorkflowTask || stn.Type == StudioTreeNodeType.DataShareTask)
         {
           string currentJob = node.Parent.Text;
           studio.Jobs[currentJob].myTaskList[node.Text].Name = newName;
@@ -1321,7 +1321,7 @@ namespace Obridor.Workflow.Studio
 
       // Skip if not a task
       StudioTreeNode stn = e.Node.Tag as StudioTreeNode;
-      if (stn == null || stn.Tag == null || (stn.Type != StudioTreeNodeType.Task && stn.Type != StudioTreeNodeType.AdditionalTask))
+      if (stn == null || stn.Tag == null || (stn.Type != StudioTreeNodeType.WorkflowTask && stn.Type != StudioTreeNodeType.DataShareTask))
       {
         return;
       }
@@ -1407,7 +1407,7 @@ namespace Obridor.Workflow.Studio
             return;
           }
           // Show the correct panel and load the panel with correct data
-          if (stn.Type == StudioTreeNodeType.AdditionalTask)
+          if (stn.Type == StudioTreeNodeType.DataShareTask)
           {
             TreeNode root = tn;
             while (root.Parent != null)
@@ -1821,7 +1821,7 @@ namespace Obridor.Workflow.Studio
           nodeConnection.ImageIndex = 20;  // item icon
           nodeConnection.SelectedImageIndex = 20;
           StudioTreeNode stnDBConnection = new StudioTreeNode();
-          stnDBConnection.Type = StudioTreeNodeType.Connection;
+          stnDBConnection.Type = StudioTreeNodeType.WorkflowConnection;
           stnDBConnection.Tag = "Connection";
           stnDBConnection.TypeIndex = ((StudioTreeNode)_nodeRoot.Tag).TypeIndex;
           nodeConnection.Tag = stnDBConnection;
@@ -1906,7 +1906,7 @@ namespace Obridor.Workflow.Studio
         if (_nodeSelected.Tag is StudioTreeNode)
         {
           StudioTreeNode stn = (StudioTreeNode)_nodeSelected.Tag;
-          if (stn.Type == StudioTreeNodeType.Job)
+          if (stn.Type == StudioTreeNodeType.WorkflowJob)
           {
             string jobname = _nodeSelected.Text;
             Job job = studio.Jobs[jobname];
@@ -2032,7 +2032,7 @@ namespace Obridor.Workflow.Studio
       nodeWfTask.ImageIndex = iIconImageIndex;
       nodeWfTask.SelectedImageIndex = iIconImageIndex;
       StudioTreeNode stn = new StudioTreeNode();
-      stn.Type = StudioTreeNodeType.Task;
+      stn.Type = StudioTreeNodeType.WorkflowTask;
       stn.Tag = newTask is SDTTask ? "SDTTask" : newTask is SPTask ? "SPTask" : 
                 newTask is VBSTask ? "VBSTask" : "EXETask";
       stn.TypeIndex = ((StudioTreeNode)_shell.TheTreeView.SelectedNode.Tag).TypeIndex;
@@ -2072,7 +2072,7 @@ namespace Obridor.Workflow.Studio
         nodeJob.ImageIndex = 2;  // item icon
         nodeJob.SelectedImageIndex = 2;
         StudioTreeNode stnJob = new StudioTreeNode();
-        stnJob.Type = StudioTreeNodeType.Job;
+        stnJob.Type = StudioTreeNodeType.WorkflowJob;
         stnJob.Tag = "Job";
         stnJob.TypeIndex = ((StudioTreeNode)_nodeRoot.Tag).TypeIndex;
         nodeJob.Tag = stnJob;
@@ -2423,11 +2423,11 @@ namespace Obridor.Workflow.Studio
     public override void MoveUp(TreeNode tn)
     {
       StudioTreeNode stn = tn.Tag as StudioTreeNode;
-      if (stn.Type == StudioTreeNodeType.AdditionalTask || stn.Type == StudioTreeNodeType.Task)
+      if (stn.Type == StudioTreeNodeType.DataShareTask || stn.Type == StudioTreeNodeType.WorkflowTask)
       {
         MoveTaskUp(tn);
       }
-      else if (stn.Type == StudioTreeNodeType.Job)
+      else if (stn.Type == StudioTreeNodeType.WorkflowJob)
       {
         MoveJobUp(tn);
       }
@@ -2436,11 +2436,11 @@ namespace Obridor.Workflow.Studio
     public override void MoveDown(TreeNode tn)
     {
       StudioTreeNode stn = tn.Tag as StudioTreeNode;
-      if (stn.Type == StudioTreeNodeType.AdditionalTask || stn.Type == StudioTreeNodeType.Task)
+      if (stn.Type == StudioTreeNodeType.DataShareTask || stn.Type == StudioTreeNodeType.WorkflowTask)
       {
         MoveTaskDown(tn);
       }
-      else if (stn.Type == StudioTreeNodeType.Job)
+      else if (stn.Type == StudioTreeNodeType.WorkflowJob)
       {
         MoveJobDown(tn);
       }
@@ -2562,7 +2562,7 @@ namespace Obridor.Workflow.Studio
       string taskName = node.Text;
       switch (stn.Type)
       {
-        case StudioTreeNodeType.AdditionalTask:
+        case StudioTreeNodeType.DataShareTask:
           // Remove the data share task from the job
           Job dataShareJob = studio.Jobs[jobName];
           if (dataShareJob == null)
@@ -2576,7 +2576,7 @@ namespace Obridor.Workflow.Studio
           setDirtyTag(true);
           break;
 
-        case StudioTreeNodeType.Task:
+        case StudioTreeNodeType.WorkflowTask:
           List<TreeNode> matches = _shell.FindNodePath(string.Format(@"Workflow\Jobs\{0}\", jobName));
           if (matches.Count < 3)
           {
@@ -2614,7 +2614,7 @@ namespace Obridor.Workflow.Studio
       // check if able to rename the node
       if (stn == null)
         return;
-      if (stn.Type != StudioTreeNodeType.Job && stn.Type != StudioTreeNodeType.Task)
+      if (stn.Type != StudioTreeNodeType.WorkflowJob && stn.Type != StudioTreeNodeType.WorkflowTask)
         return;
 
       // LabelEdit is turned on only for this edit, and AfterLabelEdit turns it off on every path.
@@ -2653,14 +2653,14 @@ namespace Obridor.Workflow.Studio
         _shell.TheTreeView.LabelEdit = false;        
         return;
       }
-      if (stn.Type != StudioTreeNodeType.Job && stn.Type != StudioTreeNodeType.Task)
+      if (stn.Type != StudioTreeNodeType.WorkflowJob && stn.Type != StudioTreeNodeType.WorkflowTask)
       {
         e.CancelEdit = true;
         _shell.TheTreeView.LabelEdit = false;        
         return;
       }
 
-      if (stn.Type == StudioTreeNodeType.Job)
+      if (stn.Type == StudioTreeNodeType.WorkflowJob)
       {
         // This assumes _currentform is the job form, which holds when the job panel was shown for
         // the node being renamed.

@@ -98,14 +98,7 @@ namespace Obridor.iShareMaps.Studio.Interfaces
         // Names added for modules whose nodes the enum had no member for
         LanguageDefinition,
         Customer,
-        JobEntry,
-        AdditionalTask,
-        Connections,
-        Connection,
-        Tasks,
-        Task,
-        Jobs,
-        Job
+        JobEntry
     }
 
     /// <summary>
