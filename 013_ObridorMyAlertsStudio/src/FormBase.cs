@@ -32,6 +32,9 @@ namespace Obridor.MyAlerts.Studio
 
         public FormBase()
         {
+            // Mono measures its substitute font wider than the designer's, and scaling the hosted
+            // screen by that pushes the right-anchored controls past the panel's edge.
+            if (System.Type.GetType("Mono.Runtime") != null) AutoScale = false;
         }
 
         private void InitializeComponent()

@@ -598,6 +598,7 @@ namespace Obridor.MyAlerts.Studio
     /// <param name="panelVisible"></param>
     private void menuItem1_Click(object sender, System.EventArgs e)
     {
+      _formGeneral.FillInForm(_studio);
       MakePanelVisible(panelGeneral);
     }
 

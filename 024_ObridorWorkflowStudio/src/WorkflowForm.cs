@@ -36,6 +36,9 @@ namespace Obridor.Workflow.Studio
         /// </summary>
         public WorkflowForm()
         {
+            // Mono measures its substitute font wider than the designer's, and scaling the hosted
+            // screen by that pushes the right-anchored controls past the panel's edge.
+            if (Type.GetType("Mono.Runtime") != null) AutoScale = false;
         }
 
         public int ActiveNodeIndex { set { _activeNodeIndex = value; } }
