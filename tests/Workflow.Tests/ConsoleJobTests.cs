@@ -120,6 +120,16 @@ namespace Obridor.Workflow.Tests
         }
 
         [Fact]
+        public void StopEarly_OutputAtStopWorkflowJobEndsTheJobBeforeTheNextTask()
+        {
+            string output = RunWithOutput(out int code, "Stop early");
+
+            Assert.Equal(0, code);
+            Assert.Contains("Task: 'Stop here' ordered Workflow to stop.", output);
+            Assert.DoesNotContain("Check places", output);
+        }
+
+        [Fact]
         public void Switches_HelpPrintsUsage_VersionPrintsModules_UnknownJobGives421()
         {
             string help = RunWithOutput(out int helpCode, "-help");
