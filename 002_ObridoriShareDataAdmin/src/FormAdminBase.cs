@@ -22,6 +22,13 @@ namespace Obridor.iShareData.Admin
 
 		public AdminMain CallingForm { get; set; }
 
+		public FormAdminBase()
+		{
+			// Mono measures its substitute font wider than the designer's, and scaling the hosted
+			// screen by that pushes the right-anchored controls past the panel's edge.
+			if (System.Type.GetType("Mono.Runtime") != null) AutoScale = false;
+		}
+
 		public void SetDirtyTag()
 		{
 			CallingForm.SetDirtyTag();

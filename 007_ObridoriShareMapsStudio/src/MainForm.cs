@@ -85,7 +85,9 @@ namespace Obridor.iShareMaps.Studio
             TheToolBar.ItemClicked += ToolBar_ItemClicked;
             EnableToolbarButtons(new[] { 1, 1, 0, 1 });
 
-            TheTreeView = new TreeView { Dock = DockStyle.Left, Width = 260, HideSelection = false, DrawMode = TreeViewDrawMode.OwnerDrawText };
+            // Mono's owner-drawn tree leaves the selected node's text out, so it draws the tree itself there.
+            TheTreeView = new TreeView { Dock = DockStyle.Left, Width = 260, HideSelection = false,
+                DrawMode = Type.GetType("Mono.Runtime") != null ? TreeViewDrawMode.Normal : TreeViewDrawMode.OwnerDrawText };
             // The modules draw extra marks from these icons by index (e.g. 51, a dependent workflow task): blank placeholders.
             for (int i = 0; i < 64; i++) treeIcons.Images.Add(new Bitmap(16, 16));
             TheTreeView.AfterSelect += (s, e) => SelectNode(e.Node);
