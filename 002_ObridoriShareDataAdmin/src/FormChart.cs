@@ -384,10 +384,12 @@ namespace Obridor.iShareData.Admin
         {
 
             // The grid edits a ViewChartProperties substitute rather than the chart itself. The
-            // definition is therefore rebuilt from it and stored on the data source under its
-            // name.
+            // definition is therefore rebuilt from it and stored on the data source under the
+            // chart's current name, which the name box may have changed since the substitute was made.
+            string sName = _vChart.Name;
             _vChart = _vChartProps.Result();
-            _datasource.viewCharts[_vChart.Name] = _vChart;
+            _vChart.Name = sName;
+            _datasource.viewCharts[sName] = _vChart;
 
             this.SetDirtyTag();
         }

@@ -94,7 +94,7 @@ namespace Obridor.iShareData.Admin
     /// Drop-down source for MaxQueryTimes: offers 1 through 5 and, being exclusive, the grid
     /// accepts only those values instead of free text.
     /// </summary>
-    public class QueryTimesOptions : Int16Converter
+    public class QueryTimesOptions : Int32Converter
     {
         public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
         {
@@ -108,8 +108,7 @@ namespace Obridor.iShareData.Admin
             // Upper bound is exclusive, so the list holds 1, 2, 3, 4, 5.
             for (int i = 1; i < 6; i++)
             {
-                // Items are boxed int, matching the int property, although the base converter is
-                // Int16Converter.
+                // Items are boxed int, matching the int property and its Int32Converter.
                 list.Add(i);
             }
 

@@ -103,6 +103,9 @@ namespace Obridor.iShareMaps.Studio
 
         public OptionsForm()
         {
+            // Mono scales the dialog by its wider substitute font and stretches the anchored
+            // group boxes past the tab page, out of reach; it keeps the designed layout there.
+            if (Type.GetType("Mono.Runtime") != null) AutoScale = false;
             InitializeComponent();
         }
         public OptionsForm(System.Collections.Hashtable configTable) : this()

@@ -37,6 +37,12 @@ namespace Obridor.MyAlerts.Studio
             if (System.Type.GetType("Mono.Runtime") != null) AutoScale = false;
         }
 
+        protected override void OnLoad(System.EventArgs e)
+        {
+            if (System.Type.GetType("Mono.Runtime") != null) Obridor.Shared.Core.ControlUtilities.FitLabelsToFont(this);
+            base.OnLoad(e);
+        }
+
         private void InitializeComponent()
         {
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -870,12 +871,12 @@ namespace Obridor.MyAlerts.Studio
     /// </summary>
     private void menuViewLogsStudio_Click(object sender, System.EventArgs e)
     {
-      _studio.ViewLog( "logs\\Studio.log");
+      _studio.ViewLog(Path.Combine("logs", "Studio.log"));
     }
 
     private void menuViewLogsDataShareConsoleApp_Click(object sender, System.EventArgs e)
     {
-      _studio.ViewLog( "logs\\iShareDataSyncConsole.log");
+      _studio.ViewLog(Path.Combine("logs", "iShareDataSyncConsole.log"));
     }
 
     /// <summary>
@@ -883,7 +884,7 @@ namespace Obridor.MyAlerts.Studio
     /// </summary>
     private void menuViewLogsConsoleApp_Click(object sender, System.EventArgs e)
     {
-      _studio.ViewLog( "logs\\ConsoleApp.log");
+      _studio.ViewLog(Path.Combine("logs", "ConsoleApp.log"));
     }
 
 

@@ -11,6 +11,31 @@ namespace Obridor.Shared.Core
     }
 
     /// <summary>
+    /// Mono draws no text in a label that is not taller than its font's line, nor the part of a
+    /// one-line label's text that is wider than the label, as the designer's labels are with Mono's
+    /// substitute font: such labels are made one pixel taller than the line and as wide as their text,
+    /// keeping a right-aligned text's right edge.
+    /// </summary>
+    public static void FitLabelsToFont( Control parent )
+    {
+      foreach ( Control control in parent.Controls )
+      {
+        Label label = control as Label;
+        if ( label != null && !label.AutoSize && label.Height < 2 * label.Font.Height )
+        {
+          int grow = System.Math.Max(0, label.PreferredWidth - label.Width);
+          label.Height = System.Math.Max(label.Height, label.Font.Height + 1);
+          label.Width += grow;
+          if ( label.TextAlign.ToString().EndsWith("Right") )
+          {
+            label.Left -= grow;
+          }
+        }
+        FitLabelsToFont(control);
+      }
+    }
+
+    /// <summary>
     /// Add an item to a combobox and sort the items
     /// </summary>
     /// <param name="list">The combobox to add the items to</param>

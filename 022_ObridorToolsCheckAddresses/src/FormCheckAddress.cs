@@ -62,6 +62,9 @@ namespace Obridor.Tools.CheckAddresses
 			//
 			// Required for Windows Form Designer support
 			//
+			// Mono would scale the saved size by its wider substitute font on every start, and the
+			// form saves it back: the form keeps its designed scale there.
+			if (Type.GetType("Mono.Runtime") != null) AutoScale = false;
 			InitializeComponent();
 
 			// Set defaultstatus

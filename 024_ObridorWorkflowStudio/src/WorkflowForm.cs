@@ -41,6 +41,12 @@ namespace Obridor.Workflow.Studio
             if (Type.GetType("Mono.Runtime") != null) AutoScale = false;
         }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") != null) Obridor.Shared.Core.ControlUtilities.FitLabelsToFont(this);
+            base.OnLoad(e);
+        }
+
         public int ActiveNodeIndex { set { _activeNodeIndex = value; } }
 
         public TreeNode nodeRoot { set { _nodeRoot = value; } }

@@ -50,6 +50,30 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void CheckerKeepsItsSavedWidthAcrossStarts()
+        {
+            RepoRoot.Enter();
+            const string file = "config/checkaddresses/CheckAddresses.config";
+            string saved = System.IO.File.ReadAllText(file);
+            try
+            {
+                for (int start = 0; start < 2; start++)
+                {
+                    using (var form = new FormCheckAddress())
+                    {
+                        form.Show();
+                        Application.DoEvents();
+                    }
+                    Assert.Equal("520", XmlUtils.GetAppConfigSetting("Width", file, ""));
+                }
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(file, saved);
+            }
+        }
+
+        [Fact]
         public void LocationSearchRanksPagesAndFallsBackToSoundsLike()
         {
             DataShareClient client = Client();

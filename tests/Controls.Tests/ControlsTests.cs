@@ -132,6 +132,28 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void PointPicker_ListsTheSymbolsUnderTheirGroup_AndTheChosenOneGoesIntoTheSld()
+        {
+            var picker = new PointPicker();
+            picker.SetSymbols(new Obridor.Studio.Controls.SymbolParser.SymbolSet(Path.GetFullPath("config/mapeditor/symbols.sym")).Symbols, new Size(120, 16));
+            var combo = All(picker).OfType<Obridor.Studio.Controls.ComboBoxWithImage.ComboBoxWithImage>().Single(c => c.Parent.Text == "Point");
+            Assert.Equal(new object[] { "None", "Vector", "circle", "cross", "hatch", "square", "triangle" },
+                combo.Items.ItemsBase.Cast<Obridor.Studio.Controls.ComboBoxWithImage.ComboBoxItem>().Select(i => i.Value));
+
+            combo.SelectedIndex = 1;   // the group's header passes the choice on to its first symbol
+            Assert.Equal("circle", combo.Text);
+            combo.Text = "triangle";
+            Assert.Contains("<WellKnownName>triangle</WellKnownName>", picker.GetSLD());
+        }
+
+        [Fact]
+        public void ConfigureDBConn_LabelsHoldTheirTextLine()
+        {
+            var conn = new Obridor.Studio.Controls.ConfigureDBConn.ConfigureDBConn();
+            Assert.All(All(conn).OfType<Label>(), l => Assert.True(l.Height - l.Padding.Vertical > l.Font.Height, l.Name));
+        }
+
+        [Fact]
         public void SldEditor_ShowsImportedRules_AndReportsInvalidEdits()
         {
             var editor = new SldEditor();

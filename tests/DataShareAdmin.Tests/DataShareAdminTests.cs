@@ -119,6 +119,32 @@ namespace Obridor.DataShareAdmin.Tests
             Assert.NotEqual(before, Sample(form));
         }
 
+        [Fact]
+        public void ChartRenamedInItsNameBoxKeepsTheEditsMadeAfterwards()
+        {
+            Select(Node("Statistics", "Population", "PopulationBar"));
+            var form = Get<FormChart>(Admin, "_formChart");
+            RenameChart(form, "Pop bars");
+            try
+            {
+                Get<ViewChartProperties>(form, "_vChartProps").Title = "Bars by year";
+                Call(form, "propertyGrid1_PropertyValueChanged", null, null);
+                Admin.Save(Root);
+                Assert.Equal("Bars by year", new iShareDataConfig(SavedPath).GetDataSource("population").viewCharts["Pop bars"].Title);
+            }
+            finally
+            {
+                RenameChart(form, "PopulationBar");
+            }
+        }
+
+        private static void RenameChart(FormChart form, string name)
+        {
+            Call(form, "txtboxChartName_Enter", null, EventArgs.Empty);
+            Get<TextBox>(form, "txtboxChartName").Text = name;
+            Call(form, "txtboxChartName_Validating", null, new CancelEventArgs());
+        }
+
         private static byte[] Sample(FormChart form)
         {
             Call(form, "btnSample_Click", null, EventArgs.Empty);
@@ -173,7 +199,10 @@ namespace Obridor.DataShareAdmin.Tests
             Select(Root);
             var grid = Get<PropertyGrid>(Admin, "_gridSettings");
             var settings = (PropertyGridSettings)grid.SelectedObject;
-            settings.MaxQueryTimes = 3;
+            // as the grid's drop-down sets it: the text of a listed value, through the property's converter
+            TypeConverter queryTimes = TypeDescriptor.GetProperties(settings)["MaxQueryTimes"].Converter;
+            string third = queryTimes.ConvertToString(queryTimes.GetStandardValues().Cast<object>().ElementAt(2));
+            TypeDescriptor.GetProperties(settings)["MaxQueryTimes"].SetValue(settings, queryTimes.ConvertFromString(third));
             settings.SslMode = "Prefer";
             Call(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(null, null));
             Admin.Save(Root);

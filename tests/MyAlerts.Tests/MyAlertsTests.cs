@@ -82,6 +82,17 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void StatsScreenTitleIsTallerThanItsLine()
+        {
+            using (var stats = new FormStats())
+            {
+                stats.Show();
+                var title = (System.Windows.Forms.Label)stats.Controls.Find("lblDisplayName", true)[0];
+                Assert.True(title.Height > title.Font.Height);
+            }
+        }
+
+        [Fact]
         public void AWrongSessionKeyIsRefused()
         {
             Assert.False(new UserSecurity().ValidSession(_client, 0, "wrong-key"));

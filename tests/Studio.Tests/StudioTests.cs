@@ -63,6 +63,23 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void About_opens_from_the_Help_menu_lists_the_versions_and_OK_closes_it()
+        {
+            string versions = null;
+            EventHandler ok = (s, e) =>
+            {
+                var about = Application.OpenForms.OfType<Obridor.iShareMaps.Studio.About.About>().FirstOrDefault(f => f.Visible);
+                if (about == null) return;
+                versions = about.Controls.OfType<TextBox>().Single().Text;
+                ((Button)about.AcceptButton).PerformClick();
+            };
+            Application.Idle += ok;
+            try { shell.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "&Help").MenuItems[0].PerformClick(); }
+            finally { Application.Idle -= ok; }
+            Assert.Contains("Obridor.Languages.Studio", versions);
+        }
+
+        [Fact]
         public void FindNodePath_matches_texts_from_the_top_and_stops_at_the_first_miss()
         {
             TreeNode languages = Top("Languages");

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -63,6 +65,48 @@ namespace Obridor.Tests
             }
             Assert.NotNull(studio.Jobs["Failing load"]);
         }
+
+        [Fact]
+        public void FailedJobRunOffersTheConsoleLogFromTheSharedLogsFolder()
+        {
+            var studio = new Obridor.Workflow.Studio.Studio(null, null);
+            string display = Environment.GetEnvironmentVariable("DISPLAY");
+            TextWriter console = Console.Out;
+            var said = new StringWriter();
+            using (var running = new Form())
+            {
+                try
+                {
+                    // Without a display the message boxes answer Yes and write their text out.
+                    Environment.SetEnvironmentVariable("DISPLAY", null);
+                    Console.SetOut(said);
+                    Assert.NotEqual(0, studio.Jobs["Failing load"].Execute(running, null, false));
+                }
+                finally
+                {
+                    Console.SetOut(console);
+                    Environment.SetEnvironmentVariable("DISPLAY", display);
+                }
+            }
+            Assert.Contains("Would you like to see the log", said.ToString());
+            Assert.DoesNotContain("does not exist", said.ToString());
+            Assert.Contains("Processing 'Failing load'", File.ReadAllText("logs/ConsoleApp.log"));
+        }
+
+        [Fact]
+        public void JobScreenShowsEachLabelsWholeLine()
+        {
+            using (var form = new FormJobsEdit())
+            {
+                form.Show();
+                var lines = Labels(form).Where(l => l.Height < 2 * l.Font.Height).ToList();
+                Assert.Contains(lines, l => l.Text == "Program File:");
+                Assert.All(lines, l => Assert.True(l.Height > l.Font.Height && l.PreferredWidth <= l.Width, l.Text));
+            }
+        }
+
+        private static IEnumerable<Label> Labels(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => c is Label l ? new[] { l } : Labels(c));
 
         [Fact]
         public void ScheduledTaskForAJobIsKeptFoundAndDeleted()

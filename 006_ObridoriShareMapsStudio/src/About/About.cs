@@ -37,10 +37,10 @@ namespace Obridor.iShareMaps.Studio.About
             btnOK.Text = "OK";
             btnOK.DialogResult = DialogResult.OK;
             AcceptButton = btnOK;
-            ActiveControl = btnOK;
             CancelButton = btnOK;
 
             Controls.AddRange(new Control[] { lblModule, txtVersions, btnOK });
+            ActiveControl = btnOK;
         }
     }
 }

@@ -164,10 +164,9 @@ namespace Obridor.Workflow.Jobs
                 var res = AutoMessageBox.Show(ctl, sError, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                 if (res == DialogResult.Yes)
                 {
-                    string ap = Application.ExecutablePath;
-                    // Makes the log path relative to the executable's folder, e.g.
-                    // "C:\App\app.exe" gives "C:\App\logs\ConsoleApp.log".
-                    sLog = Path.Combine(Path.GetDirectoryName(ap), sLog.Replace('\\', Path.DirectorySeparatorChar));
+                    // The console writes its log to the logs folder under the working folder,
+                    // where the Studio's own log is too.
+                    sLog = Path.GetFullPath(sLog.Replace('\\', Path.DirectorySeparatorChar));
                     ViewLog(ctl, sLog);
                 }
             }

@@ -151,12 +151,9 @@ namespace Obridor.Workflow.Tasks
                 dr = Shared.Core.AutoMessageBox.Show( ctl, sMsg, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
                 if (dr == DialogResult.Yes)
                 {
-                    // handle relative path for log file
-                    string sCurExe = Application.ExecutablePath;
-                    // sLog is treated as relative to the executable's folder, so
-                    // "logs\\Studio.log" next to "C:\\App\\Studio.exe" becomes
-                    // "C:\\App\\logs\\Studio.log".
-                    sLog = Path.Combine(Path.GetDirectoryName(sCurExe), sLog.Replace('\\', Path.DirectorySeparatorChar));
+                    // handle relative path for log file: the Studio and the consoles it starts
+                    // write their logs to one logs folder under the working folder.
+                    sLog = Path.GetFullPath(sLog.Replace('\\', Path.DirectorySeparatorChar));
                     ViewLog(ctl, sLog);
                 }
             }

@@ -22,6 +22,10 @@ namespace Obridor.Studio.Controls.ConfigureDBConn
 		public ConfigureDBConn()
 		{
 			InitializeComponent();
+			// Windows draws FlatStyle.System labels without their padding; Mono pads them, and the
+			// 12 px top padding puts the text below the 20 px label, so it is dropped there.
+			if (Type.GetType("Mono.Runtime") != null)
+				foreach (Label label in Panel.Controls.OfType<Label>()) label.Padding = Padding.Empty;
 
 			this.ConnectionTest.Click += new EventHandler(this.ConnectionText_Click);
 			this.ConnectionRefresh.Click += new EventHandler(this.ConnectionRefresh_Click);

@@ -467,6 +467,8 @@ namespace Obridor.Studio.Controls.SLDPickers
 
             // Add combobox items from symbol list based on symbol type
             combo.Items.Clear();
+            combo.Items.AddGroup("Bitmap");
+            combo.Items.AddGroup("Vector");
             combo.ItemHeight = listItemSize.Height;
             items.Add(new ComboBoxItem(
                 "None",
