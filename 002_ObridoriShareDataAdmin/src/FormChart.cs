@@ -353,6 +353,7 @@ namespace Obridor.iShareData.Admin
                 if (_vChart != null)
                 {
                     txtboxChartName.Text = sChartName;
+                    _sOriginalName = sChartName;
                 }
       
                 // 3. Attach the chart definition to the chart substitute class                
@@ -440,7 +441,7 @@ namespace Obridor.iShareData.Admin
         private void txtboxChartName_Enter(object sender, System.EventArgs e)
         {
             // Validating compares against this value and restores it when a new name is rejected,
-            // so it must be taken on Enter, before any typing.
+            // so it is taken on Enter, before any typing, as well as when a chart is shown or renamed.
             _sOriginalName = txtboxChartName.Text;
         }
 
@@ -505,6 +506,7 @@ namespace Obridor.iShareData.Admin
                     // We have allowed a specific chart to change its name,
                     // so the chart definition takes the new name too
                     _vChart.Name = txtboxChartName.Text;
+                    _sOriginalName = txtboxChartName.Text;
                 }
 
             }

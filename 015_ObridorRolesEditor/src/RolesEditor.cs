@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using System.ComponentModel ; 
 using log4net;
@@ -646,14 +647,30 @@ namespace Obridor.Roles.Editor
 
         private void menuViewLogsStudio_Click(object sender, EventArgs e)
         {
+            ViewLog(Path.Combine("logs", "Studio.log"));
         }
 
         private void menuViewLogsDataShareConsoleApp_Click(object sender, EventArgs e)
         {
+            ViewLog(Path.Combine("logs", "iShareDataSyncConsole.log"));
         }
 
         private void menuViewLogsConsoleApp_Click(object sender, EventArgs e)
         {
+            ViewLog(Path.Combine("logs", "ConsoleApp.log"));
+        }
+
+        // Opens a log in Notepad, or says that it does not exist, as the other modules' View > Logs do.
+        private void ViewLog(string sLog)
+        {
+            if (File.Exists(sLog))
+            {
+                Apps.OpenNotepad(sLog);
+            }
+            else
+            {
+                AutoMessageBox.Show(this, "Log file '" + sLog + "' does not exist.", Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
         }
 
 

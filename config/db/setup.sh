@@ -9,6 +9,9 @@ as_pg psql -v ON_ERROR_STOP=1 -qc "DO \$\$BEGIN IF NOT EXISTS (SELECT FROM pg_ro
 as_pg psql -tAc "SELECT 1 FROM pg_database WHERE datname='obridor'" | grep -q 1 || as_pg createdb -O obridor obridor
 export PGPASSWORD=obridor
 psql -h localhost -U obridor -d obridor -v ON_ERROR_STOP=1 -qc "CREATE EXTENSION IF NOT EXISTS postgis;"
+# DataShare queries name the synced tables (datashare.*) without their schema, and a DataShare save
+# keeps no schema in its DSN, so the role looks there after public; new tables still land in public.
+psql -h localhost -U obridor -d obridor -v ON_ERROR_STOP=1 -qc 'ALTER ROLE obridor SET search_path = "$user", public, datashare;'
 for f in $(ls [0-9]*/sql/*.sql 2>/dev/null | sort); do
   psql -h localhost -U obridor -d obridor -v ON_ERROR_STOP=1 -q -f "$f"
 done

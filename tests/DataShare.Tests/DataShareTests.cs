@@ -133,6 +133,17 @@ namespace Obridor.DataShare.Tests
         }
 
         [Fact]
+        public void FilterQueryStillFindsTheSyncedTableThroughASavedConfig()
+        {
+            // a save writes the DSN without a schema; the synced tables are found through the role's search path
+            string path = Path.Combine(Path.GetTempPath(), "datashare-saved.xml");
+            new iShareDataConfig(Config).SaveAs(path);
+            var saved = new iShareDataConfig(path);
+            iShareDataSet south = new DataShareClient(saved, saved.ClientConnection).FilterQuery("population", "^area^= 'South'^", "year", true, 0, 100);
+            Assert.Equal(6, south[0].RawTableContent.Rows.Count);
+        }
+
+        [Fact]
         public void PublisherTemplateRendersSearchResults()
         {
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/getdata.aspx", ""), new HttpResponse(new StringWriter()));

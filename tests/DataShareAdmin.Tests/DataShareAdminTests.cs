@@ -42,7 +42,7 @@ namespace Obridor.DataShareAdmin.Tests
             sources.AddFirst(new XElement("Groupings", new XElement("Group", "Statistics")));
             Source("population").Add(new XElement("GroupName", "Statistics"));
             var dsn = doc.Root.Element("iShareDataBase").Element("DSN");
-            dsn.ReplaceNodes(new XCData(dsn.Value.Replace("Schema=datashare,public", "Schema=datashareadmin,public")));
+            dsn.ReplaceNodes(new XCData(dsn.Value + ";Schema=datashareadmin,public"));
             Source("places").Element("Results").Add(new XElement("LookupDatasources",
                 new XElement("Lookup", new XElement("Name", "population"), new XElement("UniqueField", "area"))));
             doc.Save(Folder + "/iShareData.xml");
@@ -127,10 +127,15 @@ namespace Obridor.DataShareAdmin.Tests
             RenameChart(form, "Pop bars");
             try
             {
+                Assert.False(Revalidate(form));
                 Get<ViewChartProperties>(form, "_vChartProps").Title = "Bars by year";
                 Call(form, "propertyGrid1_PropertyValueChanged", null, null);
                 Admin.Save(Root);
                 Assert.Equal("Bars by year", new iShareDataConfig(SavedPath).GetDataSource("population").viewCharts["Pop bars"].Title);
+                Select(Node("Statistics", "Population", "PopulationLine"));
+                Assert.False(Revalidate(form));
+                Assert.Equal("PopulationLine", Get<TextBox>(form, "txtboxChartName").Text);
+                Select(Node("Statistics", "Population", "Pop bars"));
             }
             finally
             {
@@ -143,6 +148,17 @@ namespace Obridor.DataShareAdmin.Tests
             Call(form, "txtboxChartName_Enter", null, EventArgs.Empty);
             Get<TextBox>(form, "txtboxChartName").Text = name;
             Call(form, "txtboxChartName_Validating", null, new CancelEventArgs());
+        }
+
+        // as Mono's close does: the name box validated again without being entered; a refusal is written out, not shown
+        private static bool Revalidate(FormChart form)
+        {
+            var e = new CancelEventArgs();
+            string display = Environment.GetEnvironmentVariable("DISPLAY");
+            Environment.SetEnvironmentVariable("DISPLAY", null);
+            try { Call(form, "txtboxChartName_Validating", null, e); }
+            finally { Environment.SetEnvironmentVariable("DISPLAY", display); }
+            return e.Cancel;
         }
 
         private static byte[] Sample(FormChart form)

@@ -122,6 +122,32 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void Roles_View_Logs_items_open_their_logs_in_Notepad()
+        {
+            RolesEditor editor;
+            ShowRoles(out editor);
+            // a notepad.exe ahead of the stand-in on PATH notes each file it is started with
+            string bin = Path.GetFullPath("Temp/notepad"), opened = Path.Combine(bin, "opened");
+            Directory.CreateDirectory(bin);
+            File.Delete(opened);
+            File.WriteAllText(bin + "/notepad.exe", "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + bin + "/notepad.exe").WaitForExit();
+            string[] logs = { "logs/ConsoleApp.log", "logs/iShareDataSyncConsole.log", "logs/Studio.log" };
+            Directory.CreateDirectory("logs");
+            foreach (string log in logs) File.AppendAllText(log, "");
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                foreach (string item in new[] { "menuViewLogsConsoleApp", "menuViewLogsDataShareConsoleApp", "menuViewLogsStudio" })
+                    ((MenuItem)typeof(RolesEditor).GetField(item, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor)).PerformClick();
+            }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+            for (int i = 0; i < 50 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 3); i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(logs.OrderBy(l => l), File.ReadAllLines(opened).OrderBy(l => l));
+        }
+
+        [Fact]
         public void Role_is_added_renamed_and_removed_in_the_saved_root_config()
         {
             KeepRootConfig(() =>
