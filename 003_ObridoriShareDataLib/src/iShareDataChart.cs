@@ -421,6 +421,8 @@ namespace Obridor.iShareData.Lib
 							sPicUrl    = vchart.Pic;
 							
 							clr        = Color.FromName(vchart.Colour);
+							if (clr.ToArgb() == 0)
+								clr = Color.Blue;
 							if (vchart.YStep.Length > 0)
 								yStep      = uint.Parse(vchart.YStep);
 

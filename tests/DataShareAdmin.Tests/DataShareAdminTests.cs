@@ -45,6 +45,8 @@ namespace Obridor.DataShareAdmin.Tests
             dsn.ReplaceNodes(new XCData(dsn.Value + ";Schema=datashareadmin,public"));
             Source("places").Element("Results").Add(new XElement("LookupDatasources",
                 new XElement("Lookup", new XElement("Name", "population"), new XElement("UniqueField", "area"))));
+            // PopulationLine as the chart editor saves a blue chart: without a Colour
+            Source("population").Descendants("Colour").First().Remove();
             doc.Save(Folder + "/iShareData.xml");
             File.WriteAllText(Folder + "/DataShares.xml", "<Configurations><Config>iShareData.xml</Config></Configurations>");
             using (var conn = new NpgsqlConnection("Server=localhost;Port=5432;Database=obridor;User Id=obridor;Password=obridor;"))
@@ -112,6 +114,8 @@ namespace Obridor.DataShareAdmin.Tests
             Select(Node("Statistics", "Population", "PopulationLine"));
             var form = Get<FormChart>(Admin, "_formChart");
             byte[] before = Sample(form);
+            using (var drawn = new System.Drawing.Bitmap(new MemoryStream(before)))
+                Assert.Contains(System.Drawing.Color.Blue.ToArgb(), Enumerable.Range(0, drawn.Width * drawn.Height).Select(i => drawn.GetPixel(i % drawn.Width, i / drawn.Width).ToArgb()));
             Get<ViewChartProperties>(form, "_vChartProps").Chosen = "^area^'South'";
             Call(form, "propertyGrid1_PropertyValueChanged", null, null);
 
