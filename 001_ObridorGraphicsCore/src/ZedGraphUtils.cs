@@ -38,6 +38,7 @@ namespace Obridor.Graphics.Core
 			this._legend = new Legend();
 			this._chartStream = new MemoryStream();
 			this._graphPane = new GraphPane();
+			this._masterPane = new MasterPane();
 		}
 		#endregion
 
