@@ -213,8 +213,13 @@ namespace Obridor.iShareData.Admin
                         lbGroups.Items.Add(sGroup);
                     }
                     // Selecting the first entry raises SelectedIndexChanged, which sets the button
-                    // states. A null or empty value leaves nothing selected.
+                    // states. A null or empty value leaves nothing selected, and the buttons that
+                    // need a selection are disabled.
                     lbGroups.SelectedIndex = 0;
+                }
+                else
+                {
+                    lbGroups_SelectedIndexChanged(lbGroups, EventArgs.Empty);
                 }
             }
         }
@@ -265,10 +270,7 @@ namespace Obridor.iShareData.Admin
 				if(index == 0)
 				{
 					btnUp.Enabled = false;
-					if(length > 1)
-					{
-						btnDown.Enabled = true;
-					}
+					btnDown.Enabled = (length > 1);
 				}
 				else if(index == length-1)
 				{
@@ -308,7 +310,7 @@ namespace Obridor.iShareData.Admin
                 // New groups are appended at the end. Their position only changes through Up and
                 // Down.
                 lbGroups.Items.Add(dlgAddGrp.NewGroupName);
-                btnDown.Enabled = true;
+                btnDown.Enabled = (lbGroups.SelectedIndex != -1);
                 _bChanges = true;
             }
             dlgAddGrp.Dispose();

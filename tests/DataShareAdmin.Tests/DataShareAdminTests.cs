@@ -204,6 +204,19 @@ namespace Obridor.DataShareAdmin.Tests
             Assert.Equal("Statistics", Admin.DataShareConfig.GetDataSource("population").sGroupName);
         }
 
+        [Fact]
+        public void EditGroupsOffersNoMovePastEitherEnd()
+        {
+            var one = new iShareDataGroups();
+            one.Add("Statistics");
+            using (var dialog = new EditGroups { Groups = one, iShareDataSources = Admin.DataShareConfig.iShareDataSources })
+            {
+                Assert.False(Get<Button>(dialog, "btnDown").Enabled);
+                dialog.Groups = new iShareDataGroups();
+                Assert.False(Get<Button>(dialog, "btnUp").Enabled);
+            }
+        }
+
         private static void Rename(string from, string to)
         {
             Select(Node(from));
