@@ -409,7 +409,7 @@ namespace Obridor.iShareData.Admin
             // The data source name goes first, and ToParams adds the chart's own settings after
             // it.
             sArray = (string[]) new Obridor.Shared.Core.ArrayUtils().ExpandArray(sArray, "datasource="+_datasource.sName);
-            sArray = _vChart.ToParams(sArray);
+            sArray = (_vChart != null ? _vChart : _vChartProps.Result()).ToParams(sArray);
             Obridor.iShareData.Lib.iShareDataChart ic = new Obridor.iShareData.Lib.iShareDataChart();
             string sResult = ic.DoChart(ref _debug, sArray, ref returnByte);
             // A non-empty result is shown as the message and no image is loaded. An empty one
