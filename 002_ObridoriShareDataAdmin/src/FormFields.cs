@@ -576,6 +576,7 @@ namespace Obridor.iShareData.Admin
 						}
 					}
 
+					_curSrcTableColumns = null;
 					DataSet dsPreview = new DataSet();
 					if(XmlUtils.GetDataSetFromXMLString(datasource.XmlResponse, ref dsPreview))
 					{
@@ -596,7 +597,8 @@ namespace Obridor.iShareData.Admin
 				// The preview must come after that so it uses the pruned Fields.
 				updateComboLinkedField(false);
 				updateCheckListFields();
-				checkLinkFieldCollection();
+				if(_curSrcTableColumns != null && _curSrcTableColumns.Length > 0)
+					checkLinkFieldCollection();
 				refreshDataPreview();
 
 				if(lstViewFields.Items.Count > 0)
@@ -884,7 +886,7 @@ namespace Obridor.iShareData.Admin
 
 			// A single name contains no comma. In that case the table is rebuilt with only that
 			// column, keeping its extended properties, so the grid matches the field list.
-			if(sFieldsDisplayOrder.IndexOf(",") == -1)
+			if(destTable != null && sFieldsDisplayOrder.IndexOf(",") == -1)
 			{
 				// reinit the datatable
 				DataTable newtable = new DataTable(destTable.TableName);
@@ -1202,8 +1204,8 @@ namespace Obridor.iShareData.Admin
 			if(symIndex != -1 && symIndex != 0)
 			{
 				// Fields holds only source columns, so the definition is swapped with the previous
-				// entry in Fields, which need not be the neighbouring list item.
-				if(lstViewFields.Items[symIndex].ImageIndex == 0)
+				// entry in Fields only when the neighbouring list item is also a source column.
+				if(lstViewFields.Items[symIndex].ImageIndex == 0 && lstViewFields.Items[symIndex-1].ImageIndex == 0)
 				{
 					int curIndex = _datasource.GetFieldIndex(lstViewFields.Items[symIndex].Text);
 					LinkFieldDefinition tempFieldDefn = _datasource.Fields[curIndex-1];
@@ -1233,8 +1235,8 @@ namespace Obridor.iShareData.Admin
 			if(symIndex != -1 && symIndex != this.lstViewFields.Items.Count - 1)
 			{
 				// Fields holds only source columns, so the definition is swapped with the next
-				// entry in Fields, which need not be the neighbouring list item.
-				if(lstViewFields.Items[symIndex].ImageIndex == 0)
+				// entry in Fields only when the neighbouring list item is also a source column.
+				if(lstViewFields.Items[symIndex].ImageIndex == 0 && lstViewFields.Items[symIndex+1].ImageIndex == 0)
 				{
 					int curIndex = _datasource.GetFieldIndex(lstViewFields.Items[symIndex].Text);
 					LinkFieldDefinition tempFieldDefn = _datasource.Fields[curIndex+1];
