@@ -66,7 +66,7 @@ namespace Obridor.iShareData.Lib
 			sType = sType.Trim(new char[] { '\n' }).Trim();
 			sAssetId = sAssetId.Trim(new char[] { '\n' }).Trim();
 
-			string sSQLCommand = string.Format("SELECT ishare.fl_createincident('{0}','{1}','{2}','{3}','{4}','{5}','{6}');", EscapeLiteral(sDescription), EscapeLiteral(sUniqueId), EscapeLiteral(sInteraction), EscapeLiteral(sType), EscapeLiteral(sAssetId), dX, dY);
+			string sSQLCommand = string.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT ishare.fl_createincident('{0}','{1}','{2}','{3}','{4}','{5}','{6}');", EscapeLiteral(sDescription), EscapeLiteral(sUniqueId), EscapeLiteral(sInteraction), EscapeLiteral(sType), EscapeLiteral(sAssetId), dX, dY);
 
 
 			try

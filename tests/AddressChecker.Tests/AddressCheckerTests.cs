@@ -102,7 +102,18 @@ namespace Obridor.Tests
         {
             DataShareClient client = Client();
             string uid = "T-" + Guid.NewGuid().ToString("N");
-            long id = client.FaultReportCreateIncident("Lamp out", uid, "Reported", "Lighting", "L1", 451200.5, 121400);
+            // a host whose locale writes a decimal comma still creates the incident
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            long id;
+            try
+            {
+                id = client.FaultReportCreateIncident("Lamp out", uid, "Reported", "Lighting", "L1", 451200.5, 121400);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
             Assert.True(id > 0);
             Assert.Equal(id, client.FaultReportUpdateIncidentInteraction(uid, "Acknowledged"));
             Assert.Equal("Acknowledged", client.Connection.Retrieve("SELECT interaction FROM ishare.fl_incident WHERE recordid = " + id).Rows[0][0]);
