@@ -588,6 +588,7 @@ namespace Obridor.iShareData.Lib
             catch (Exception error)
             {
                 logger.Error("Problem fetching results from PostgreSQL with query string: " + statement + " ", error);
+                throw;
             }
             return result;
         }
@@ -621,6 +622,7 @@ namespace Obridor.iShareData.Lib
             catch (Exception error)
             {
                 logger.Error("Problem fetching results from OLEDB source with query string: " + statement, error);
+                throw;
             }
 
             return result;
@@ -704,8 +706,8 @@ namespace Obridor.iShareData.Lib
                 }
                 if (sFilterQueryOrderField != sOrderBy && "" != sFilterQueryOrderField)
                 {
-                    sOrderStatement = (bPG) ? "\"" + sFilterQueryOrderField + "\"" : sFilterQueryOrderField;
-                    sOrderStatement += " ASC";
+                    string sFilterOrder = ((bPG) ? "\"" + sFilterQueryOrderField + "\"" : sFilterQueryOrderField) + " ASC";
+                    sOrderStatement = string.IsNullOrEmpty(sOrderStatement) ? sFilterOrder : sOrderStatement + ", " + sFilterOrder;
                 }
                 if (!string.IsNullOrEmpty(sOrderStatement))
                     statement += " ORDER BY " + sOrderStatement;
@@ -750,7 +752,7 @@ namespace Obridor.iShareData.Lib
                     }
                 }
 
-                if (0 < iPage && 0 < iPageRecs)
+                if (0 < iPage && 0 < iPageRecs && Type != "ACCESS" && Type != "SQLSERVER")
                 {
                     int iOffset = (iPage - 1) * iPageRecs;
                     string limit_clause = string.Format(" LIMIT {0} OFFSET {1}", iPageRecs, iOffset);
@@ -783,7 +785,9 @@ namespace Obridor.iShareData.Lib
             string sql;
             if (string.IsNullOrEmpty(queryField) || string.IsNullOrEmpty(fieldValue))
             {
-                sql = "SELECT " + strReturnFields + " FROM " + sRelation + " LIMIT 200";
+                sql = (Type == "ACCESS" || Type == "SQLSERVER")
+                    ? "SELECT TOP 200 " + strReturnFields + " FROM " + sRelation
+                    : "SELECT " + strReturnFields + " FROM " + sRelation + " LIMIT 200";
             }
             else if (1 == formattedValues.Count)
             { 
@@ -867,6 +871,8 @@ namespace Obridor.iShareData.Lib
             if (paramStart >= 0)
             {
                 int paramEnd = paramStr.IndexOf(";", paramStart);
+                if (paramEnd < 0)
+                    paramEnd = paramStr.Length;
                 if (paramEnd > 0)
                 {
                     retVal = paramStr.Substring(paramStart + paramName.Length, (paramEnd - paramStart - paramName.Length));
