@@ -74,12 +74,12 @@ namespace Obridor.iShareData.Lib
 			{
 				_siShareMapsURL = App.Config.Web.URL;
 			}
-			_sURL = _siShareMapsURL + _sBasePage;
-
 			if (_sBasePage == "")
 			{
 				_sBasePage = "getdata.aspx";
 			}
+
+			_sURL = _siShareMapsURL + _sBasePage;
 
 			string sPattern = @"(?<parameter>[A-Za-z0-9\-._]+):PARAM";
 			
@@ -730,6 +730,7 @@ namespace Obridor.iShareData.Lib
 			int iMaxRecords;
 
 			int iPosBeforeCloseBracket;
+			int iOffset = 0;
 			
 			bool bUseExistingParams = false;
 			bool bUseSearch = false;
@@ -764,23 +765,30 @@ namespace Obridor.iShareData.Lib
 					else
 					{
 						sDestinationForm = m.Groups["destinationform"].Value + ".tmplt";
+						iPageRecs = 0;
+						iMaxRecords = 0;
+						bUseSearch = false;
+						orderby = string.Empty;
 					}
 
 					//Get from SearchResultsForms tag in editor
-					iPageRecs = m.Groups["pagerecs"].Value != string.Empty ? Convert.ToInt32(m.Groups["pagerecs"].Value) : 0;
-					iMaxRecords = m.Groups["maxrecords"].Value != string.Empty ? Convert.ToInt32(m.Groups["maxrecords"].Value) : 0;
-					bUseSearch = m.Groups["usesearch"].Value == @"TRUE";
-					orderby = m.Groups["orderby"].Value;
+					iPageRecs = m.Groups["pagerecs"].Value != string.Empty ? Convert.ToInt32(m.Groups["pagerecs"].Value) : iPageRecs;
+					iMaxRecords = m.Groups["maxrecords"].Value != string.Empty ? Convert.ToInt32(m.Groups["maxrecords"].Value) : iMaxRecords;
+					bUseSearch = m.Groups["usesearch"].Value != string.Empty ? m.Groups["usesearch"].Value == @"TRUE" : bUseSearch;
+					orderby = m.Groups["orderby"].Value != string.Empty ? m.Groups["orderby"].Value : orderby;
 					
-					sTemplateString = sTemplateString.Replace(m.ToString(), template);
-					iPosBeforeCloseBracket = sTemplateString.IndexOf('>', m.Index) + 1;
+					int iStart = m.Index + iOffset;
+					int iLengthBefore = sTemplateString.Length;
+					sTemplateString = sTemplateString.Remove(iStart, m.Length).Insert(iStart, template);
+					iPosBeforeCloseBracket = sTemplateString.IndexOf('>', iStart) + 1;
 					sTemplateString = sTemplateString.Insert(iPosBeforeCloseBracket, CreateHiddenFields(iPageRecs, 1, iMaxRecords, sDestinationForm, @"parseTemplate", bUseSearch, orderby, bUseExistingParams, _backGUID));
+					iOffset += sTemplateString.Length - iLengthBefore;
 					logger.Debug("ProcessFormTags: Found form tag - template = " + sDestinationForm);
 				}
 			}
 			catch (Exception ex)
 			{
-				sTemplateString = null;
+				sTemplateString = string.Empty;
 				logger.Error("Failure Proccessing form tags", ex);
 				throw new Exception("A problem has ocurred processing form tags, Please check template.");
 			}
@@ -1327,7 +1335,7 @@ namespace Obridor.iShareData.Lib
 				if (m.Groups["columnname"].Value == sColumnName)
 				{
 					link = new StringBuilder(_sURL + "?requesttype=parsetemplate&");
-					link.Append("template=" + m.Groups["pagename"].Value + ".tmplt&basepage=" + _sBasePage + "&Filter=^" + m.Groups["queryfieldname"].Value + "^='" + HttpUtility.HtmlEncode(StringUtils.DoubleUpApostrophes(sReplacementValue)) + @"'");
+					link.Append("template=" + m.Groups["pagename"].Value + ".tmplt&basepage=" + _sBasePage + "&Filter=^" + m.Groups["queryfieldname"].Value + "^='" + HttpUtility.UrlEncode(StringUtils.DoubleUpApostrophes(sReplacementValue)) + @"'");
 
 					if (!string.IsNullOrEmpty(_backGUID)) // Add the backGUID if found
 					{ 
