@@ -62,7 +62,7 @@ namespace Obridor.iShareData.Lib
 				{
 					string[] sNameValue = sKey.ToString().Split(':');
 					if (sNameValue.Length != 2)
-						break;
+						continue;
 					table = sNameValue[1];
 					break;
 				}
@@ -79,12 +79,14 @@ namespace Obridor.iShareData.Lib
 					string[] sNameValueType = sKey.Split(':');
 					string value = formValues[sKey];
 					string colVarName = sNameValueType[2];
-					if (sNameValueType.Length == 4)
-						sNameValueType[3].ToLower();
+
 
 					NpgsqlParameter param = new NpgsqlParameter();
 					param.Value = value;
 					param.ParameterName = "@p" + insertParams.Count;
+					// A typed field is sent untyped, so PostgreSQL converts the text to the column's type.
+					if (sNameValueType.Length == 4)
+						param.NpgsqlDbType = NpgsqlDbType.Unknown;
 
 					insertParams.Add(param);
 					colNames.Add(string.Format("\"{0}\"", colVarName.Replace("\"", "\"\"")));

@@ -139,6 +139,16 @@ namespace Obridor.Tests
             Assert.Equal(1, client.ReportingAddEntry(form));
             Assert.Equal(1L, client.Connection.Retrieve("SELECT count(*) FROM report_feedback WHERE comment = '" + comment + "'").Rows[0][0]);
             Assert.Equal(0, client.ReportingAddEntry(new NameValueCollection { { "comment", comment } }));
+
+            // fields may come before the table key, and a typed field fills a column of that type
+            var typed = new NameValueCollection
+            {
+                { "ASTUNTABLEFIELD:report_feedback:comment", comment + " typed" },
+                { "ASTUNTABLEFIELD:report_feedback:created:timestamptz", "2026-01-02 03:04:05+00" },
+                { "ASTUNTABLE:report_feedback", "" }
+            };
+            Assert.Equal(1, client.ReportingAddEntry(typed));
+            Assert.Equal(1L, client.Connection.Retrieve("SELECT count(*) FROM report_feedback WHERE created = '2026-01-02 03:04:05+00' AND comment = '" + comment + " typed'").Rows[0][0]);
         }
     }
 }
