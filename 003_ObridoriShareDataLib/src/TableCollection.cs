@@ -686,7 +686,12 @@ namespace Obridor.iShareData.Lib
                 }
 
                 if (vChart.Colour.Length > 0)
+                {
                     _Colour = System.Drawing.Color.FromName(vChart.Colour);
+                    int iArgb;
+                    if (!_Colour.IsKnownColor && int.TryParse(vChart.Colour, System.Globalization.NumberStyles.HexNumber, null, out iArgb))
+                        _Colour = System.Drawing.Color.FromArgb(iArgb);
+                }
 
                 if (vChart.BandMin.Length > 0)
                 {
