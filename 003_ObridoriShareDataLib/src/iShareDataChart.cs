@@ -237,12 +237,11 @@ namespace Obridor.iShareData.Lib
 						    else
 							    sTableName = sFilter + "," + sFilterPart;
 
-						    saTestIDs = (string[]) utils.ExpandArray(saTestIDs, saTestIDstr); 
-
 						    iShareDataSet iResult = DataShareClient.Active.FilterQuery(sName, sTableName, orderBy, true,0,query1);
 						
 						    if (iResult.Count > 0)
 						    {
+							    saTestIDs = (string[]) utils.ExpandArray(saTestIDs, saTestIDstr);
 							    DataTable dtFilter = iResult[0].RawTableContent.Copy();
 							    dtFilter.TableName = saTestIDs[saTestIDs.Length-1];
 							    dsResult.Tables.Add(dtFilter);
@@ -302,8 +301,8 @@ namespace Obridor.iShareData.Lib
 				cuMyZedChart.ShowLegend   = bShowLegend;
 				cuMyZedChart.ShowGrid     = true;
 
-				double dblMinBand = 0;
-				double dblMaxBand = 0;
+				double dblMinBand = dblBandMin;
+				double dblMaxBand = dblBandMax;
 
 				cuMyZedChart.ClearChart();
 
@@ -398,7 +397,7 @@ namespace Obridor.iShareData.Lib
 			{
 				logger.Debug("DataSource: " + sDataSource);
 
-				isdDS = DataShareClient.Active.GetDataSource(sDataSource);
+				isdDS = (DataShareClient.Active != null) ? DataShareClient.Active.GetDataSource(sDataSource) : null;
 				if (isdDS == null)
 				{
 					bReturn = false;
