@@ -181,6 +181,8 @@ namespace Obridor.iShareData.Lib
                 // FileAccess iShareDataException. An absent or empty element keeps the default of
                 // 5.
                 if (maxQuery != "") iMaxQueryTimes = int.Parse(maxQuery);
+                string includeSrc = GetXMLNodeValue(KeyIncludeSrc);
+                if (includeSrc != "") bIncludeSourceResult = includeSrc.ToLower() == "true";
                 bMyNewslettersEnabled = GetXMLNodeValue(KeyMyNewsletters).ToLower() == "true";
 
                 XmlNodeList gList = GetXMLNodes(KeyGroupings);
@@ -1032,12 +1034,19 @@ namespace Obridor.iShareData.Lib
             //Remove it from the XML
             XmlNodeList nodes = GetXMLNodes(KeyDataSources);
             // The XML node is matched by its Name child, while the collection entry above is
-            // matched by sDisplayName. A dsName containing an apostrophe breaks the XPath literal,
-            // and SelectSingleNode throws.
-            string key = string.Format(KeyDataSource, dsName);
+            // matched by sDisplayName. The name is quoted so that any apostrophes or double
+            // quotes in it remain part of the XPath literal.
+            string key = KeyDataSource.Replace("'{0}'", XPathLiteral(dsName));
             XmlNode delNode = xml.SelectSingleNode(key);
             // Only the first matching node is removed, and a missing node is ignored.
             if (delNode != null) nodes[0].RemoveChild(delNode);
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'")) return "'" + value + "'";
+            if (!value.Contains("\"")) return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "', \"'\", '") + "')";
         }
         /// <summary>
         /// Removes all DataBase items.

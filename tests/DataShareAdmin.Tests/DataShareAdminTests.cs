@@ -237,12 +237,14 @@ namespace Obridor.DataShareAdmin.Tests
             string third = queryTimes.ConvertToString(queryTimes.GetStandardValues().Cast<object>().ElementAt(2));
             TypeDescriptor.GetProperties(settings)["MaxQueryTimes"].SetValue(settings, queryTimes.ConvertFromString(third));
             settings.SslMode = "Prefer";
+            settings.IncludeSourceResult = false;
             Call(grid, "OnPropertyValueChanged", new PropertyValueChangedEventArgs(null, null));
             Admin.Save(Root);
 
             var saved = new iShareDataConfig(SavedPath);
             Assert.Equal(3, saved.iMaxQueryTimes);
             Assert.Equal("Prefer", saved.sSslMode);
+            Assert.False(saved.bIncludeSourceResult);
         }
 
         [Fact]
