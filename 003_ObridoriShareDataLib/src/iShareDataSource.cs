@@ -94,7 +94,9 @@ namespace Obridor.iShareData.Lib
 			sSchema = GetXMLNodeValue("Schema");
             sHelpInfo = GetXMLNodeValue("HelpInfo");
             iNumberOfRecords = 0;
-            int.TryParse(GetXmlAttributeValue(GetXMLNode("Results"), "numberOfRecords"), out iNumberOfRecords);
+            XmlNode resultsNode = GetXMLNode("Results");
+            if (resultsNode != null)
+                int.TryParse(GetXmlAttributeValue(resultsNode, "numberOfRecords"), out iNumberOfRecords);
 			bShowError = false;
 			XmlNode xNode = GetXMLNode("HelpInfo");
 			if (xNode != null)
@@ -312,10 +314,13 @@ namespace Obridor.iShareData.Lib
 				FlattenTables(ref lResult, ref HdlParent, FieldsOrder);
 			}
 			Shared.Core.LinkFieldsCollection resultFields = getResultFields();
-			SetLinkFields(ref lResult[0].RawTableContent, resultFields);
-			DataUtils.ReorderTableFields(ref lResult[0].RawTableContent, FieldsOrder);
-			DataUtils.RemoveUnusedColumns(ref lResult[0].RawTableContent, FieldsOrder);
-			RefineFieldNames(ref lResult[0].RawTableContent, resultFields);
+			if (lResult.Count > 0)
+			{
+				SetLinkFields(ref lResult[0].RawTableContent, resultFields);
+				DataUtils.ReorderTableFields(ref lResult[0].RawTableContent, FieldsOrder);
+				DataUtils.RemoveUnusedColumns(ref lResult[0].RawTableContent, FieldsOrder);
+				RefineFieldNames(ref lResult[0].RawTableContent, resultFields);
+			}
 			return lResult;
 		}
 		public iShareDataSet MergeFilterQuery(ObridorPGDBConnection connection, string sWhere, string sOrderBy, bool bOrderAsc, int iPage, int iPageRecs)
@@ -726,6 +731,7 @@ namespace Obridor.iShareData.Lib
 							bool hasUniqueIdField = !string.IsNullOrEmpty(uniqueIdField);
 							hasUniqueIdField = DataUtils.ColumnExists(dt, uniqueIdField);
 							string val = drInputRow[thisFieldName].ToString();
+							drOutputRow[thisFieldName] = val;
 							if (val != "" && val.IndexOf("¬") < 0)
 							{
 								string thisLinkValue = string.Empty;
@@ -894,10 +900,11 @@ namespace Obridor.iShareData.Lib
 				}
 				if (isNumeric)
 				{
-					if (thisField[0] != '\'' || thisField[thisField.Length - 1] != '\'')
+					if (thisField.Length >= 2 && thisField[0] == '\'' && thisField[thisField.Length - 1] == '\'')
 					{
-						thisField = "'" + thisField.Replace("'", "''") + "'";
+						thisField = thisField.Substring(1, thisField.Length - 2).Replace("''", "'");
 					}
+					thisField = "'" + thisField.Replace("'", "''") + "'";
 				}
 				sqlPercent += thisField;
 				sqlPercent += "¬ ";
@@ -905,7 +912,7 @@ namespace Obridor.iShareData.Lib
 			sqlPercent = sqlPercent.Substring(0, sqlPercent.Length - 2);
 
 			string[] args = new String[4];
-			args[0] = squareInner;
+			args[0] = squareInner.Replace('¬', ',');
 			args[1] = _dbType.ToUpper() == "POSTGRES" ? "\"" + sName + "\"" : sName;
 			args[2] = _dbType.ToUpper() == "POSTGRES" ? "\"" + sQueryField + "\"" : sQueryField;
 			args[3] = sqlPercent.Replace('¬', ',');
