@@ -772,7 +772,7 @@ namespace Obridor.Languages.Studio
 	  
 			iShareMaps.Studio.Interfaces.StudioTreeNodeType type = ((iShareMaps.Studio.Interfaces.StudioTreeNode)_nodeSelected.Tag).Type;
 
-			Studio.setDirtyTag(_nodeSelected, true);
+			Studio.setDirtyTag(_nodeSelected, false);
 
 			_activeNodeIndex = tempIndex;
 						
@@ -784,12 +784,13 @@ namespace Obridor.Languages.Studio
         {
             //Check whether this is a master node or a specific node to call write back...
             //Do the save...
-            if (_studio.Save(_nodeSelected))
+            TreeNode node = _nodeSelected ?? _nodeRoot;
+            if (_studio.Save(node))
             {
-                Studio.setDirtyTag(_nodeSelected, false);
+                Studio.setDirtyTag(node, false);
             }
 
-            iShareMaps.Studio.Interfaces.StudioTreeNodeType type = ((iShareMaps.Studio.Interfaces.StudioTreeNode)_nodeSelected.Tag).Type;
+            iShareMaps.Studio.Interfaces.StudioTreeNodeType type = ((iShareMaps.Studio.Interfaces.StudioTreeNode)node.Tag).Type;
         }
         
         private void menuHelpObridorOnline_Click(object sender, EventArgs e)
@@ -843,13 +844,12 @@ namespace Obridor.Languages.Studio
                     string langName = frm.LangName;
                     string langFile = frm.LangXMLFile;
 
-                    // _currentform must be non-null here. It is assigned only when the root panel
-                    // is shown.
-                    _currentform.Cursor = Cursors.WaitCursor;	
+                    // The cursor is shown on the current form, or on the language definition form when none is current.
+                    (_currentform ?? _frmLangDef).Cursor = Cursors.WaitCursor;	
 			        bool res = this._languageDef.AddNewlanguage(langName, langFile);
 					_frmLangDef.FillInForm(_languageDef);
 					_shell.SetRootConfigDirty();          
-                    _currentform.Cursor = Cursors.Default;
+                    (_currentform ?? _frmLangDef).Cursor = Cursors.Default;
 
 					// The embedded form is refilled either way, but the tree is rebuilt only when
 					// the add succeeded.
@@ -889,13 +889,13 @@ namespace Obridor.Languages.Studio
             {
 				return;
 			}
-            // As in AddLanguage, _currentform must already be set by showing the root panel.
-            _currentform.Cursor = Cursors.WaitCursor;	
+            // The cursor is shown on the current form, or on the language definition form when none is current.
+            (_currentform ?? _frmLangDef).Cursor = Cursors.WaitCursor;	
 			bool res = this._languageDef.DeleteLanguage(name);
 
 			_frmLangDef.FillInForm(_languageDef);
 			_shell.SetRootConfigDirty();          
-            _currentform.Cursor = Cursors.Default;
+            (_currentform ?? _frmLangDef).Cursor = Cursors.Default;
 
 			// The tree is rebuilt only when the delete succeeded. The dirty flag is set either
 			// way.
