@@ -35,8 +35,10 @@ namespace Obridor.MapSource.Editor
                 try
                 {
                     // GetFields shows its own error dialogs and returns an empty list rather than
-                    // throwing, so that empty list gets cached too.
-                    _Cache.Add(key, GetFields(connectionString, query));
+                    // throwing, so an empty list is not cached.
+                    List<FieldInfo> fields = GetFields(connectionString, query);
+                    if (fields.Count > 0)
+                        _Cache.Add(key, fields);
                 }
                 catch
                 {
