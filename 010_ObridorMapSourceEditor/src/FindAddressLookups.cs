@@ -365,6 +365,7 @@ namespace Obridor.MapSource.Editor
                 }
 				catch //problem with the Plugin path
 				{
+                    lstDataSources.Items.Add(layerDef.Name);
 
                     AutoMessageBox.Show(this, "There has been a problem fetching the Dynamic Datasource plugin, please check the Dynamic Datasource path in the configuration.",
                         (Application.ProductName), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -447,6 +448,8 @@ namespace Obridor.MapSource.Editor
                 }
                 catch //problem with the Plugin path
                 {
+                    lstDataSources.Items.Add(layerDef.Name);
+                    _dirty = true; //settings of the editor are now changed!!
                     AutoMessageBox.Show(this, "There has been a problem fetching the Dynamic Datasource plugin, please check the Dynamic Datasource path in the configuration.",
                         (Application.ProductName), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
