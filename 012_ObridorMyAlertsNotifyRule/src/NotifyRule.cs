@@ -297,9 +297,9 @@ namespace Obridor.MyAlerts.NotifyRule
 
                     if (curConfig != null)
                     {
-                        // The lookup uses the full xpath, and only the first matching node's
-                        // Tolerance is read.
-                        XmlNodeList nodes = curConfig.GetXMLNodes(xpath);
+                        // The lookup uses the layer part of the xpath, and only the first matching
+                        // node's Tolerance is read.
+                        XmlNodeList nodes = curConfig.GetXMLNodes(layerXpath);
                         if (nodes != null && nodes[0] != null)
                         {
                             iTolerance = ConvertUtils.StringToDouble(curConfig.GetXmlAttributeValue(nodes[0], "Tolerance"));
