@@ -616,9 +616,15 @@ namespace Obridor.MyAlerts.Studio
 			{
 				if (tbDistance.Text.Length > 0)
 				{
-					// Key filtering lets through only digits, Backspace and Delete, so typed text
-					// is a whole number; for example "250" is stored as 250.0.
-					_locDef.uld.Distance = Convert.ToDouble(tbDistance.Text);
+					// Key filtering lets through only digits, Backspace and Delete, but shifted keys
+					// or pasted text can still leave non-numeric text, which is not stored; for
+					// example "250" is stored as 250.0.
+					double dDistance;
+					if (!double.TryParse(tbDistance.Text, out dDistance))
+					{
+						return;
+					}
+					_locDef.uld.Distance = dDistance;
 				}
 				else
 				{
