@@ -484,6 +484,12 @@ namespace Obridor.MyAlerts.Studio
 				query = query + AddClause(clause, ref bWhere);
 			}
 
+			if (tbNickName.Text.Length>0)
+			{
+				clause = "nickname ILIKE '%" + EscapeLiteral(tbNickName.Text) + "%'";
+				query = query + AddClause(clause, ref bWhere);
+			}
+
 			if (tbTelephone.Text.Length>0)
 			{
 				clause = "tel ILIKE '%" + EscapeLiteral(tbTelephone.Text) + "%'";
