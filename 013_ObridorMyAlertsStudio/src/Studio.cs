@@ -263,6 +263,19 @@ namespace Obridor.MyAlerts.Studio
 				{
 					bRet = SaveUser(ud, userConfig);
 
+					foreach (LocationDefinition ld in this.Locations)
+					{
+						if (bRet == false)
+						{
+							break;
+						}
+
+						if (ld.UserId == ud.UserId)
+						{
+							bRet = SaveLocation(ld, userConfig);
+						}
+					}
+
 					if (bRet == false)
 					{
 						break;

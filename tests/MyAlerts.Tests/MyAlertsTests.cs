@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Web;
 using Obridor.MyAlerts.Studio;
 using Obridor.MyAlerts.UserManager;
@@ -77,6 +79,37 @@ namespace Obridor.Tests
             }
             finally
             {
+                new UserConfiguration().DeleteUser(_client, _key, user.Email);
+            }
+        }
+
+        [Fact]
+        public void StudioSaveWritesTheUsersChangedLocations()
+        {
+            var users = new UserConfiguration();
+            var user = NewUser();
+            int id = users.CreateUser(_client, _key, user, "").UserId;
+            string paths = File.ReadAllText(App.PathsFile), data = File.ReadAllText(App.DataFile);
+            try
+            {
+                users.AddLocation(_client, _key, id, 1, "POINT(1 2)", "U1");
+                var studio = new Studio(null) { MyAlertsClientId = _client, MyAlertsSessionKey = _key };
+                var ids = new DataTable();
+                ids.Columns.Add("userid", typeof(int));
+                ids.Columns.Add("username");
+                ids.Rows.Add(id, user.Username);
+                studio.Users = new UserCollection(studio, ids);
+                var uld = (UserManagerStructures.UserLocationDefinition)users.GetUserLocations(_client, _key, id).Locations[0];
+                uld.Distance = 750;
+                studio.Locations.Add(new LocationDefinition(studio.Users.GetUser(id), uld) { Changes = true });
+
+                Assert.True(studio.Save());
+                Assert.Equal(750d, ((UserManagerStructures.UserLocationDefinition)users.GetUserLocations(_client, _key, id).Locations[0]).Distance);
+            }
+            finally
+            {
+                File.WriteAllText(App.PathsFile, paths);
+                File.WriteAllText(App.DataFile, data);
                 new UserConfiguration().DeleteUser(_client, _key, user.Email);
             }
         }
