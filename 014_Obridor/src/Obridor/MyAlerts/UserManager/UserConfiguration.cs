@@ -250,6 +250,8 @@ namespace Obridor.MyAlerts.UserManager
 					}
 					else
 					{
+						this._userDetailsResult.UserDetails	= new UserManagerStructures.User();
+						this._userDetailsResult.Success		= false;
 						this._userDetailsResult.Error	= this.structures.NoDetailsError();
 					}
 				}
@@ -408,6 +410,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult SetUserDetails(int iClientId, string sSessionKey, int iUserId, UserManagerStructures.User umsUser)
 		{
+			this._writeResult.Success	= false;
 			if(security.ValidSession(iClientId,0,sSessionKey))
 			{
 				if(umsUser.Email == "" || umsUser.Password == "")
@@ -478,6 +481,7 @@ namespace Obridor.MyAlerts.UserManager
 		/// </summary>
 		public UserManagerStructures.DatabaseWriteResult SetUserDetailsAdmin(int iClientId, string sSessionKey, int iUserId, UserManagerStructures.User umsUser)
 		{
+			this._writeResult.Success	= false;
 			if(security.ValidSession(iClientId,0,sSessionKey))
 			{
 				if(umsUser.Email == "" || umsUser.Password == "")
@@ -1386,6 +1390,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult UpdatePassword(int iClientId, string sSessionKey, int iUserId, string sOldPassword, string sNewPassword)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId, iUserId, sSessionKey))
 			{
 				DataTable	dttResult				= new DataTable();
@@ -1433,6 +1438,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult ResetPassword(int iClientId, string sSessionKey, string sToken, string sNewPassword)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId, 0, sSessionKey))
 			{
 				DataTable dttResult;
@@ -1482,6 +1488,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult CheckToken(int iClientId, string sSessionKey, string sToken)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId, 0, sSessionKey))
 			{
 				DataTable	dttResult = new DataTable();
@@ -1616,6 +1623,10 @@ namespace Obridor.MyAlerts.UserManager
 					{
 						this._locationAddResult.LocationId = dttResult.Rows[0][0].ToString();
 					}
+					else
+					{
+						this._locationAddResult.LocationId = "";
+					}
 
 					this._locationAddResult.Success	= true;
 					this._locationAddResult.Error	= this.structures.BlankError();
@@ -1635,6 +1646,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult SetUsersDefaultLocation(int iClientId, string sSessionKey, int iUserId, string sLocationId)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId,iUserId,sSessionKey))
 			{
 				DataTable	dttResult		= new DataTable();
@@ -1709,6 +1721,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult SetUsersPanels(int iClientId, string sSessionKey, int iUserId, string sPanels)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId,iUserId,sSessionKey))
 			{
 				DataTable	dttResult		= new DataTable();
@@ -1749,6 +1762,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult	AddTrnasmissionEntry(int iClientId,string sSessionKey, int iUserId, string sToAddress, string sFromAddress, string sSMTP, string sSubject, string sEmailBody)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(iClientId,0,sSessionKey))
 			{
 				try
@@ -1820,6 +1834,7 @@ namespace Obridor.MyAlerts.UserManager
 
 		public UserManagerStructures.DatabaseWriteResult SetAdministrator(int clientId, string sessionKey, bool admin, int userId)
 		{
+			this._writeResult.Success	= false;
 			if(this.security.ValidSession(clientId, userId, sessionKey))
 			{
 				DataTable	dttResult	= null;
