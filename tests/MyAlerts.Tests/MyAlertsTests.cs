@@ -165,9 +165,9 @@ namespace Obridor.Tests
             var encrypted = HttpCookieEncryption.Encrypt(cookie);
             Assert.NotEqual(cookie.Value, encrypted.Value);
             Assert.Equal(cookie.Value, HttpCookieEncryption.Decrypt(encrypted).Value);
-            // what cannot be decrypted comes back as it was
+            // what cannot be decrypted comes back as no cookie, not as plain text
             var plain = new HttpCookie("MyAlerts", "not-encrypted");
-            Assert.Same(plain, HttpCookieEncryption.Decrypt(plain));
+            Assert.Null(HttpCookieEncryption.Decrypt(plain));
         }
     }
 }

@@ -24,8 +24,8 @@ namespace System.Web
             catch
             {
                 // We like exceptions on our code - just not in the website!
-                // Send back the original
-                return cookie;
+                // Send back nothing, as if the cookie were absent
+                return null;
             }
         }
 
@@ -67,6 +67,8 @@ namespace System.Web
                 Expires = source.Expires,
                 Path = source.Path,
                 Secure = source.Secure,
+                HttpOnly = source.HttpOnly,
+                Domain = source.Domain,
                 Value = source.Value
             };
         }
