@@ -472,6 +472,7 @@ namespace Obridor.Roles.Editor
             TreeNode tnJarte = _nodeSelected.Parent;
             _nodeSelected.Remove();
             _nodeRoot.TreeView.SelectedNode = tnJarte;
+            setDirtyTag(true);
         }
 
         #endregion
@@ -558,10 +559,11 @@ namespace Obridor.Roles.Editor
                         System.Windows.Forms.Application.ProductName,
                         MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                 }
-                // Yes clears the dirty marks and lets the close go ahead without setting
+                // Yes saves, clears the dirty marks and lets the close go ahead without setting
                 // _bClosingIgnore.
                 if (dr == DialogResult.Yes)
                 {
+                    menuFileSave_Click(this, EventArgs.Empty);
                     ResetDirtyTags();
                     return;
                 }

@@ -175,6 +175,33 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void Closing_the_Roles_with_unsaved_changes_and_answering_Yes_saves_them()
+        {
+            KeepRootConfig(() =>
+            {
+                RolesEditor editor;
+                FormNode form = ShowRoles(out editor);
+                form.AddRole("Closer", "closers");
+
+                // Without a display the message box answers Yes, the first button.
+                string display = Environment.GetEnvironmentVariable("DISPLAY");
+                TextWriter console = Console.Out;
+                try
+                {
+                    Environment.SetEnvironmentVariable("DISPLAY", null);
+                    Console.SetOut(new StringWriter());
+                    editor.TryClosing(new System.ComponentModel.CancelEventArgs());
+                }
+                finally
+                {
+                    Console.SetOut(console);
+                    Environment.SetEnvironmentVariable("DISPLAY", display);
+                }
+                Assert.Contains("<Name>Closer</Name>", RootConfig());
+            });
+        }
+
+        [Fact]
         public void Removing_a_role_in_use_asks_first_and_an_unused_one_does_not()
         {
             RolesEditor editor;
