@@ -237,6 +237,7 @@ namespace Obridor.Shared.Config
 
                     // The server can switch auto-refresh off for this config. After that, later
                     // calls send no request.
+                    using (resp)
                     if (resp.Headers["X-iShare-Auto-Refresh"] == "off")
                     {
                         config.Web.AutoRefresh = false;
