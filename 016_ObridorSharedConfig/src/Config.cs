@@ -718,7 +718,7 @@ namespace Obridor.Shared.Config
         {
             foreach (XmlAttribute xmlNode in source.Attributes)
             {
-                target.Attributes.SetNamedItem(xmlNode.Clone());
+                target.Attributes.SetNamedItem(target.OwnerDocument.ImportNode(xmlNode, true));
             }
             if (source.HasChildNodes)
             {
@@ -744,6 +744,7 @@ namespace Obridor.Shared.Config
                             target.AppendChild(target.OwnerDocument.CreateCDataSection(source.ChildNodes[0].InnerText));
                             break;
                         default:
+                            if (childNode.NodeType != XmlNodeType.Element) break;
                             // Only the first element of each name matches. Repeated sibling
                             // elements in the override all merge into that same first target
                             // element.
