@@ -305,8 +305,7 @@ namespace Obridor.Shared.Config
             bool sourceRoot = this.WebService != null && !string.IsNullOrEmpty(this.WebService.SourceRootDir);
             if (string.IsNullOrEmpty(this.PDF.CustomFolder) && sourceRoot)
             {
-                // This reads the global App.Config, not this instance, and both may differ.
-                path = Path.Combine(App.Config.WebService.SourceRootDir, "custom", "print", "templates");
+                path = Path.Combine(this.WebService.SourceRootDir, "custom", "print", "templates");
                 this.PDF.CustomFolder = path;
             }
             else
@@ -355,9 +354,8 @@ namespace Obridor.Shared.Config
                     }
                     else
                     {
-                        // This uses the backing property, not GetRootMapSourcePath, so it holds
-                        // whatever that method has already cached, or null.
-                        dataShareFile = Path.Combine(RootMapSourcePath, dataShareFile);
+                        // This uses GetRootMapSourcePath, so the root map source is resolved if not yet cached.
+                        dataShareFile = Path.Combine(GetRootMapSourcePath(), dataShareFile);
                     }
                 }
 
