@@ -34,7 +34,7 @@ namespace Obridor.Shared.Config
             // variable.
             object connectionObject = conn;
             // set the initial connection string
-            conn.ConnectionString = value.ToString();
+            conn.ConnectionString = value == null ? "" : value.ToString();
             try
             {
                 dataLink.PromptEdit(ref connectionObject);
