@@ -54,9 +54,9 @@ namespace Obridor.Shared.Config
         [Testable(Type = "decimal")]
         public decimal Version
         {
-            // Throws InvalidOperationException when no version has been set, including when the
+            // Returns the decimal default when no version has been set, including when the
             // XML has no Version element.
-            get { return _version.Value; }
+            get { return _version.GetValueOrDefault(); }
             // Stored to one decimal place, so 2.45 reads back as 2.4 because Math.Round rounds to
             // even by default.
             set { _version = Math.Round(value, 1); }
