@@ -78,21 +78,21 @@ namespace Obridor.Shared.Config
                     {
                         PropertyOrderAttribute attribute3 = (PropertyOrderAttribute)properties[category][i].Attributes[typeof(PropertyOrderAttribute)];
 
-                        if (attribute3 != null)
+                        if (attribute3 != null && attribute3.Order >= 1 && attribute3.Order <= sortedProps.Count && sortedProps[attribute3.Order - 1] == null)
                         {
-                            // Order is 1-based and must lie between 1 and the number of visible
-                            // properties in the category, or this throws; two properties with the
-                            // same Order overwrite each other and leave a null slot.
+                            // Order is 1-based; an Order outside the visible range or already
+                            // taken leaves the entry for the free slots filled below.
                             sortedProps[attribute3.Order - 1] = properties[category][i];
                         }
-                        else
+                    }
+
+                    for (int i = 0; i < properties[category].Count; i++)
+                    {
+                        if (!sortedProps.Contains(properties[category][i]))
                         {
-                            // Takes the first free slot, so an unnumbered entry can claim a slot
-                            // that a later numbered entry then overwrites.
+                            // Takes the first free slot once all numbered entries are placed.
                             var q = 0;
-                            // The loop test uses i, not q, so it ends only at break or when q runs
-                            // past the list and throws.
-                            while (i < sortedProps.Capacity)
+                            while (q < sortedProps.Count)
                             {
                                 if (sortedProps[q] == null)
                                 {
@@ -104,7 +104,7 @@ namespace Obridor.Shared.Config
                         }
                     }
                     properties[category].Clear();
-                    // A fresh list replaces the category; empty slots stay as nulls in the result.
+                    // A fresh list replaces the category.
                     properties[category] = new List<PropertyDescriptor>(sortedProps);
                 }
             }
