@@ -236,12 +236,15 @@ namespace Obridor.Shared.ConfigReader
             if (string.IsNullOrEmpty(wsName))
             {
                 // Check against the CSW service
-                searchUrl = string.Format("{0}?metadata_search={1}", cswService.MetadataDigestUri, query);
+                searchUrl = string.Format("{0}?metadata_search={1}", cswService.MetadataDigestUri, HttpUtility.UrlEncode(query));
                 log.DebugFormat("Performing metadata search query: \"{0}\"", searchUrl);
                 serialisedMessage = utils.GetUrlResponse(searchUrl);
                 log.DebugFormat("Received results\r\n{0}", serialisedMessage);
 
-                metaResults = jsonSerializer.Deserialize<MetadataCollection>(serialisedMessage);
+                if (!string.IsNullOrEmpty(serialisedMessage))
+                {
+                    metaResults = jsonSerializer.Deserialize<MetadataCollection>(serialisedMessage) ?? new MetadataCollection();
+                }
             }
             else
             {
@@ -250,7 +253,7 @@ namespace Obridor.Shared.ConfigReader
                 {
                     foreach (int mapsourceId in workspaceMapsourceIds)
                     {
-                        searchUrl = string.Format("{0}/mapsource/{1}/metadata?metadata_search={2}", Config.App.Config.WebService.MetadataWebServiceURL, mapsourceId, query);
+                        searchUrl = string.Format("{0}/mapsource/{1}/metadata?metadata_search={2}", Config.App.Config.WebService.MetadataWebServiceURL, mapsourceId, HttpUtility.UrlEncode(query));
                         log.DebugFormat("Performing mapsource metadata query: \"{0}\"", searchUrl);
                         stopWatch.StartInterval("MapSourceMetadata");
                         serialisedMessage = utils.GetUrlResponse(searchUrl);
@@ -274,7 +277,11 @@ namespace Obridor.Shared.ConfigReader
                     // Check if it's already in the list!
                     if (layerResults.FirstOrDefault(x => x.Id == layerId) == null)
                     {
-                        layerResults.Add(GetLayerById(layerId));
+                        Layer linkedLayer = GetLayerById(layerId);
+                        if (linkedLayer != null)
+                        {
+                            layerResults.Add(linkedLayer);
+                        }
                     }
                 }
             }
@@ -815,9 +822,12 @@ namespace Obridor.Shared.ConfigReader
             // Re-entrancy guard. A refresh requested while another is running is dropped, not
             // queued. This matters when CheckIfNeedToRefreshData hands the work to the thread pool
             // and further requests keep arriving.
-            if (refreshing) {
-                log.InfoFormat("Populating static data cancelled - refresh already in progress");
-                return;
+            lock (refreshLock) {
+                if (refreshing) {
+                    log.InfoFormat("Populating static data cancelled - refresh already in progress");
+                    return;
+                }
+                refreshing = true;
             }
             // Records the name of the method that called this one, one frame up the stack, so
             // LastUpdatedBy shows which path set off the latest refresh. Wrapping this call in
@@ -898,26 +908,28 @@ namespace Obridor.Shared.ConfigReader
                 log.DebugFormat("Populating static data, MapSource digest URI: {0}", mapsourceDigestUri);
                 // Each collection is rebuilt into a fresh object and then replaced. Readers get
                 // new copies through the public properties, which sort on every access.
-                mapsources = new MapSourceCollection();
+                MapSourceCollection newMapSources = new MapSourceCollection();
                 foreach (string uri in iShareInstance.MapSourceUris) {
                     log.DebugFormat("Populating static data, MapSource URI: {0}", uri);
                     MapSource mapSource = new MapSource(uri);
                     // Each map source is fetched one after another. A failure here aborts the
                     // whole refresh through the outer catch.
                     mapSource.FetchMapSource();
-                    mapsources.Add(mapSource);
+                    newMapSources.Add(mapSource);
                 }
+                mapsources = newMapSources;
 
                 // Get the workspaces
                 workspaceDigestUri = iShareInstance.WorkspaceDigestUri;
                 log.DebugFormat("Populating static data, Workspace digest URI: {0}", workspaceDigestUri);
-                workspaces = new WorkspaceCollection();
+                WorkspaceCollection newWorkspaces = new WorkspaceCollection();
                 foreach (string uri in iShareInstance.WorkspaceUris) {
                     log.DebugFormat("Populating static data, Workspace URI: {0}", uri);
                     Workspace workspace = new Workspace(uri);
                     workspace.FetchWorkspace();
-                    workspaces.Add(workspace);
+                    newWorkspaces.Add(workspace);
                 }
+                workspaces = newWorkspaces;
 
                 // Get the layers
                 layerDigestUri = iShareInstance.LayerDigestUri;
@@ -1034,6 +1046,7 @@ namespace Obridor.Shared.ConfigReader
         #region Implementation - managing heirarchies
 
         private static bool refreshing = false;
+        private static readonly object refreshLock = new object();
         /// <summary>
         /// DateTime.MinValue means no complete refresh has happened yet.
         /// </summary>
