@@ -1047,6 +1047,7 @@ namespace Obridor.Shared.ConfigReader
 
         private static bool refreshing = false;
         private static readonly object refreshLock = new object();
+        internal static bool Refreshing { get { return refreshing; } }
         /// <summary>
         /// DateTime.MinValue means no complete refresh has happened yet.
         /// </summary>

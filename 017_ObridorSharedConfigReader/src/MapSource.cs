@@ -176,9 +176,9 @@ namespace Obridor.Shared.ConfigReader
             if (this.Id != 0)
                 return;
 
-            // The shared MapSources collection is checked first. A web request is made only when
-            // nothing matches.
-            var mapSource = ConfigReader.MapSources.FirstOrDefault(x => x.Id.Equals(this.Id));
+            // The shared MapSources collection is checked first, except while a refresh replaces
+            // it. A web request is made only when nothing matches.
+            var mapSource = ConfigReader.Refreshing ? null : ConfigReader.MapSources.FirstOrDefault(x => x.Uri == this.Uri);
             if (mapSource == null)
             {
                 log.DebugFormat("Fetching MapSource: \"{0}\"", this.Uri);

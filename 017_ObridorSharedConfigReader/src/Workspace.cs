@@ -116,7 +116,7 @@ namespace Obridor.Shared.ConfigReader
             if (this.Id != 0)
                 return;
 
-            var workspace = ConfigReader.Workspaces.FirstOrDefault(x => x.Id.Equals(this.Id));
+            var workspace = ConfigReader.Refreshing ? null : ConfigReader.Workspaces.FirstOrDefault(x => x.Uri == this.Uri);
             if (workspace == null)
             {
                 log.DebugFormat("Fetching Workspace: \"{0}\"", this.Uri);

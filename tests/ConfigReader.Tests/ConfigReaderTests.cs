@@ -162,6 +162,24 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void PopulateStaticData_FetchesEachMapSourceAgain()
+        {
+            string record = Path.Combine(service.Records, "mapsource", "1.json");
+            string saved = File.ReadAllText(record);
+            try
+            {
+                File.WriteAllText(record, saved.Replace("Planning and Building Control", "Planning Services"));
+                ConfigReader.PopulateStaticData();
+                Assert.Equal("Planning Services", ConfigReader.MapSources.First().DisplayName);
+            }
+            finally
+            {
+                File.WriteAllText(record, saved);
+                ConfigReader.PopulateStaticData();
+            }
+        }
+
+        [Fact]
         public void SettingsChanged_RefreshesOnlyForAnotherCatalogue()
         {
             try
