@@ -390,7 +390,7 @@ namespace Obridor.Shared.ConfigReader
             if (this.Id != 0)
                 return;
 
-            Metadata metadata = ConfigReader.Metadata.FirstOrDefault(x => x.Id.Equals(this.Id));
+            Metadata metadata = ConfigReader.Metadata.FirstOrDefault(x => x.Id != 0 && x.Uri == this.Uri);
             if (metadata == null)
             {
                 log.DebugFormat("Fetching Metadata: \"{0}\"", this.Uri);
