@@ -16,6 +16,7 @@ namespace Obridor.Shared.Core
         /// Shared by IsUserInGroup and GetUsers: IsUserInGroup resets it, and GetUsers, including
         /// its recursive calls, appends to it.
         /// </summary>
+        [ThreadStatic]
         static ArrayList foundUsers = null;
         private static readonly ILog logger = LogManager.GetLogger("Obridor.Shared.Core");
 
@@ -121,11 +122,11 @@ namespace Obridor.Shared.Core
             sb.Append('"');
             sb.Append("Win32_Group.Domain=");
             sb.Append("'");
-            sb.Append(sDomainName);
+            sb.Append(EscapeWql(EscapeWql(sDomainName)));
             sb.Append("'");
             sb.Append(",Name=");
             sb.Append("'");
-            sb.Append(sGroupName);
+            sb.Append(EscapeWql(EscapeWql(sGroupName)));
             sb.Append("'");
             sb.Append('"');
 
