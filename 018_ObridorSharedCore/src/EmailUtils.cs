@@ -251,11 +251,13 @@ namespace Obridor.Shared.Core
         private bool sendEmail()
         {
             bool bRet = true;
+            MailMessage mail = null;
+            SmtpClient smtp = null;
 
             try
             {
                 logger.Info("Send notification to: " + _sTo);
-                MailMessage mail = new MailMessage();
+                mail = new MailMessage();
 
                 mail.To.Add(_sTo);
                 mail.From = new MailAddress(_sFrom);
@@ -267,7 +269,7 @@ namespace Obridor.Shared.Core
                 if (_sCc != String.Empty)
                     mail.CC.Add(_sCc);
 
-                SmtpClient smtp = new SmtpClient(_sSMTP);
+                smtp = new SmtpClient(_sSMTP);
                 if (_bEnableSSL)
                 {
                     smtp.EnableSsl = true;
@@ -305,6 +307,13 @@ namespace Obridor.Shared.Core
             {
                 bRet = false;
                 logger.Error("An error occurred when trying to sending notification email to: " + _sTo, ex);
+            }
+            finally
+            {
+                if (mail != null)
+                    mail.Dispose();
+                if (smtp != null)
+                    smtp.Dispose();
             }
 
             return bRet;
