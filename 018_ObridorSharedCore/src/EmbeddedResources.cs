@@ -102,7 +102,7 @@ namespace Obridor.Shared.Core
 			Bitmap bitmap = new Bitmap(source.Width, source.Height);
 			using (Graphics g = Graphics.FromImage(bitmap))
 			{
-				g.DrawImage(source, 0, 0);
+				g.DrawImage(source, 0, 0, source.Width, source.Height);
 			}
 			return bitmap;
 		}
