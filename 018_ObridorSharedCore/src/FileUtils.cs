@@ -111,10 +111,12 @@ namespace Obridor.Shared.Core
         return path;
       }
 
-      // A relative string can pass the RelativeOrAbsolute check yet make this absolute Uri
-      // constructor throw.
-      var uripath = new Uri(path);
-      var fullpath = Path.GetFullPath(uripath.LocalPath);
+      // A relative string can pass the RelativeOrAbsolute check without being an absolute Uri,
+      // so only absolute strings are read through Uri.LocalPath.
+      Uri uripath;
+      var fullpath = Uri.TryCreate(path, UriKind.Absolute, out uripath)
+        ? Path.GetFullPath(uripath.LocalPath)
+        : Path.GetFullPath(path);
       var trimmedpath = fullpath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
       var normalized = trimmedpath.ToUpperInvariant();
 
