@@ -37,6 +37,9 @@ namespace Obridor.Shared.Core
         dimensions[0] = width;
       }
 
+      drawing.Dispose();
+      img.Dispose();
+
       return dimensions;
     }
 
@@ -87,6 +90,8 @@ namespace Obridor.Shared.Core
         drawing.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
         drawing.DrawString(text, font, forecolour, rect);
       }
+      forecolour.Dispose();
+      font.Dispose();
 
       //return the image
       return img;
@@ -125,9 +130,14 @@ namespace Obridor.Shared.Core
       //set the rendering to a 1 bit depth
       drawing.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
 
-      drawing.DrawString(text, font, new SolidBrush(ColorTranslator.FromHtml("#" + forecolour)), new RectangleF(0, 0, dimensions[0], dimensions[1]));
+      using ( SolidBrush brush = new SolidBrush(ColorTranslator.FromHtml("#" + forecolour)) )
+      {
+        drawing.DrawString(text, font, brush, new RectangleF(0, 0, dimensions[0], dimensions[1]));
+      }
       drawing.Flush();
       drawing.Save();
+      drawing.Dispose();
+      font.Dispose();
 
       //return the image
       return img;
