@@ -349,8 +349,13 @@ namespace Obridor.Shared.Core
         fileContents = StripComments(fileContents);
 
         // Get the shape path from the file contents
-        string shapePath = fileContents.Substring(fileContents.IndexOf("SHAPEPATH ", StringComparison.OrdinalIgnoreCase) + 9);
-        shapePath = shapePath.Substring(0, shapePath.IndexOf("\n"));
+        int shapePathIndex = fileContents.IndexOf("SHAPEPATH ", StringComparison.OrdinalIgnoreCase);
+        string shapePath = string.Empty;
+        if (shapePathIndex != -1)
+        {
+          shapePath = fileContents.Substring(shapePathIndex + 9);
+          shapePath = shapePath.Substring(0, shapePath.IndexOf("\n"));
+        }
 
         shapePath = shapePath.Trim(new char[] { '\r', '\n', '\t', ' ', '"' });
         log.Info("The 'SHAPEPATH' setting is \"" + shapePath + "\"");
