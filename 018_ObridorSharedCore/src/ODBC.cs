@@ -74,7 +74,7 @@ namespace Obridor.Shared.Core
             var userID = HttpUtility.UrlDecode(Registry.GetKeyValue($@"{rootPath}\Username", ""));
             var password = HttpUtility.UrlDecode(Registry.GetKeyValue($@"{rootPath}\Password", ""));
             var port = 5432;
-            int.TryParse(HttpUtility.UrlDecode(Registry.GetKeyValue($@"{rootPath}\Port", "")), out port);
+            if (int.TryParse(HttpUtility.UrlDecode(Registry.GetKeyValue($@"{rootPath}\Port", "")), out var parsedPort)) port = parsedPort;
             return (serverName, databaseName, userID, password, port);
         }
 

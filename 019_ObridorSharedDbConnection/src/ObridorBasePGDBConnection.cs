@@ -906,11 +906,10 @@ ORDER BY nspname, proname;
             // No need to have a Port number in the OLE provider if going straight to 5432
             string port = string.Empty;
             int iPort = 5432;
-            // A missing, empty or unparsable Port becomes 5432. TryParse sets iPort to 0 on
-            // failure, so a bad value actually yields "0", not 5432.
+            // A missing, empty or unparsable Port becomes 5432.
             if (connection.Element("Port") != null && !string.IsNullOrEmpty(connection.Element("Port").Value))
             {
-                int.TryParse(connection.Element("Port").Value, out iPort);
+                if (int.TryParse(connection.Element("Port").Value, out var parsedPort)) iPort = parsedPort;
             }
 
             // The port is left blank when it is 5432, and Import then falls back to 5432 anyway.
