@@ -220,7 +220,7 @@ namespace Obridor.Shared.Core
       {
         string strErr = theException.ToString();
         log.Error(strErr);
-        bSuccess = true;
+        bSuccess = false;
       }
       return bSuccess;
     }
@@ -376,6 +376,7 @@ namespace Obridor.Shared.Core
 
 
       if (IsErrored(result) || _bCmdError) { retVal = false; }
+      if (result.IndexOf(expectedString) == -1) { retVal = false; }
 
       return retVal;
     }
@@ -615,12 +616,14 @@ namespace Obridor.Shared.Core
             int idata = subStr.IndexOf("DATA");
             string tmpstr2 = string.Empty;
             string dbName = string.Empty;
+            bool isConnection = false;
 
             if (idata == -1)
             {
               idata = subStr.IndexOf("CONNECTION ");
               if (idata != -1)
               {
+                isConnection = true;
                 tmpstr2 = subStr.Substring(idata + 11);
                 dbName = tmpstr2.Substring(0, tmpstr2.IndexOf("\n"));
                 dbName = dbName.Trim();
@@ -641,7 +644,7 @@ namespace Obridor.Shared.Core
               }
             }
 
-            if (dbName != "")
+            if (dbName != "" && !isConnection)
             {
               // A relative name is joined to SHAPEPATH. Path.Combine keeps a rooted dbName
               // unchanged.
@@ -651,7 +654,7 @@ namespace Obridor.Shared.Core
             //  MapServer files originally used / instead of \ path
             //  characters. This means ogr2ogr under .NET may fail.
             //  e.g. in SDT to SDT, OnetoOne and OnetoMany transform actions
-            dbName = dbName.Replace("/", @"\");
+            if (!isConnection) { dbName = dbName.Replace("/", @"\"); }
 
             log.Info($"The layer 'NAME' segment is:\t{layerName}");
             log.Info($"The layer 'DATA' segment is:\t{dbName}");
@@ -672,7 +675,7 @@ namespace Obridor.Shared.Core
           log.Error($"Could not get information for map file: {filename}", ee);
         }
       }
-      return new LayerInfoCollection();
+      return LayerInfoList;
     }
 
     ///<summary>
@@ -747,8 +750,8 @@ namespace Obridor.Shared.Core
     }
 
     /// <summary>
-    /// Unlike RunACommand, this reads stdout fully before stderr and resolves the tool folder the
-    /// same way as CheckOgrCommands.
+    /// Unlike RunACommand, this reads stderr asynchronously while reading stdout and resolves the
+    /// tool folder the same way as CheckOgrCommands.
     /// </summary>
     private string runOgrCommand(string command, string query)
     {
@@ -824,8 +827,9 @@ namespace Obridor.Shared.Core
           p.StartInfo.Arguments = query;
           p.Start();
 
+          var errTask = p.StandardError.ReadToEndAsync();
           output = p.StandardOutput.ReadToEnd();
-          string sErr = p.StandardError.ReadToEnd();
+          string sErr = errTask.Result;
           int resultfound = CheckOutputForError(sErr, this.ErrorConfig);
           if (resultfound == 1)
           {

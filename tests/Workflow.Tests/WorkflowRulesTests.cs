@@ -65,5 +65,13 @@ namespace Obridor.Workflow.Tests
             // "FAILURE: Unable to open datasource ..." matches no clause.
             Assert.False(ogr.OgrInfo("-ro -so config/workflow/data/missing.csv"));
         }
+
+        [Fact]
+        public void Ogr2Ogr_ReportsFailureWhenTheConversionThrows()
+        {
+            // a destination without a file extension cannot be converted
+            var ogr = new OgrUtils("/usr/bin") { SourceConnection = "config/workflow/data/places.csv", DestFormat = "ESRI Shapefile", DestName = "config/workflow/data/out/noext" };
+            Assert.False(ogr.Ogr2Ogr());
+        }
     }
 }
