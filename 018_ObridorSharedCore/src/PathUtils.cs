@@ -21,11 +21,11 @@ namespace Obridor.Shared.Core
                 // result does not start with a separator.
                 if ((basePath[basePath.Length - 1] == '/') || (basePath[basePath.Length - 1] == '\\'))
                 {
-                    relativePath = fullpath.Substring((fullpath.IndexOf(basePath) + basePath.Length));
+                    relativePath = fullpath.Substring((fullpath.ToUpper().IndexOf(basePath.ToUpper()) + basePath.Length));
                 }
                 else
                 {
-                    relativePath = fullpath.Substring((fullpath.IndexOf(basePath) + basePath.Length + 1));
+                    relativePath = fullpath.Substring((fullpath.ToUpper().IndexOf(basePath.ToUpper()) + basePath.Length + 1));
                 }
 
                 relativePath = relativePath.Replace("\\", "/");
