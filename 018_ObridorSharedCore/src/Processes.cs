@@ -65,6 +65,7 @@ namespace Obridor.Shared.Core
             StringBuilder errorText = new StringBuilder();
 
             ProcessResult result = null;
+            int exitCode = -1;
 
             // Shell execute must be off for stream redirection and environment variables.
             // OnReadyToStart handlers run after this, so they see and may change the final start
@@ -112,6 +113,7 @@ namespace Obridor.Shared.Core
                     // The wait has no timeout. When output is redirected, it also waits for the
                     // async handlers to drain, so the buffers are complete in finally.
                     p.WaitForExit();
+                    exitCode = p.ExitCode;
 
                     if (delay != 0)
                     {
@@ -139,13 +141,13 @@ namespace Obridor.Shared.Core
 
                     // A non-zero exit with only stdout moves that text into the error. Example:
                     // exit 1 with output "done" gives error "done" and output "".
-                    if (p.ExitCode != 0 && !string.IsNullOrEmpty(outputTxt) && string.IsNullOrEmpty(error))
+                    if (exitCode != 0 && !string.IsNullOrEmpty(outputTxt) && string.IsNullOrEmpty(error))
                     {
                         error = outputTxt;
                         outputTxt = "";
                     }
 
-                    result = new ProcessResult(p.ExitCode, outputTxt, error);
+                    result = new ProcessResult(exitCode, outputTxt, error);
                 }
             }
 
