@@ -139,7 +139,7 @@ namespace Obridor.Shared.Core
             {
                 // The unnamed default value has the name "", so its path ends in "\" and it is
                 // read as the default value.
-                obj.Add(item, GetKeyValue($"{path}\\{item}"));
+                obj.Add(item, GetKeyValue((root == RegistryRoot.CLASSES_ROOT ? "HKEY_" + path : path) + "\\" + item));
             }
 
             return obj;
