@@ -124,10 +124,12 @@ namespace Obridor.Shared.Core
         /// </summary>
         public static void UpdateTask(Task task, TaskDefinition definition = null, string userId = "", string password = "")
         {
+            TaskLogonType logonType = TaskLogonType.Password;
             if (string.IsNullOrEmpty(userId))
             {
                 userId = WindowsIdentity.GetCurrent().Name;
                 password = null;
+                logonType = TaskLogonType.InteractiveToken;
             }
 
             if (definition == null)
@@ -135,7 +137,7 @@ namespace Obridor.Shared.Core
                 definition = task.Definition;
             }
 
-            task.Folder.RegisterTaskDefinition(task.Name, definition, TaskCreation.Update, userId, password, TaskLogonType.Password);
+            task.Folder.RegisterTaskDefinition(task.Name, definition, TaskCreation.Update, userId, password, logonType);
         }
 
         /// <summary>
@@ -144,15 +146,17 @@ namespace Obridor.Shared.Core
         /// </summary>
         public static Task CreateTask(TaskFolder folder, string name, TaskDefinition definition, string userId, string password)
         {
+            TaskLogonType logonType = TaskLogonType.Password;
             if (string.IsNullOrEmpty(userId))
             {
                 userId = WindowsIdentity.GetCurrent().Name;
                 password = null;
+                logonType = TaskLogonType.InteractiveToken;
             }
 
             logger.Info("Creating Scheduled Task as '" + userId + "'");
 
-            return folder.RegisterTaskDefinition(name, definition, TaskCreation.Create, userId, password, TaskLogonType.Password); ;
+            return folder.RegisterTaskDefinition(name, definition, TaskCreation.Create, userId, password, logonType); ;
         }
 
         public static Task CopyTask(TaskService service, Task sourceTask, TaskFolder destinationFolder, string destinationName, string username, string password)
