@@ -50,7 +50,8 @@ namespace Obridor.Shared.Core
 
         public static bool IsWindowContainedInScreen(Rectangle window)
         {
-            return GetEntireDesktopBounds().Contains(window);
+            Rectangle desktopBounds = GetEntireDesktopBounds();
+            return Rectangle.FromLTRB(desktopBounds.X, desktopBounds.Y, desktopBounds.Width, desktopBounds.Height).Contains(window);
         }
 
         public static Rectangle EnsureWindowIsVisible(Rectangle window)
