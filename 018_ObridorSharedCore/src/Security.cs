@@ -18,7 +18,7 @@ namespace Obridor.Shared.Core
         /// Any listed phrase anywhere makes IsValidSql return false, including "--" inside a string
         /// literal.
         /// </summary>
-        static string _sqlPattern = @"(delete\s+from|insert\s+into|drop\s+table|drop\s+function|drop\s+schema|--)";
+        static string _sqlPattern = @"(delete\s+from|insert\s+into|update\s+\S+\s+set|truncate\s+\w|alter\s+(table|function|schema|view|database)|drop\s+table|drop\s+function|drop\s+schema|--|/\*)";
 
         public Security()
         {
