@@ -118,6 +118,7 @@ namespace Obridor.Shared.Core
                 sb.Append(original, LastLen, InddexOfChange - LastLen);
                 sb.Append(newValue);
                 LastLen = InddexOfChange + Len;
+                InddexOfChange = LastLen - 1;
             }
             return sb.ToString();
         }
@@ -149,6 +150,7 @@ namespace Obridor.Shared.Core
                     sb.Append(endValue);
                 }
                 LastLen = InddexOfChange + Len;
+                InddexOfChange = LastLen - 1;
             }
             return sb.ToString();
         }
@@ -617,7 +619,7 @@ namespace Obridor.Shared.Core
                 {
                     if(!string.IsNullOrEmpty(pieces[0]))
                     {
-                        concatExpression.AppendFormat(" \"{0}\", ", pieces[0]);
+                        concatExpression.AppendFormat(" '{0}', ", pieces[0]);
                     }
                     if(pieces.Count > 1)
                     {
