@@ -59,7 +59,7 @@ namespace Obridor.Shared.Core
             foreach (string name in parameters)
             {
                 string[] values = parameters.GetValues(name);
-                if (values.Length > 0)
+                if (values != null && values.Length > 0)
                 {
                     for (int i = 0; i < values.Length; i++)
                         items.Add(name + "=" + HttpUtility.UrlEncode(values[i]));

@@ -155,9 +155,8 @@ namespace Obridor.Shared.Core
                 if (Array.IndexOf(parameters.AllKeys, name) != -1)
                 {
                     string[] values = parameters.GetValues(name);
-                    // GetValues can return null for a key added with a null value, in which case
-                    // this Length check throws.
-                    if (values.Length > 0)
+                    // GetValues can return null for a key added with a null value.
+                    if (values != null && values.Length > 0)
                     {
                         for (int i = 0; i < values.Length; i++)
                         {
