@@ -306,8 +306,10 @@ namespace Obridor.Shared.Core
 
 
                 request.CookieContainer = cookieJar;
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                result = response.StatusCode;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    result = response.StatusCode;
+                }
             }
             catch (TimeoutException toEx)
             {
