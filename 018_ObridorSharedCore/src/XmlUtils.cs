@@ -289,6 +289,8 @@ namespace Obridor.Shared.Core
                 catch (Exception xe)
                 {
                     logger.Error(string.Format("Unable to load the settings file '{0}', skipping", sConfigPath), xe);
+
+                    AppValue = sDefault;
                 }
             }
             else
@@ -327,10 +329,14 @@ namespace Obridor.Shared.Core
                 catch (XmlException xee)
                 {
                     logger.Error(string.Format("The settings file '{0}' contains invalid XML, so skipping", sConfigPath), xee);
+
+                    AttributeValue = sDefault;
                 }
                 catch (Exception xe)
                 {
                     logger.Error(string.Format("Unable to load the settings file '{0}', skipping", sConfigPath), xe);
+
+                    AttributeValue = sDefault;
                 }
             }
             else
@@ -420,7 +426,10 @@ namespace Obridor.Shared.Core
 
                 foreach (DataRow dr in dtDataAsIs.Rows)
                 {
-                    dr["RSS_at_Date"] = Convert.ToDateTime(dr["pubDate"]);
+                    if (!dr.IsNull("pubDate"))
+                    {
+                        dr["RSS_at_Date"] = Convert.ToDateTime(dr["pubDate"]);
+                    }
                 }
 
                 DataView dvSorted = new DataView(dtDataAsIs);
