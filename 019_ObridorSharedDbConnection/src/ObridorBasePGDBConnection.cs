@@ -198,7 +198,7 @@ namespace Obridor.Shared.DbConnection
                 {
                     dt = Retrieve(q);
                 }
-                catch (NpgsqlException)
+                catch (Exception)
                 {
                     logger.Error("Failed to retrieve extension information");
                 }
@@ -1059,9 +1059,8 @@ ORDER BY nspname, proname;
 
             DataTable dTable = Retrieve(query);
 
-            // An overloaded function counts more than once, so a count of 2 or more also yields
-            // false here.
-            bool bTable = dTable != null && dTable.Rows.Count > 0 && dTable.Columns.Count > 0 && dTable.Rows[0][0].ToString() == "1";
+            // An overloaded function counts more than once, so any count above 0 yields true.
+            bool bTable = dTable != null && dTable.Rows.Count > 0 && dTable.Columns.Count > 0 && Convert.ToInt64(dTable.Rows[0][0]) > 0;
 
             return bTable;
         }
