@@ -160,8 +160,8 @@ namespace Obridor.Shared.DbConnection
 		}
 
 		/// <summary>
-		/// Returns the text between the end of paramName and the next semicolon, or an empty string
-		/// if the name or a following semicolon is not found. For example, "Host=db;Port=5432;"
+		/// Returns the text between the end of paramName and the next semicolon or the end of the
+		/// string, or an empty string if the name is not found. For example, "Host=db;Port=5432;"
 		/// with "Port=" gives "5432". Pass the name with its "=" included, or the "=" ends up in
 		/// the value.
 		/// </summary>
@@ -169,9 +169,11 @@ namespace Obridor.Shared.DbConnection
 		{
 			string paramValue = "";
 			int keyPos = paramStr.IndexOf(paramName);
-			if (keyPos > 0)
+			if (keyPos >= 0)
 			{
 				int semipos = paramStr.IndexOf(";", keyPos);
+				if (semipos < 0)
+					semipos = paramStr.Length;
 				if (semipos > 0)
 				{
 					paramValue = paramStr.Substring(keyPos + paramName.Length, semipos - keyPos - paramName.Length);
