@@ -570,10 +570,14 @@ namespace Obridor.Shared.Core
             sContents = sContents.Replace(Environment.NewLine, "\n");
           }
 
-          // 10 is the length of "SHAPEPATH ". The file must contain it, or IndexOf gives -1 and
-          // parsing starts at position 9.
-          string tmpstr = sContents.Substring(sContents.IndexOf("SHAPEPATH ") + 10);
-          string shapePath = tmpstr.Substring(0, tmpstr.IndexOf("\n"));
+          // 10 is the length of "SHAPEPATH ". A file without it has an empty shape path.
+          int shapePathIndex = sContents.IndexOf("SHAPEPATH ");
+          string shapePath = string.Empty;
+          if (shapePathIndex != -1)
+          {
+            string tmpstr = sContents.Substring(shapePathIndex + 10);
+            shapePath = tmpstr.Substring(0, tmpstr.IndexOf("\n"));
+          }
           shapePath = shapePath.Trim('\r');
           shapePath = shapePath.Trim('\"');
 
@@ -1264,7 +1268,7 @@ namespace Obridor.Shared.Core
 
           foreach (string prop in properties)
           {
-            string[] propPair = prop.Split('=');
+            string[] propPair = prop.Split(new[] { '=' }, 2);
             string propName = propPair[0];
             string propValue = propPair[1];
             switch (propName.Trim().ToLower()) 

@@ -266,9 +266,8 @@ namespace Obridor.Shared.DbConnection
             {
                 if (!String.IsNullOrEmpty(x))
                 {
-                    string[] keyValue = x.Split('=');
-                    // Text from the first '=' to the second is kept, so a value that itself holds
-                    // '=' comes out cut short. A segment with no '=' throws
+                    string[] keyValue = x.Split(new[] { '=' }, 2);
+                    // Everything after the first '=' is kept as the value. A segment with no '=' throws
                     // IndexOutOfRangeException, and a key that repeats throws ArgumentException
                     // from Add.
                     partDict.Add(keyValue[0].ToLower(), keyValue[1]);

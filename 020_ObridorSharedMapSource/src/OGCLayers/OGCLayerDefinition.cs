@@ -430,13 +430,13 @@ namespace Obridor.Shared.MapSource.OGCLayers
             string password = "";
 
             // Entries are split on ';' and then '='. Keys are matched without regard to case but
-            // are not trimmed, and a value holding '=' keeps only the text before it. For example,
+            // are not trimmed, and a value holding '=' is kept whole. For example,
             // "Server=db1;Port=5433;Database=gis;User Id=u;Password=p" gives Server db1, Port
             // 5433, Database gis, Username u and Password p.
             string[] connStringEntries = connectionString.Split(";".ToCharArray());
             foreach (string connStringEntry in connStringEntries)
             {
-                string[] keyValue = connStringEntry.Split("=".ToCharArray());
+                string[] keyValue = connStringEntry.Split(new[] { '=' }, 2);
                 switch (keyValue[0].ToLower())
                 {
                     case "data source":
@@ -642,9 +642,8 @@ namespace Obridor.Shared.MapSource.OGCLayers
             if (connection.Element("Port") != null &&
                 !string.IsNullOrEmpty(connection.Element("Port").Value))
             {
-                // If TryParse fails, it sets portVal to 0, so a non-numeric Port is written as 0.
-                // A missing or empty Port gives 5432.
-                int.TryParse(connection.Element("Port").Value, out portVal);
+                // A missing, empty or non-numeric Port gives 5432.
+                if (int.TryParse(connection.Element("Port").Value, out var parsedPort)) portVal = parsedPort;
             }
             return string.Format(text
               , connection.Element("Server").Value
