@@ -428,7 +428,7 @@ namespace Obridor.Shared.MapSource.Layers
                     this._dirtyOnLoad = true;
                 }
                 else
-                    this.IsEditable = isEditable.Value == true.ToString();
+                    this.IsEditable = isEditable.Value.Equals("true", StringComparison.OrdinalIgnoreCase);
              
                 foreach (XmlAttribute att in oParentNode.Attributes)
                 {
@@ -938,9 +938,8 @@ namespace Obridor.Shared.MapSource.Layers
 
         public void RemoveRole(string role)
         {
-            // This match is case-sensitive, unlike Exists, so RemoveRole on the layer can find a
-            // role by Exists and still fail to remove it here.
-            LayerRoleDefinition layerRole = roles.Find(r => r.Role.Equals(role));
+            // This match ignores case, like Exists.
+            LayerRoleDefinition layerRole = roles.Find(r => r.Role.Equals(role, StringComparison.CurrentCultureIgnoreCase));
             if (layerRole == null) return;
             roles.Remove(layerRole);
         }
