@@ -374,8 +374,9 @@ namespace Obridor.Shared.MapSource
             appConfig = App.Config.GetRootMapSourcePath();
         }
 
-         // The side lists are recreated on each load, but the base list from Add is not cleared,
-         // so loading twice duplicates the main map sources.
+         // The side lists are recreated and the base list from Add is cleared on each load.
+         InnerList.Clear();
+         _myMapsMapSources.Clear();
          _logFaultMapSources = new ArrayList();
          _baseMapMapSources = new ArrayList();
          _roles = new ArrayList();
@@ -1242,10 +1243,10 @@ namespace Obridor.Shared.MapSource
       {
          // Reads the definition before the bounds check, so an index outside the in-memory list
          // throws here even when the early return below would have applied.
-         MapSourceDefinition tempMapSourceDef = (MapSourceDefinition)InnerList[index];
-         // The XML nodes are swapped in either the fault-reporting or the main section, but the
-         // in-memory swap always uses this collection's own list, which holds only the main map
-         // sources.
+         ArrayList memoryList = logFault == true ? _logFaultMapSources : InnerList;
+         MapSourceDefinition tempMapSourceDef = (MapSourceDefinition)memoryList[index];
+         // The XML nodes and the in-memory entries are swapped in either the fault-reporting or
+         // the main section.
          XmlNode mapSourcesRoot =  logFault == true ? _logFaultRoot : _mapSourcesRoot;
          XmlNodeList children = mapSourcesRoot.SelectNodes("MapSource");
          // Moving the first entry up or the last entry down has no neighbour to swap with, so the
@@ -1264,8 +1265,8 @@ namespace Obridor.Shared.MapSource
             mapSourcesRoot.ReplaceChild(nodeAbove, selectedNode);
             mapSourcesRoot.InsertBefore(selectedNode, nodeAbove);
 
-            InnerList[index] = InnerList[index - 1];
-            InnerList[index - 1] = tempMapSourceDef;
+            memoryList[index] = memoryList[index - 1];
+            memoryList[index - 1] = tempMapSourceDef;
          }
          else
          {
@@ -1275,8 +1276,8 @@ namespace Obridor.Shared.MapSource
             mapSourcesRoot.ReplaceChild(nodeBelow, selectedNode);
             mapSourcesRoot.InsertAfter(selectedNode, nodeBelow);
 
-            InnerList[index] = InnerList[index + 1];
-            InnerList[index + 1] = tempMapSourceDef;
+            memoryList[index] = memoryList[index + 1];
+            memoryList[index + 1] = tempMapSourceDef;
          }
       }
 
@@ -1286,9 +1287,8 @@ namespace Obridor.Shared.MapSource
       /// <param name="index">The index of the item within the collection to be moved</param>
       public void ChangeLogFaultMapSourceOrder(bool up, int index)
       {
-         // Swaps entries in this collection's own list, not in LogFaultMapSources, so both lists
-         // only stay in step while their orders match index for index.
-         MapSourceDefinition tempMapSourceDef = (MapSourceDefinition)InnerList[index];
+         // Swaps entries in LogFaultMapSources so it stays in step with the XML order.
+         MapSourceDefinition tempMapSourceDef = (MapSourceDefinition)_logFaultMapSources[index];
 
          XmlNodeList children = _logFaultRoot.SelectNodes("MapSource");
          if ((up && index <= 0) || (!up && index >= (children.Count - 1)))
@@ -1302,8 +1302,8 @@ namespace Obridor.Shared.MapSource
             _logFaultRoot.ReplaceChild(nodeAbove, selectedNode);
             _logFaultRoot.InsertBefore(selectedNode, nodeAbove);
 
-            InnerList[index] = InnerList[index - 1];
-            InnerList[index - 1] = tempMapSourceDef;
+            _logFaultMapSources[index] = _logFaultMapSources[index - 1];
+            _logFaultMapSources[index - 1] = tempMapSourceDef;
          }
          else
          {
@@ -1311,8 +1311,8 @@ namespace Obridor.Shared.MapSource
             _logFaultRoot.ReplaceChild(nodeBelow, selectedNode);
             _logFaultRoot.InsertAfter(selectedNode, nodeBelow);
 
-            InnerList[index] = InnerList[index + 1];
-            InnerList[index + 1] = tempMapSourceDef;
+            _logFaultMapSources[index] = _logFaultMapSources[index + 1];
+            _logFaultMapSources[index + 1] = tempMapSourceDef;
          }
       }
 
