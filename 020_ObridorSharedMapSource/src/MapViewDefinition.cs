@@ -209,9 +209,9 @@ namespace Obridor.Shared.MapSource
 
                 double midX = l + (r - l) / 2.0;
                 double midY = b + (t - b) / 2.0;
-                // Half the width, unlike the full width used in the branch above. For l=0, r=2000
-                // the zoom becomes 1000.
-                double calcZoom = (r - l) / 2.0;
+                // The full width, as in the branch above. For l=0, r=2000
+                // the zoom becomes 2000.
+                double calcZoom = (r - l);
 
 
                 // Only fields still at zero are filled, so an explicit centre or zoom is not
