@@ -190,12 +190,13 @@ namespace Obridor.Shared.MapSource.OGCLayers
         public void SetSourceType()
         {
             // A simple schema.table query is looked up in the database, and an unknown table gives
-            // UNKNOWN. Any other statement is treated as plain SQL. MapSource must not be null.
+            // UNKNOWN. Any other statement is treated as plain SQL. Without a MapSource the table is
+            // not looked up, giving UNKNOWN.
             var schemaTable = SqlQueryUtils.GetSchemaTableFromSimpleQuery(DataSQL);
             if (!string.IsNullOrEmpty(schemaTable))
             {
 
-                GeometryTable gt = SqlQueryUtils.GetTable(GetPostgresConnectionString(WorkflowConnections,DSN,MapSource.Version), schemaTable);
+                GeometryTable gt = MapSource == null ? null : SqlQueryUtils.GetTable(GetPostgresConnectionString(WorkflowConnections,DSN,MapSource.Version), schemaTable);
                 if (gt != null)
                     SourceType = gt.TableType;
                 else SourceType = SqlQueryUtils.SqlTypeEnum.UNKNOWN;
