@@ -425,6 +425,8 @@ namespace Obridor.Tools.CheckAddresses
 				_bWorking = true;
 				Cursor cOld = Cursor;
 				Cursor = Cursors.WaitCursor;
+				try
+				{
 				szField = "Location";
 
 				// boolean to say if to force a redo rank on the search
@@ -488,9 +490,12 @@ namespace Obridor.Tools.CheckAddresses
 				lblTime.Text = ts.TotalMilliseconds.ToString() + "ms on " + iAttempts.ToString() + " attempts (" + iSearchLevel.ToString() + ")";
 
 				txtboxResults.Rtf = WriteOut(szResult);
-
+				}
+				finally
+				{
 				Cursor = cOld;
 				_bWorking = false;
+				}
 			}
 		}
 
@@ -633,12 +638,20 @@ namespace Obridor.Tools.CheckAddresses
 			}
             else
             {
+                btnFind.Enabled = true;
+                txtboxFind.Enabled = true;
+                chkboxRedoRank.Enabled = true;
+                txtboxType.Enabled = true;
                 txtboxType.Text = "Property";
             }
 		}
 
 		private void menuOptionsNumRecords_Click(object sender, System.EventArgs e)
 		{
+			if (datashareClient == null)
+			{
+				return;
+			}
 			this.Cursor = Cursors.WaitCursor;
 			// Blocks the UI thread for the count query, with the wait cursor shown meanwhile.
 			long iNum = datashareClient.LocationSearchTotal();
