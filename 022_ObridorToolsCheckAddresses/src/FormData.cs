@@ -108,8 +108,11 @@ namespace Obridor.Tools.CheckAddresses
 		{
 			// A DataTable can belong to only one DataSet. Clearing releases the table, so a later
 			// Data call with the same table does not throw.
-			_ds.Tables.Clear();
-			_ds.Dispose();
+			if (_ds != null)
+			{
+				_ds.Tables.Clear();
+				_ds.Dispose();
+			}
 
 			this.Close();
 		}
