@@ -109,13 +109,15 @@ namespace Obridor.Tools.CheckAddresses
 		{
 			// The highlighted item, which may differ from the first, becomes the result.
 			// ControlBox is off, so the dialog has no close button; OK or a double-click ends it.
-			_sChosen = lbValues.Items[lbValues.SelectedIndex].ToString();
+			if (lbValues.SelectedIndex >= 0)
+				_sChosen = lbValues.Items[lbValues.SelectedIndex].ToString();
 			this.Close();
 		}
 
 		private void lbValues_DoubleClick(object sender, System.EventArgs e)
 		{
-			_sChosen = lbValues.Items[lbValues.SelectedIndex].ToString();
+			if (lbValues.SelectedIndex >= 0)
+				_sChosen = lbValues.Items[lbValues.SelectedIndex].ToString();
 			this.Close();
 		}
 	}
