@@ -73,7 +73,7 @@ namespace Obridor.Workflow.ConnectionTypes
                 bUsername = dbct.bUsername;
                 bPassword = dbct.bPassword;
 
-                // NPGStr is not copied, so a copy keeps its own NPGStr value.
+                NPGStr = dbct.NPGStr;
                 DSNStr = dbct.DSNStr;
 
                 bPort = dbct.bPort;
