@@ -113,8 +113,12 @@ namespace Obridor.Tests
         {
             const string jobName = "Studio scheduler test";
             var task = WorkflowScheduling.CreateDefaultTaskForJob(jobName, App.Config.Workflow.ConsoleAppPath);
+            // a Workflow task edited by hand, without the silent switch, is no other job's
+            var edited = WorkflowScheduling.CreateDefaultTaskForJob(jobName + " edited", App.Config.Workflow.ConsoleAppPath);
             try
             {
+                ((Microsoft.Win32.TaskScheduler.ExecAction)edited.Definition.Actions[0]).Arguments = "\"Studio scheduler test edited\"";
+                Obridor.Shared.Core.Scheduling.UpdateTask(edited);
                 var found = WorkflowScheduling.GetSingleTaskForJob(jobName);
                 Assert.Equal(jobName, found.Name);
                 Assert.Equal("\"Studio scheduler test\" -silent", ((Microsoft.Win32.TaskScheduler.ExecAction)found.Definition.Actions[0]).Arguments);
@@ -127,6 +131,7 @@ namespace Obridor.Tests
             finally
             {
                 task.Folder.DeleteTask(task.Name, true);
+                edited.Folder.DeleteTask(edited.Name, true);
             }
             Assert.Empty(WorkflowScheduling.GetTasksForJob(jobName));
         }

@@ -298,11 +298,11 @@ namespace Obridor.Workflow.Core
             var action = (ExecAction)task.Definition.Actions[0];
             var args = action.Arguments;
 
-            // If " -silent" is missing the index is -1 and Remove throws.
+            // If " -silent" is missing the index is -1 and the whole argument string is used.
             var index = args.IndexOf(" -silent");
 
             // Trimming the quotes reverses the quoting done in CreateTaskArguments.
-            return args.Remove(index).Trim('"'); // Removed the surrounding double quotes if existed
+            return (index < 0 ? args : args.Remove(index)).Trim('"'); // Removed the surrounding double quotes if existed
         }
 
         public static string IterateNameUntilUnique(TaskService ts, string taskName)
