@@ -222,10 +222,10 @@ namespace Obridor.Workflow.Jobs
                 if (bDoCheck)
                 {
                     // Get the output of the process in case we need to display it.
+                    var errTask = myProc.StandardError.ReadToEndAsync();
                     sIn = myProc.StandardOutput.ReadToEnd();
-                    // Stdout is read to the end before stderr; a child that fills the stderr pipe
-                    // first can block both sides.
-                    sErr = myProc.StandardError.ReadToEnd();
+                    // Stderr is read in the background while stdout is read to the end.
+                    sErr = errTask.Result;
                 }
 
                 // Check for errors in task run
