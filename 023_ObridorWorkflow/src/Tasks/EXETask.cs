@@ -76,10 +76,12 @@ namespace Obridor.Workflow.Tasks
                 try
                 {
                     myProcess.Start();
+                    myProcess.StandardInput.Close();
                     // Both streams are read to the end, so this call blocks until the program
                     // closes its output; Timeout plays no part here.
+                    var errorRead = myProcess.StandardError.ReadToEndAsync();
                     string sTaskOutput = myProcess.StandardOutput.ReadToEnd();
-                    string sTaskError = myProcess.StandardError.ReadToEnd();
+                    string sTaskError = errorRead.Result;
 
                     if (sTaskError.Length > 0)
                     {
