@@ -114,8 +114,8 @@ namespace Obridor.Workflow.Tasks
 
                     if (sProc.IndexOf(" ") != -1)
                     {
-                        // A name with a space gets a backslash and a quote added on each side.
-                        sProc = "\\" + "\"" + sProc + "\\" + "\"";
+                        // A name with a space gets its schema and its name quoted apart.
+                        sProc = "\"" + sProc.Replace(".", "\".\"") + "\"";
                     }
 
                     // AdditionalParams goes into the SQL text word for word, as the argument list.
