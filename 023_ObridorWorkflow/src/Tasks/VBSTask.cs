@@ -9,7 +9,7 @@ using Obridor.Workflow.Core;
 namespace Obridor.Workflow.Tasks
 {
     /// <summary>
-    /// Runs a VB script through cscript, typed into a hidden cmd.exe.
+    /// Runs a VB script through cscript, started by a hidden cmd.exe.
     /// </summary>
     public class VBSTask : Task
     {
@@ -68,24 +68,25 @@ namespace Obridor.Workflow.Tasks
                     char[] delimiters = seperators.ToCharArray();
                     string sCommandLine = string.Empty;
 
-                    myProcess.Start();
-
                     // Check for path to script with spaces in it
                     if (Filename.IndexOfAny(delimiters) > -1)
                     {
-                        sCommandLine = "cscript \"" + Filename + "\" " + AdditionalParams;
+                        sCommandLine = "cscript //nologo \"" + Filename + "\" " + AdditionalParams;
                     }
                     else
                     {
-                        sCommandLine = "cscript " + Filename + " " + AdditionalParams;
+                        sCommandLine = "cscript //nologo " + Filename + " " + AdditionalParams;
                     }
 
-                    // The command is written to cmd's input and followed by "Exit". Without Exit,
-                    // cmd would keep running and ReadToEnd would never return.
-                    myProcess.StandardInput.WriteLine(sCommandLine);
-                    myProcess.StandardInput.WriteLine("Exit");
+                    // The command is passed on cmd's command line with echo off, so no banner or
+                    // echoed command is mixed into the output. Input is closed so the script sees its end.
+                    // Standard error is read alongside standard output so neither pipe can fill up.
+                    myProcess.StartInfo.Arguments = "/Q /C " + sCommandLine;
+                    myProcess.Start();
+                    myProcess.StandardInput.Close();
+                    var errorReader = myProcess.StandardError.ReadToEndAsync();
                     string sTaskOutput = myProcess.StandardOutput.ReadToEnd();
-                    string sTaskError = myProcess.StandardError.ReadToEnd();
+                    string sTaskError = errorReader.Result;
 
                     if (sTaskError.Length > 0)
                     {
@@ -97,9 +98,7 @@ namespace Obridor.Workflow.Tasks
                     }
                     else
                     {
-                        // The output also contains the cmd banner and the command as it was echoed
-                        // back, so a script path or a parameter containing "error" is enough to
-                        // mark the task as failed.
+                        // The output holds only what the script itself printed.
                         if (sTaskOutput.ToLower().IndexOf("error") != -1)
                         {
                             iRetVal = ((int)Errors.enWorkflowErrors.eVBS_RUNTIME_ERROR);
@@ -108,7 +107,7 @@ namespace Obridor.Workflow.Tasks
                             OutputMessages(sError, true, debug);
                             _sErrorMessage = sError;
                         }
-                        else if (sTaskOutput == _sStop)
+                        else if (sTaskOutput.Trim() == _sStop.Trim())
                         {
                             _bWorkflowStop = true;
                         }
