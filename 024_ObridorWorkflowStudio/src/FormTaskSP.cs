@@ -743,6 +743,7 @@ namespace Obridor.Workflow.Studio
             {
                 GetStoredProcedures(_sptask.Connection.DSNString);
             }
+            bConnectionvalid = bConnectionvalid && _StoredProcedures.ContainsKey(_sptask.Connection.DSNString);
 
             return bConnectionvalid;
         }
@@ -810,7 +811,11 @@ namespace Obridor.Workflow.Studio
             if (bHasNonEditableParam)
             {
                 grpboxSyncSettings.Enabled = false;
+                txtParamValue.TextChanged -= this.txtParam1Example_TextChanged;
+                txtParamValue.TextChanged -= this.txtParamValue_TextChanged;
                 txtParamValue.Text = "A non-editable field in this stored procedure prevents editing";
+                txtParamValue.TextChanged += this.txtParam1Example_TextChanged;
+                txtParamValue.TextChanged += this.txtParamValue_TextChanged;
                 return;
             }
 
@@ -1137,7 +1142,7 @@ namespace Obridor.Workflow.Studio
         {
             if (string.IsNullOrWhiteSpace(sConn)) { return; }
             ObridorPGDBConnection dbConnection = new ObridorPGDBConnection(_sptask.Connection.DSNString, "");
-            // The entry for this DSN exists before the query runs, so it is present even if
+            // The entry for this DSN exists before the query runs, and is removed again if
             // fetching fails.
             if (!_StoredProcedures.ContainsKey(sConn) || _StoredProcedures[sConn] == null)
             {
@@ -1186,6 +1191,7 @@ namespace Obridor.Workflow.Studio
             }
             catch (Exception ex)
             {
+                _StoredProcedures.Remove(sConn);
                 // The port error is recognised only by this text in the exception message.
                 if (ex.Message.IndexOf("PORT=[Numeric]") > -1) //Wrong port
                 {
