@@ -193,6 +193,12 @@ namespace Obridor.Workflow.Studio
                 if (match.Success == false) {
                     match = System.Text.RegularExpressions.Regex.Match(parameters, pattern2, System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.Multiline);
                 }
+                if (match.Success == false) {
+                    match = System.Text.RegularExpressions.Regex.Match(parameters, "^(?<param>[^,]*)(?=,)", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.Multiline);
+                    if (match.Success == false) {
+                        match = System.Text.RegularExpressions.Regex.Match(parameters, @"^(?<param>.*)$", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.Multiline);
+                    }
+                }
 
                 // Every value comes back wrapped in $$...$$, e.g. input "1, 'a,b'" yields "$$1$$"
                 // and "$$a,b$$".
