@@ -1305,7 +1305,12 @@ namespace Obridor.Workflow.Studio
         if (stn.Type == StudioTreeNodeType.WorkflowTask || stn.Type == StudioTreeNodeType.DataShareTask)
         {
           string currentJob = node.Parent.Text;
-          studio.Jobs[currentJob].myTaskList[node.Text].Name = newName;
+          Job job = studio.Jobs[currentJob];
+          if (job == null)
+          {
+            return;
+          }
+          job.myTaskList[node.Text].Name = newName;
 
           node.Text = newName;
 
@@ -2130,8 +2135,14 @@ namespace Obridor.Workflow.Studio
         // On Yes the flag is left unset, so a later close attempt still checks for changes.
         if (dr == DialogResult.Yes)
         {
-          studio.Save();
-          ResetDirtyTags();
+          if (studio.Save())
+          {
+            ResetDirtyTags();
+          }
+          else
+          {
+            e.Cancel = true;
+          }
           return;
         }
         else if (dr == DialogResult.Cancel)
