@@ -192,10 +192,11 @@ namespace Obridor.Workflow.Console
                     }
                 };
                 p.Start();
-                // Standard output is read to the end before standard error. The process has
-                // finished writing both streams before the error checks below run.
+                // Standard error is read in the background while standard output is read to the
+                // end. The process has finished writing both streams before the error checks below run.
+                var errorRead = p.StandardError.ReadToEndAsync();
                 output = p.StandardOutput.ReadToEnd();
-                sAdditionalInfo = p.StandardError.ReadToEnd();
+                sAdditionalInfo = errorRead.Result;
                 // Any text on standard error counts as a failure, even if the program exits
                 // normally.
                 if (sAdditionalInfo.Length > 0)
