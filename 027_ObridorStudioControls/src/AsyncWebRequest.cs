@@ -73,6 +73,7 @@ namespace Obridor.Studio.Controls
                                     try { request.ContentLength = Convert.ToInt64(header.Value); } catch { }
                                     break;
                                 case "ifmodifiedsince":
+                                case "if-modified-since":
                                     try { request.IfModifiedSince = Convert.ToDateTime(header.Value); } catch { }
                                     break;
                                 case "referer":
@@ -111,6 +112,7 @@ namespace Obridor.Studio.Controls
                     if (response.StatusCode != HttpStatusCode.OK)
                     {
                         RaiseFinishedEvent(response.StatusCode, response.StatusDescription, GetHeaderCollection(response.Headers));
+                        response.Close();
                         return;
                     }
                     // The subscriber gets the open response stream and is the only one who reads
