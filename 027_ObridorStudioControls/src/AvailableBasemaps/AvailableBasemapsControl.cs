@@ -73,7 +73,7 @@ namespace Obridor.Studio.Controls.AvailableBasemaps {
     [Browsable(true)]
     [Category("Action")]
     [Description("Invoked when the basemap selection changed")]
-    public event EventHandler BasemapChanged;
+    public event EventHandler BasemapChanged = delegate { };
     private void BasemapsChanged(object sender, EventArgs e) {
       if (BasemapChanged != null) {
         BasemapChanged(this, e);
