@@ -378,7 +378,8 @@ namespace Obridor.Studio.Controls.CollapsibleGroupBox
         /// </summary>
         [DefaultValue("")]
         [Description("The caption text for the group box")]
-        public new string Text { get; set; }
+        public new string Text { get { return _Text; } set { _Text = value; Invalidate(); } }
+        private string _Text;
 
         /// <summary>
         /// Gets or sets a value which controls whether or not this control is collapsed.
