@@ -146,12 +146,12 @@ namespace Obridor.Studio.Controls.ComboBoxWithImage
         }
 
         /// <summary>
-        /// Removes by displayed index and disposes the item, but leaves it in the full list, so the
-        /// next rebuild shows it again.
+        /// Removes by displayed index from both the display and the full list, and disposes the item.
         /// </summary>
         public void RemoveAt(int index)
         {
             if (this.ItemsBase.Count - 1 < index) { return; }
+            this.ComboBoxItems.Remove((ComboBoxItem)ItemsBase[index]);
             ((ComboBoxItem)ItemsBase[index]).Dispose();
             this.ItemsBase.RemoveAt(index);
         }
