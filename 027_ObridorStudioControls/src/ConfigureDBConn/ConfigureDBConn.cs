@@ -209,7 +209,7 @@ namespace Obridor.Studio.Controls.ConfigureDBConn
 
 		private void PortNumber_ValueChanged(object sender, EventArgs e)
 		{
-			if (PortNumber.Focused)
+			if (PortNumber.ContainsFocus)
 			{
 				// The designer range 1 to 65535 keeps this cast within int.
 				_config.Port = (int)PortNumber.Value;
