@@ -68,7 +68,7 @@ namespace Obridor.Studio.Controls
             }
             if (this.Tick != null)
             {
-                this.Tick(sender, new EventBufferTickArgs<T>(this.Data));
+                this.Tick(this.sender, new EventBufferTickArgs<T>(this.Data));
             }
         }
 
