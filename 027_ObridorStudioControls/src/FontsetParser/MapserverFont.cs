@@ -158,6 +158,11 @@ namespace Obridor.Studio.Controls.FontsetParser
         /// </summary>
         public Image GenerateImage(string text, Size maxSize, Color colour)
         {
+            if (String.IsNullOrEmpty(text))
+            {
+                return GenerateBlankImage(maxSize);
+            }
+
             Bitmap b = new Bitmap(1000, 1000);
             Bitmap image = null;
             int size = 8;
@@ -177,6 +182,7 @@ namespace Obridor.Studio.Controls.FontsetParser
                     while (s.Width <= maxSize.Width && s.Height <= maxSize.Height)
                     {
                         size++;
+                        font?.Dispose();
                         font = GetFont(size, FontStyle.Regular);
                         s = g.MeasureString(text, font);
                     }
@@ -185,10 +191,15 @@ namespace Obridor.Studio.Controls.FontsetParser
                     // overflows at 24, draws at 23.
                     size--;
 
+                    font?.Dispose();
                     font = GetFont(size, FontStyle.Regular);
                     s = g.MeasureString(text, font);
 
-                    g.DrawString(text, font, new SolidBrush(colour), 0, 0);
+                    using (SolidBrush brush = new SolidBrush(colour))
+                    {
+                        g.DrawString(text, font, brush, 0, 0);
+                    }
+                    font?.Dispose();
                 }
 
                 image = new Bitmap(maxSize.Width, maxSize.Height);
@@ -205,6 +216,10 @@ namespace Obridor.Studio.Controls.FontsetParser
                 logger.Debug(String.Format("Unable to generate font image: {0}", Filepath), ex);
                 // The exception is only logged at debug level; the caller always gets an image.
                 image = GenerateBlankImage(maxSize);
+            }
+            finally
+            {
+                b.Dispose();
             }
             return image;
         }
