@@ -102,7 +102,7 @@ namespace Obridor.Studio.Controls.FontsetParser
             string config = Obridor.Shared.Core.MapFileInfo.ReadMapServerConfig(filename);
 
             //get all the FONTSET paths from mapfile text
-            var layerNames = new Regex(@"^\s*FONTSET\s+(?:""|')?(?<name>[^""'$]+)(?:""|')?",
+            var layerNames = new Regex(@"^\s*FONTSET\s+(?:""|')?(?<name>[^""'\r\n]+)(?:""|')?",
                 RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
             var regex = new Regex[] { layerNames };
