@@ -180,7 +180,7 @@ namespace Obridor.Studio.Controls.MapViewer
 		{
 			logger.Debug("HTML loading callback - disposing of pause timer");
 			pauseTimer.Dispose();
-			LoadHtml();
+			BeginInvoke(new MethodInvoker(LoadHtml));
 		}
 		private void LoadHtml()
 		{
@@ -294,9 +294,9 @@ namespace Obridor.Studio.Controls.MapViewer
 			List<string> layerNames = new List<string>();
 			foreach (Layer layer in _CurrentLayers)
 			{
-				// Names are URL-encoded and quoted, e.g. roads and rivers give 'roads','rivers'.
+				// Names are escaped for JavaScript and quoted, e.g. roads and rivers give 'roads','rivers'.
 				// With nothing checked the list is empty and all overlays are removed.
-				layerNames.Add("'" + HttpUtility.UrlEncode(layer.Name) + "'");
+				layerNames.Add("'" + HttpUtility.JavaScriptStringEncode(layer.Name) + "'");
 			}
 			script = string.Format(script, MapServerUrl, HttpUtility.JavaScriptStringEncode(_MapFile), string.Join("," ,layerNames));
 
