@@ -34,13 +34,19 @@ namespace Obridor.Studio.Controls.MapViewer
                 return;
             }
 
-            // Clearing first means AddLayer always appends, so layers from the previous parse are
-            // dropped and re-added rather than merged.
-            existing.Layers.Clear();
+            // Layers from the previous parse keep their Enabled setting; layers no longer in the
+            // map file are dropped. A new list is built, so passing the stored list is safe.
+            List<Layer> merged = new List<Layer>();
             foreach (Layer layer in layers)
             {
-                existing.AddLayer(layer);
+                Layer previous = existing[layer.Name];
+                if (previous != null)
+                {
+                    layer.Enabled = previous.Enabled;
+                }
+                merged.Add(layer);
             }
+            existing.Layers = merged;
         }
     }
 
