@@ -410,9 +410,9 @@ namespace Obridor.Studio.Controls.Preview
                 {
                     if (img != null)
                     {
-                        // Draws using the panel's Bounds as both source and destination, so only
-                        // that part of the response image is copied.
-                        gfx.DrawImage(img, Bounds, Bounds, GraphicsUnit.Pixel);
+                        // Draws using the panel's size from the origin as both source and
+                        // destination, so only that part of the response image is copied.
+                        gfx.DrawImage(img, new Rectangle(Point.Empty, Size), new Rectangle(Point.Empty, Size), GraphicsUnit.Pixel);
                         BackgroundImage = image;
                     }
                     else
