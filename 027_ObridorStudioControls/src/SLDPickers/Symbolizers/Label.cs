@@ -11,6 +11,7 @@ using Obridor.Studio.Controls.FontsetParser;
 using Obridor.Shared.Core;
 using Obridor.Studio.Controls.ColouredComboBox;
 using System.Drawing.Text;
+using System.Globalization;
 
 namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
 {
@@ -292,9 +293,8 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
         public int FontRotation
         {
             get { return (int)numRotation.Value; }
-            // There is no range check here, unlike FontSize, so values outside -359 to 359 reach
-            // the spin box unchecked.
-            set { numRotation.Value = value; }
+            // A whole turn or more is brought into the spin box's -359 to 359 range.
+            set { numRotation.Value = value % 360; }
         }
         public int HaloSize
         {
@@ -473,7 +473,7 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
             // Both anchor values must parse before either is applied; if only one parses, the
             // cleared centre anchor (0.5, 0.5) stays.
             float anchorPointX = 0.5f, anchorPointY = 0.5f;
-            if (float.TryParse(anchorPointXAsString.Trim(), out anchorPointX) && float.TryParse(anchorPointYAsString.Trim(), out anchorPointY))
+            if (float.TryParse(anchorPointXAsString.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out anchorPointX) && float.TryParse(anchorPointYAsString.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out anchorPointY))
                 this.AnchorPoint = new PointF(anchorPointX, anchorPointY);
 
             // Both axes are applied together or not at all, so a rule with only one displacement
