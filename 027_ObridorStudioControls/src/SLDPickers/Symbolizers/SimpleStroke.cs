@@ -287,7 +287,7 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
 
             float opacity = 100f;
 
-            if (float.TryParse(strOpacity.Trim(), out opacity))
+            if (float.TryParse(strOpacity.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out opacity))
             {
                 // The document's opacity runs from 0 to 1 and is scaled to a percentage. Ceiling
                 // rounds fractions up, so 0.255 gives 26.
