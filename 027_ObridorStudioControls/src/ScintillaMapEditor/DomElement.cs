@@ -419,7 +419,7 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
             string pathToConvert = Path.GetDirectoryName(MapFileDefinition.Filename).ToLower();
             if (Name.ToUpper() == "DATA" && MapFileDefinition.ShapePath != null && MapFileDefinition.ShapePath.Exists)
             {
-                pathToConvert = MapFileDefinition.ShapePath.ToString();
+                pathToConvert = MapFileDefinition.ShapePath.ToString().ToLower();
             }
 
             relativeTo = relativeTo.ToLower();
@@ -460,9 +460,9 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                 if (absoluteDirectories[index].Length > 0) relativePath.Append("..\\");
             }
             //add on the folders we are relative to.
-            for (index = lastCommonRoot + 1; index < relativeDirectories.Length - 1; index++)
+            for (index = lastCommonRoot + 1; index < relativeDirectories.Length; index++)
             {
-                relativePath.Append(relativeDirectories[index] + "\\");
+                if (relativeDirectories[index].Length > 0) relativePath.Append(relativeDirectories[index] + "\\");
             }
 
             return relativePath.ToString();
@@ -542,7 +542,7 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                                 string e = p1.Substring(0, 1);
                                 // Outer quotes are removed only when the closing quote is not
                                 // escaped; backslashes placed before quotes are then stripped.
-                                if (p1.EndsWith(e) && p1.Substring(p1.Length - 2, 1) != "\\")
+                                if (p1.Length > 1 && p1.EndsWith(e) && p1.Substring(p1.Length - 2, 1) != "\\")
                                 {
                                     p1 = p1.Substring(1, p1.Length - 2);
                                 }
@@ -652,8 +652,8 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
         public static int GetLineNumberForElement(DomElement root, DomElement targetElement)
         {
             // Line numbers count elements in depth-first pre-order with the root as 0. Each
-            // visited element that is not the target adds one, and -1 means the target was not
-            // found.
+            // visited element below the root adds one, so the first child is 1, and -1 means the
+            // target was not found.
             int lineNumber = 0;
             bool found = false;
 
@@ -681,12 +681,12 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
         private static bool GetLineNumberForElement(DomElement element, ref int currentLineNumber, DomElement targetElement)
         {
             bool found = false;
+            currentLineNumber++;
             if (element == targetElement)
             {
                 return true;
             }
 
-            currentLineNumber++;
             foreach (DomElement c in element.Children)
             {
                 found = GetLineNumberForElement(c, ref currentLineNumber, targetElement);
