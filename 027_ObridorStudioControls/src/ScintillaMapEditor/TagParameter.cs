@@ -134,12 +134,12 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                     value = int.Parse(control.Text);
                     break;
                 case TagParameterTypeEnum.Float:
-                    // Rounds to six decimal places and formats with G29 so trailing zeros are
-                    // dropped. For example, 1.2500000 becomes "1.25".
-                    value = Math.Round((double)float.Parse(control.Text), 6).ToString("G29");
+                    // Rounds to six decimal places and formats with the shortest round-trip form
+                    // so trailing zeros are dropped. For example, 1.2500000 becomes "1.25".
+                    value = Math.Round((double)float.Parse(control.Text), 6).ToString("R");
                     break;
                 case TagParameterTypeEnum.Double:
-                    value = Math.Round(double.Parse(control.Text), 6).ToString("G29");
+                    value = Math.Round(double.Parse(control.Text), 6).ToString("R");
                     break;
                 case TagParameterTypeEnum.TrueFalse:
                 case TagParameterTypeEnum.YesNo:
@@ -183,10 +183,10 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                     line = value.ToString();
                     break;
                 case TagParameterTypeEnum.Float:
-                    line = Math.Round(Convert.ToSingle(value), 6).ToString("G29");
+                    line = Math.Round(Convert.ToSingle(value), 6).ToString("R");
                     break;
                 case TagParameterTypeEnum.Double:
-                    line = Math.Round(Convert.ToDouble(value), 6).ToString("G29");
+                    line = Math.Round(Convert.ToDouble(value), 6).ToString("R");
                     break;
                 case TagParameterTypeEnum.OnOff:
                     line = Convert.ToBoolean(value) ? "ON" : "OFF";
