@@ -82,12 +82,16 @@ namespace Obridor.Studio.Controls.ScintillaSldEditor
                 settings.Schemas.Add(XmlSchema.Read(new XmlTextReader(this.SchemaLocation), (object sender, ValidationEventArgs e) => logger.DebugFormat("SLD Schema.Read Validation event: {0}", e.Message)));
             }
 
-            // Messages reported through this handler are only logged. They add nothing to the
-            // returned errors.
+            // Messages reported through this handler are logged. Errors are rethrown so that they
+            // end up in the returned errors; warnings are only logged.
             settings.ValidationEventHandler += new ValidationEventHandler((object sender, ValidationEventArgs e) =>
             {
                 logger.Debug("SLD Schema is validating ValidationEventHandler");
                 logger.DebugFormat("Schema validation message: {0}", e.Message);
+                if (e.Severity == XmlSeverityType.Error)
+                {
+                    throw e.Exception;
+                }
             });
 
             // Logging only: it reports whether any schema in the set has been compiled.
