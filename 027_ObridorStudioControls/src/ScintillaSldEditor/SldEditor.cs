@@ -1323,12 +1323,12 @@ namespace Obridor.Studio.Controls.ScintillaSldEditor
 
                 _CurrentText = XmlUtils.RemoveAllNamespaceDeclarations(_CurrentText);
 
-                // Validate
-                this.IsSLDValid();
-
                 // Update the text component
                 this.scintilla1.Text = _CurrentText;
                 scintilla1.UndoRedo.EmptyUndoBuffer();
+
+                // Validate
+                this.IsSLDValid();
             }
         }
 
@@ -1447,6 +1447,7 @@ namespace Obridor.Studio.Controls.ScintillaSldEditor
         private void UpdateErrorMessages()
         {
             // Items are listed in order of error Type.
+            lstErrors.Items.Clear();
             foreach (Error error in _Errors.OrderBy(e => e.Type).ToList())
             {
                 lstErrors.Items.Add(error.Item);
