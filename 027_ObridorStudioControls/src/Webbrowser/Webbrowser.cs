@@ -155,10 +155,13 @@ namespace Obridor.Studio.Controls.Webbrowser {
         /// Creates the window handles of the form and this control without showing either.
         /// </summary>
         public void Present(Form form) {
-            if (!form.IsHandleCreated)
-                form.CreateControl();
-            if (!this.IsHandleCreated)
-                this.CreateControl();
+            // Reading Handle creates the handle even while the control is not visible.
+            if (!form.IsHandleCreated) {
+                var formHandle = form.Handle;
+            }
+            if (!this.IsHandleCreated) {
+                var ownHandle = this.Handle;
+            }
         }
 
         public void NavigateTo(string url) {
