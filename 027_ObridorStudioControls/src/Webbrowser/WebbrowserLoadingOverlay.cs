@@ -36,7 +36,7 @@ namespace Obridor.Studio.Controls.Webbrowser
             // gif.
             timer.Interval = 100;
             timer.Tick += timer_Tick;
-            // The timer is not added to components, so Dispose below does not stop it.
+            // The timer is not added to components, so Dispose below stops it separately.
             timer.Enabled = true;
         }
 
@@ -47,6 +47,11 @@ namespace Obridor.Studio.Controls.Webbrowser
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && timer != null)
+            {
+                timer.Tick -= timer_Tick;
+                timer.Dispose();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
