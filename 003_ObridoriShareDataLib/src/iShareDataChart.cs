@@ -131,6 +131,9 @@ namespace Obridor.iShareData.Lib
 							break;
 						case "colour":
 							clr = Color.FromName(sParValue);
+							int iArgb;
+							if (clr.ToArgb() == 0 && int.TryParse(sParValue, System.Globalization.NumberStyles.HexNumber, null, out iArgb))
+								clr = Color.FromArgb(iArgb);
 							if (clr.ToArgb() == 0)
 								clr = Color.Blue;
 							break;
@@ -420,6 +423,9 @@ namespace Obridor.iShareData.Lib
 							sPicUrl    = vchart.Pic;
 							
 							clr        = Color.FromName(vchart.Colour);
+							int iArgb;
+							if (clr.ToArgb() == 0 && int.TryParse(vchart.Colour, System.Globalization.NumberStyles.HexNumber, null, out iArgb))
+								clr = Color.FromArgb(iArgb);
 							if (clr.ToArgb() == 0)
 								clr = Color.Blue;
 							if (vchart.YStep.Length > 0)
