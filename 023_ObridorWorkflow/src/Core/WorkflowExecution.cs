@@ -69,9 +69,8 @@ namespace Obridor.Workflow.Core
                     // wrap in escaped quotes, to allow SP name to include upper case characters (case-sensitive)
                     if (sStoredProc.IndexOf(" ") != -1)
                     {
-                        // Only names containing a space are quoted, and the quote characters are
-                        // backslash-escaped inside the SQL text.
-                        sStoredProc = "\\\"" + sStoredProc + "\\\"";
+                        // Only names containing a space are quoted, schema and name apart.
+                        sStoredProc = "\"" + sStoredProc.Replace(".", "\".\"") + "\"";
                     }
 
                     // AdditionalParams is placed verbatim between the parentheses, so it must
@@ -167,11 +166,11 @@ namespace Obridor.Workflow.Core
                     // reads it as one argument.
                     if (vbstask.Filename.IndexOfAny(c) > -1)
                     {
-                        sArguments = "\"" + vbstask.Filename + "\" " + vbstask.AdditionalParams;
+                        sArguments = "//nologo \"" + vbstask.Filename + "\" " + vbstask.AdditionalParams;
                     }
                     else
                     {
-                        sArguments = vbstask.Filename + " " + vbstask.AdditionalParams;
+                        sArguments = "//nologo " + vbstask.Filename + " " + vbstask.AdditionalParams;
                     }
 
                     process.StartInfo.Arguments = sArguments;
@@ -182,10 +181,11 @@ namespace Obridor.Workflow.Core
                     // end-of-input instead of hanging the job.
                     process.StandardInput.Close();
 
-                    // Output is read all the way through before the error stream; a script that
-                    // fills the error pipe first can block both processes.
+                    // The error stream is read in the background while output is read all the
+                    // way through, so neither pipe can fill up.
+                    var errorRead = process.StandardError.ReadToEndAsync();
                     string sOut = process.StandardOutput.ReadToEnd();
-                    sError = process.StandardError.ReadToEnd();
+                    sError = errorRead.Result;
 
                     // Any text at all on standard error counts as failure, even warnings from a
                     // script that otherwise succeeded.
@@ -206,7 +206,7 @@ namespace Obridor.Workflow.Core
                             OutputMessages(sFinal, true, bDebug);
                             sErrorMessage = sFinal;
                         }
-                        else if (sOut == _sStop)
+                        else if (sOut.Trim() == _sStop.Trim())
                         {
                             // workflow termination requested
                             WorkflowStop = true;
@@ -272,9 +272,11 @@ namespace Obridor.Workflow.Core
                     // There is no WaitForExit; reaching end-of-stream on both outputs is what
                     // marks the program as finished.
                     process.Start();
+                    process.StandardInput.Close();
 
+                    var errorRead = process.StandardError.ReadToEndAsync();
                     string sOut = process.StandardOutput.ReadToEnd();
-                    sError = process.StandardError.ReadToEnd();
+                    sError = errorRead.Result;
 
                     if (sError.Length > 0)
                     {
