@@ -427,8 +427,8 @@ namespace Obridor.Roles.Editor
                 int iX = 0;
                 for (iX = 0; iX < _nodeSelected.Nodes.Count; iX++)
                 {
-                    TreeNode tnJarte = _nodeSelected.Nodes[iX];
-                    if (sNewNodeName == tnJarte.Text)
+                    TreeNode tnChild = _nodeSelected.Nodes[iX];
+                    if (sNewNodeName == tnChild.Text)
                     {
                         sNewNodeName = "Sub node" + (iCtr++).ToString();
                         break;
@@ -469,9 +469,9 @@ namespace Obridor.Roles.Editor
         /// </summary>
         private void DeleteSubNode()
         {
-            TreeNode tnJarte = _nodeSelected.Parent;
+            TreeNode tnParent = _nodeSelected.Parent;
             _nodeSelected.Remove();
-            _nodeRoot.TreeView.SelectedNode = tnJarte;
+            _nodeRoot.TreeView.SelectedNode = tnParent;
             setDirtyTag(true);
         }
 
@@ -529,11 +529,11 @@ namespace Obridor.Roles.Editor
             if (tn != null)
             {
                 sStatus = tn.Text;
-                TreeNode tnJarte = tn.Parent;
-                while (tnJarte != null)
+                TreeNode tnAncestor = tn.Parent;
+                while (tnAncestor != null)
                 {
-                    sStatus = tnJarte.Text + " > " + sStatus;
-                    tnJarte = tnJarte.Parent;
+                    sStatus = tnAncestor.Text + " > " + sStatus;
+                    tnAncestor = tnAncestor.Parent;
                 }
             }
             return sStatus;
