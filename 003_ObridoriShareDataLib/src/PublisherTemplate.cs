@@ -431,8 +431,8 @@ namespace Obridor.iShareData.Lib
                 ProcessBlock(ref sTemplateString, m, _sSearchQuery != null && _sSearchQuery.Length > 0);
 			}
 
-			MatchCollection SearchQueryOffBLockStart = Regex.Matches(sTemplateString, @"##SearchQueryBlock.Not.Start##");
-			foreach (Match m in SearchQueryOffBLockStart)
+			MatchCollection SearchQueryOffBlockStart = Regex.Matches(sTemplateString, @"##SearchQueryBlock.Not.Start##");
+			foreach (Match m in SearchQueryOffBlockStart)
 			{
                 ProcessBlock(ref sTemplateString, m, _sSearchQuery == null || _sSearchQuery.Length == 0);
 			}

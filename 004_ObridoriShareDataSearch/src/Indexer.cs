@@ -117,7 +117,7 @@ namespace Obridor.iShareData.Search
                     // Especially important on 32 bit OS - creating a single index from 500,000 records 
                     // in one operation can throw OutOfMemoryException
 
-                    int DocumentsPerChunck = 10000;
+                    int DocumentsPerChunk = 10000;
                     int chunkEnd = 0;
                     int chunkStart = 0;
 
@@ -125,10 +125,10 @@ namespace Obridor.iShareData.Search
                     {
 
                         chunkStart = chunkEnd;
-                        // Each chunk covers at most DocumentsPerChunck rows. For example, 25,000
+                        // Each chunk covers at most DocumentsPerChunk rows. For example, 25,000
                         // rows give chunks 0-10000, 10000-20000 and 20000-25000. With zero rows
                         // the loop still runs once, so an empty index is created.
-                        chunkEnd = (chunkStart + DocumentsPerChunck < myData.Rows.Count ? chunkStart + DocumentsPerChunck : myData.Rows.Count);
+                        chunkEnd = (chunkStart + DocumentsPerChunk < myData.Rows.Count ? chunkStart + DocumentsPerChunk : myData.Rows.Count);
 
                         // Only the first chunk creates the temporary index. Later chunks append to
                         // it, so this flag must stay tied to chunkStart == 0.

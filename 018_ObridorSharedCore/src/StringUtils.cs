@@ -102,23 +102,23 @@ namespace Obridor.Shared.Core
                 throw new ArgumentException("oldValue");
 
             int Len = oldValue.Length;
-            int InddexOfChange = -1;
+            int IndexOfChange = -1;
             int LastLen = 0;
             string sTempOriginal = original.ToLower();
             oldValue = oldValue.ToLower();
             StringBuilder sb = new StringBuilder(original.Length);
             while (true)
             {
-                InddexOfChange = sTempOriginal.IndexOf(oldValue, InddexOfChange + 1);
-                if (InddexOfChange < 0)
+                IndexOfChange = sTempOriginal.IndexOf(oldValue, IndexOfChange + 1);
+                if (IndexOfChange < 0)
                 {
                     sb.Append(original, LastLen, original.Length - LastLen);
                     break;
                 }
-                sb.Append(original, LastLen, InddexOfChange - LastLen);
+                sb.Append(original, LastLen, IndexOfChange - LastLen);
                 sb.Append(newValue);
-                LastLen = InddexOfChange + Len;
-                InddexOfChange = LastLen - 1;
+                LastLen = IndexOfChange + Len;
+                IndexOfChange = LastLen - 1;
             }
             return sb.ToString();
         }
@@ -129,28 +129,28 @@ namespace Obridor.Shared.Core
                 return original;
 
             int Len = oldValue.Length;
-            int InddexOfChange = -1;
+            int IndexOfChange = -1;
             int LastLen = 0;
             string sTempOriginal = original.ToLower();
             oldValue = oldValue.ToLower();
             StringBuilder sb = new StringBuilder(original.Length);
             while (true)
             {
-                InddexOfChange = sTempOriginal.IndexOf(oldValue, InddexOfChange + 1);
-                if (InddexOfChange < 0)
+                IndexOfChange = sTempOriginal.IndexOf(oldValue, IndexOfChange + 1);
+                if (IndexOfChange < 0)
                 {
                     sb.Append(original, LastLen, original.Length - LastLen);
                     break;
                 }
-                if (InddexOfChange - LastLen >= 0)
+                if (IndexOfChange - LastLen >= 0)
                 {
-                    sb.Append(original, LastLen, InddexOfChange - LastLen);
+                    sb.Append(original, LastLen, IndexOfChange - LastLen);
                     sb.Append(startValue);
-                    sb.Append(original, InddexOfChange, oldValue.Length);
+                    sb.Append(original, IndexOfChange, oldValue.Length);
                     sb.Append(endValue);
                 }
-                LastLen = InddexOfChange + Len;
-                InddexOfChange = LastLen - 1;
+                LastLen = IndexOfChange + Len;
+                IndexOfChange = LastLen - 1;
             }
             return sb.ToString();
         }

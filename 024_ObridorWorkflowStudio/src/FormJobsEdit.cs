@@ -730,12 +730,12 @@ namespace Obridor.Workflow.Studio
         {
             TreeNode myTNRoot = _nodeRoot;
             int imageIndexRoot = ((StudioTreeNode)myTNRoot.Tag).TypeIndex;
-            int omageIndex = 1;
+            int imageIndex = 1;
 
             TreeNode myTNChild = new TreeNode(task.Name)
             {
-                ImageIndex = omageIndex,
-                SelectedImageIndex = omageIndex
+                ImageIndex = imageIndex,
+                SelectedImageIndex = imageIndex
             };
             StudioTreeNode myTagChild = new StudioTreeNode();
             myTagChild.Type = StudioTreeNodeType.DataShareTask;

@@ -10,19 +10,19 @@ namespace Obridor.Workflow.Studio
         /// Null unless the two-argument constructor is used.
         /// </summary>
         private string m_Name;
-        private PropertyViewAttributeEnum.PropertyViewAttributes m_AtributeFlags;
+        private PropertyViewAttributeEnum.PropertyViewAttributes m_AttributeFlags;
 
         public string Name { get { return m_Name; } }
-        public PropertyViewAttributeEnum.PropertyViewAttributes AttributeFlags { get { return m_AtributeFlags; } }
+        public PropertyViewAttributeEnum.PropertyViewAttributes AttributeFlags { get { return m_AttributeFlags; } }
 
         public PropertyViewFormatAttribute( PropertyViewAttributeEnum.PropertyViewAttributes flags )
         {
-            m_AtributeFlags = flags;
+            m_AttributeFlags = flags;
         }
 
         public PropertyViewFormatAttribute( PropertyViewAttributeEnum.PropertyViewAttributes flags, string name  )
         {
-            m_AtributeFlags = flags; m_Name = name;
+            m_AttributeFlags = flags; m_Name = name;
         }
 
         /// <summary>

@@ -954,20 +954,20 @@ namespace Obridor.Workflow.Studio
         return;
       }
       TreeNode nodeUnusedTasks = matches[1];  // group folder node
-      TreeNode nodeUnasignedTasks = matches.Count > 2 ? matches[2] : null;
-      if (nodeUnasignedTasks == null)
+      TreeNode nodeUnassignedTasks = matches.Count > 2 ? matches[2] : null;
+      if (nodeUnassignedTasks == null)
       {
-        nodeUnasignedTasks = new TreeNode("Unassigned tasks");
-        nodeUnasignedTasks.ImageIndex = 21;  // 'the directory tasks icon'
-        nodeUnasignedTasks.SelectedImageIndex = 21;
+        nodeUnassignedTasks = new TreeNode("Unassigned tasks");
+        nodeUnassignedTasks.ImageIndex = 21;  // 'the directory tasks icon'
+        nodeUnassignedTasks.SelectedImageIndex = 21;
         StudioTreeNode stnTask = new StudioTreeNode();
         stnTask.Type = StudioTreeNodeType.WorkflowTaskParent;
         stnTask.Tag = "UnassignedTasks";
         stnTask.TypeIndex = iWorkflowType;
-        nodeUnasignedTasks.Tag = stnTask;
+        nodeUnassignedTasks.Tag = stnTask;
         // The group is inserted at index 0, which is why job tree indices are offset by one from
         // studio.Jobs everywhere else.
-        nodeUnusedTasks.Nodes.Insert(0, nodeUnasignedTasks);
+        nodeUnusedTasks.Nodes.Insert(0, nodeUnassignedTasks);
       }
       if (uTasks.Count > 0)
       {
@@ -975,8 +975,8 @@ namespace Obridor.Workflow.Studio
         {
           Task task = studio.Tasks[tskName];
           // This avoids adding a node that is already present when the method runs again.
-          if (_shell.FindChildNode(nodeUnasignedTasks, task.Name) == null)
-            nodeUnasignedTasks.Nodes.Add(CreateWorkflowTaskTreeNode(task));
+          if (_shell.FindChildNode(nodeUnassignedTasks, task.Name) == null)
+            nodeUnassignedTasks.Nodes.Add(CreateWorkflowTaskTreeNode(task));
         }
       }
     }

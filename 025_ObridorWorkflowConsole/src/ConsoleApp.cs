@@ -39,7 +39,7 @@ namespace Obridor.Workflow.Console
         private string _sErrorMessage = string.Empty;
         private string _sWarningMessage = string.Empty;
         private DataShare _isdObj;
-        private bool _bDataShareConfigLoded;
+        private bool _bDataShareConfigLoaded;
         private bool _bStartupErrors;
         private bool _bWorkflowStop;
         private string _sTo = string.Empty;
@@ -245,7 +245,7 @@ namespace Obridor.Workflow.Console
             var bReturn = false;
             try
             {
-                if (_bDataShareConfigLoded)
+                if (_bDataShareConfigLoaded)
                 {
                     bReturn = true;
                 }
@@ -260,7 +260,7 @@ namespace Obridor.Workflow.Console
                         if (isdConfig.iShareDataSources.Count > 0 && _sDataShareConsolePath.Length > 0 && File.Exists(_sDataShareConsolePath))
                         {
                             bReturn = true;
-                            _bDataShareConfigLoded = true;
+                            _bDataShareConfigLoaded = true;
                         }
                     }
                 }

@@ -192,7 +192,7 @@ namespace Obridor.Studio.Controls.Preview
         {
             // Input that doesn't parse as XML is replaced by an empty FeatureTypeStyle instead of
             // being sent on.
-            if (!ChecKValidXMLDocument(sld))
+            if (!CheckValidXMLDocument(sld))
             {
                 sld = "<FeatureTypeStyle></FeatureTypeStyle>";
             }
@@ -453,7 +453,7 @@ namespace Obridor.Studio.Controls.Preview
             BackgroundImage = image;
         }
         
-        private bool ChecKValidXMLDocument(string xml)
+        private bool CheckValidXMLDocument(string xml)
         {
             try
             {
