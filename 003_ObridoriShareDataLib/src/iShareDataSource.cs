@@ -856,49 +856,49 @@ namespace Obridor.iShareData.Lib
 		{
 			string s = "SELECT {0} FROM {1} WHERE {2} = {3}";
 			string mt = "SELECT {0} FROM {1} WHERE {2} IN ({3})";
-			string squareInner = "";
+			string selectColumns = "";
 			foreach (string f in QueryFields)
 			{
 				if (_dbType.ToUpper() == "POSTGRES")
-					squareInner += "\"" + f + "\"";
+					selectColumns += "\"" + f + "\"";
 				else
-					squareInner += f;
-				squareInner += "¬ ";
+					selectColumns += f;
+				selectColumns += "¬ ";
 			}
 			foreach (LookupDataSource lds in LookupDataSources)
 			{
-				if (squareInner.IndexOf(lds.UniqueField + "¬ ") == -1)
+				if (selectColumns.IndexOf(lds.UniqueField + "¬ ") == -1)
 				{
 					if (_dbType.ToUpper() == "POSTGRES")
-						squareInner += "\"" + lds.UniqueField + "\"";
+						selectColumns += "\"" + lds.UniqueField + "\"";
 					else
-						squareInner += lds.UniqueField;
-					squareInner += "¬ ";
+						selectColumns += lds.UniqueField;
+					selectColumns += "¬ ";
 				}
 			}
-			if (squareInner == "")
+			if (selectColumns == "")
 			{
-				squareInner = "*";
+				selectColumns = "*";
 			}
 			else
 			{
-				squareInner = squareInner.Substring(0, squareInner.Length - 2);
+				selectColumns = selectColumns.Substring(0, selectColumns.Length - 2);
 			}
 			string[] allfields = fieldValue.Split("¬".ToCharArray());
 			string sqlPercent = "";
 			foreach (string fields in allfields)
 			{
 				string thisField = fields.Trim();
-				bool isNumeric = false;
+				bool needsQuoting = false;
 				for (int a = 0; a < thisField.Length; a++)
 				{
 					if (!Char.IsDigit(thisField[a]))
 					{
-						isNumeric = true;
+						needsQuoting = true;
 						break;
 					}
 				}
-				if (isNumeric)
+				if (needsQuoting)
 				{
 					if (thisField.Length >= 2 && thisField[0] == '\'' && thisField[thisField.Length - 1] == '\'')
 					{
@@ -912,7 +912,7 @@ namespace Obridor.iShareData.Lib
 			sqlPercent = sqlPercent.Substring(0, sqlPercent.Length - 2);
 
 			string[] args = new String[4];
-			args[0] = squareInner.Replace('¬', ',');
+			args[0] = selectColumns.Replace('¬', ',');
 			args[1] = _dbType.ToUpper() == "POSTGRES" ? "\"" + sName + "\"" : sName;
 			args[2] = _dbType.ToUpper() == "POSTGRES" ? "\"" + sQueryField + "\"" : sQueryField;
 			args[3] = sqlPercent.Replace('¬', ',');

@@ -60,9 +60,9 @@ namespace Obridor.Shared.Config
                 //Removing the hidden properties
                 for (int i = properties[category].Count - 1; i >= 0; i--)
                 {
-                    if (properties[category][i].Attributes[typeof(PropertyHiddenAttribute)] is PropertyHiddenAttribute attribute2)
+                    if (properties[category][i].Attributes[typeof(PropertyHiddenAttribute)] is PropertyHiddenAttribute hiddenAttribute)
                     {
-                        if (attribute2.Hidden)
+                        if (hiddenAttribute.Hidden)
                             properties[category].RemoveAt(i);
                     }
                 }
@@ -76,13 +76,13 @@ namespace Obridor.Shared.Config
 
                     for (int i = 0; i < properties[category].Count; i++)
                     {
-                        PropertyOrderAttribute attribute3 = (PropertyOrderAttribute)properties[category][i].Attributes[typeof(PropertyOrderAttribute)];
+                        PropertyOrderAttribute orderAttribute = (PropertyOrderAttribute)properties[category][i].Attributes[typeof(PropertyOrderAttribute)];
 
-                        if (attribute3 != null && attribute3.Order >= 1 && attribute3.Order <= sortedProps.Count && sortedProps[attribute3.Order - 1] == null)
+                        if (orderAttribute != null && orderAttribute.Order >= 1 && orderAttribute.Order <= sortedProps.Count && sortedProps[orderAttribute.Order - 1] == null)
                         {
                             // Order is 1-based; an Order outside the visible range or already
                             // taken leaves the entry for the free slots filled below.
-                            sortedProps[attribute3.Order - 1] = properties[category][i];
+                            sortedProps[orderAttribute.Order - 1] = properties[category][i];
                         }
                     }
 

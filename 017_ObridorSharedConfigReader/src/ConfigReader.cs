@@ -108,7 +108,7 @@ namespace Obridor.Shared.ConfigReader
             UrlUtils urlUtils = new UrlUtils();
 
             // Check that the Configuration web service is avialable, if it is we will use this to fetch a list of WebServices
-            bool kludgeWebServiceAvailable = true;
+            bool webServiceAvailable = true;
             log.InfoFormat("Config WebService to be used: {0}", baseWebServiceURL);
             try
             {
@@ -118,16 +118,16 @@ namespace Obridor.Shared.ConfigReader
                 if (responseStatus != HttpStatusCode.OK)
                 {
                     log.DebugFormat("iShareConfig webservice returned a {0} code", responseStatus);
-                    kludgeWebServiceAvailable = false;
+                    webServiceAvailable = false;
                 }
             }
             catch (Exception ex)
             {
                 log.Debug(string.Format("Unable to communicate with the iShareConfig webservice on {0}", baseWebServiceURL), ex);
-                kludgeWebServiceAvailable = false;
+                webServiceAvailable = false;
             }
 
-            if (kludgeWebServiceAvailable)
+            if (webServiceAvailable)
             {
                 Uri fullUrlUri = new Uri(new Uri(Config.App.Config.WebService.MetadataWebServiceURL), string.Format("instance/{0}", instanceId));
                 string fullUrl = fullUrlUri.ToString();
@@ -670,15 +670,15 @@ namespace Obridor.Shared.ConfigReader
         public static void AddMapSourceToWorkspace(int workspaceId, string mapsourceUri)
         {
             // Creates the workspace's list on first use and ignores duplicate URIs.
-            if (!MapSourceWorkspaceHeirarchy.ContainsKey(workspaceId))
+            if (!MapSourceWorkspaceHierarchy.ContainsKey(workspaceId))
             {
-                MapSourceWorkspaceHeirarchy.Add(workspaceId, new List<string>());
+                MapSourceWorkspaceHierarchy.Add(workspaceId, new List<string>());
             }
-            if (MapSourceWorkspaceHeirarchy[workspaceId].Contains(mapsourceUri))
+            if (MapSourceWorkspaceHierarchy[workspaceId].Contains(mapsourceUri))
             {
                 return;
             }
-            MapSourceWorkspaceHeirarchy[workspaceId].Add(mapsourceUri);
+            MapSourceWorkspaceHierarchy[workspaceId].Add(mapsourceUri);
         }
 
         /// <summary>
@@ -689,8 +689,8 @@ namespace Obridor.Shared.ConfigReader
         public static IEnumerable<MapSource> GetMapSourcesForWorkspace(int workspaceId)
         {
             // An unknown workspace id returns null, not an empty sequence.
-            if (!MapSourceWorkspaceHeirarchy.ContainsKey(workspaceId)) return null;
-            return MapSources.Where(o => MapSourceWorkspaceHeirarchy[workspaceId].Contains(o.Uri));
+            if (!MapSourceWorkspaceHierarchy.ContainsKey(workspaceId)) return null;
+            return MapSources.Where(o => MapSourceWorkspaceHierarchy[workspaceId].Contains(o.Uri));
         }
 
         /// <summary>
@@ -701,15 +701,15 @@ namespace Obridor.Shared.ConfigReader
         public static void AddLayerToMapSource(int mapsourceId, string layerUri)
         {
            // Creates the map source's list on first use and ignores duplicate layer URIs.
-           if (!LayerMapSourceHeirarchy.ContainsKey(mapsourceId))
+           if (!LayerMapSourceHierarchy.ContainsKey(mapsourceId))
             {
-                LayerMapSourceHeirarchy.Add(mapsourceId, new List<string>());
+                LayerMapSourceHierarchy.Add(mapsourceId, new List<string>());
             }
-            if (LayerMapSourceHeirarchy[mapsourceId].Contains(layerUri))
+            if (LayerMapSourceHierarchy[mapsourceId].Contains(layerUri))
             {
                 return;
             }
-            LayerMapSourceHeirarchy[mapsourceId].Add(layerUri);
+            LayerMapSourceHierarchy[mapsourceId].Add(layerUri);
         }
 
         /// <summary>
@@ -721,8 +721,8 @@ namespace Obridor.Shared.ConfigReader
         {
             // An unknown map source id returns null. The overload that takes a URI instead returns
             // an empty list when the URI matches no map source.
-            if (!LayerMapSourceHeirarchy.ContainsKey(mapsourceId)) return null;
-            return Layers.Where(o => LayerMapSourceHeirarchy[mapsourceId].Contains(o.Uri));
+            if (!LayerMapSourceHierarchy.ContainsKey(mapsourceId)) return null;
+            return Layers.Where(o => LayerMapSourceHierarchy[mapsourceId].Contains(o.Uri));
         }
 
         /// <summary>
@@ -1063,8 +1063,8 @@ namespace Obridor.Shared.ConfigReader
         private static MetadataCollection metadata = new MetadataCollection();
 
         // MapSource heirarchies
-        private static Dictionary<int, List<string>> MapSourceWorkspaceHeirarchy = new Dictionary<int, List<string>>();
-        private static Dictionary<int, List<string>> LayerMapSourceHeirarchy = new Dictionary<int, List<string>>();
+        private static Dictionary<int, List<string>> MapSourceWorkspaceHierarchy = new Dictionary<int, List<string>>();
+        private static Dictionary<int, List<string>> LayerMapSourceHierarchy = new Dictionary<int, List<string>>();
         private static readonly ILog log = LogManager.GetLogger("ConfigReader");
 
         #endregion Implementation - managing heirarchies

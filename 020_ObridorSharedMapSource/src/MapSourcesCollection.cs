@@ -671,7 +671,7 @@ namespace Obridor.Shared.MapSource
                  // filled count below.
                  _myHouses = new MapSourceDefinition[_mySourcesMapSource.Layers().Count];
                  int i = 0;
-                 MapSourceDefinition[] tmpmyHouses;
+                 MapSourceDefinition[] trimmedMyHouses;
 
                  foreach (BaseLayerDefinition layer in _mySourcesMapSource.Layers())
                  {
@@ -704,13 +704,13 @@ namespace Obridor.Shared.MapSource
                      }
                  }
                  // copy the array at the correct bounds
-                 tmpmyHouses = new MapSourceDefinition[i];
+                 trimmedMyHouses = new MapSourceDefinition[i];
                  for (int ci = 0; ci < i; ci++)
                  {
                      MapSourceDefinition cm = _myHouses[ci];
-                     tmpmyHouses[ci] = cm;
+                     trimmedMyHouses[ci] = cm;
                  }
-                 _myHouses = tmpmyHouses;
+                 _myHouses = trimmedMyHouses;
             }
              catch (Exception ex)
              {

@@ -953,7 +953,7 @@ namespace Obridor.Workflow.Studio
       {
         return;
       }
-      TreeNode nodeUnusedTasks = matches[1];  // group folder node
+      TreeNode nodeJobs = matches[1];  // group folder node
       TreeNode nodeUnassignedTasks = matches.Count > 2 ? matches[2] : null;
       if (nodeUnassignedTasks == null)
       {
@@ -967,7 +967,7 @@ namespace Obridor.Workflow.Studio
         nodeUnassignedTasks.Tag = stnTask;
         // The group is inserted at index 0, which is why job tree indices are offset by one from
         // studio.Jobs everywhere else.
-        nodeUnusedTasks.Nodes.Insert(0, nodeUnassignedTasks);
+        nodeJobs.Nodes.Insert(0, nodeUnassignedTasks);
       }
       if (uTasks.Count > 0)
       {

@@ -59,11 +59,11 @@ namespace Obridor.Shared.MapSource.Find
         /// </summary>
         public override string ToString()
         {
-            string sure = " | (Distance)" + this.maxDistance.ToString() +
+            string elementsText = " | (Distance)" + this.maxDistance.ToString() +
                 " | (MaxResults)" + this.maxResults.ToString() +
                 " | (DisplayOption)" + this.displayOption;
 
-            return "Base Layer:" + Environment.NewLine + base.ToString() + Environment.NewLine + "FindNearest Elements:" + Environment.NewLine + sure;
+            return "Base Layer:" + Environment.NewLine + base.ToString() + Environment.NewLine + "FindNearest Elements:" + Environment.NewLine + elementsText;
         }
 		#endregion
 	}

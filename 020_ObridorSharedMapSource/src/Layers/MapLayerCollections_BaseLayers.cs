@@ -366,9 +366,9 @@ namespace Obridor.Shared.MapSource.Layers
                         // An administrator passes as soon as any role with edit rights exists. A
                         // later role that fails can reset the result only until a role passes,
                         // because the loop stops at the first pass.
-                        bool thisRoleplaysHere = _ms.UserCanAssume(layerRole) || _ms.UserIsAdministrator;  
-                        canBeEdited = thisRoleplaysHere;
-                        if(thisRoleplaysHere)
+                        bool roleAllowsEdit = _ms.UserCanAssume(layerRole) || _ms.UserIsAdministrator;  
+                        canBeEdited = roleAllowsEdit;
+                        if(roleAllowsEdit)
                         {
                             log.DebugFormat("Layer {0} can be edited by user currently associated with MapSource {1}",  this.Name, _ms.MapName);
                             break;

@@ -45,15 +45,15 @@ namespace Obridor.Workflow.Connections
         /// This method bakes out the direct password into the stream - dangerous for production.
         /// This is not saved anywhere, simply returned on the fly.
         /// </summary>
-        /// <param name="strangeFormatThing"></param>
+        /// <param name="format"></param>
         /// <param name="overridePassword"></param>
         /// <returns></returns>
-        private string populateStrangeFormatThing(string strangeFormatThing, string overridePassword)
+        private string populateConnectionFormat(string format, string overridePassword)
         {
             var retVal = "";
             // The format string alternates literal text and placeholders split by '|', e.g.
             // "Host=|$1|;Port=|$6" with Server db1 and Port 5432 gives "Host=db1;Port=5432".
-            var parts = strangeFormatThing.Split('|');
+            var parts = format.Split('|');
 
             var prep = "";
             var next = "";
@@ -127,7 +127,7 @@ namespace Obridor.Workflow.Connections
                 var returnValue = "";
                 if (DBConType != null)
                 {
-                    returnValue = populateStrangeFormatThing(DBConType.FormatStr, null);
+                    returnValue = populateConnectionFormat(DBConType.FormatStr, null);
                 }
                 logger.Debug("FormattedOutput = " + maskPasswords(returnValue, null));
                 return returnValue;
@@ -141,7 +141,7 @@ namespace Obridor.Workflow.Connections
                 var returnValue = "";
                 if (DBConType != null)
                 {
-                    returnValue = populateStrangeFormatThing(DBConType.DSNStr, null);
+                    returnValue = populateConnectionFormat(DBConType.DSNStr, null);
                 }
                 logger.Debug("DSNString = " + maskPasswords(returnValue, null));
                 return returnValue;
@@ -166,7 +166,7 @@ namespace Obridor.Workflow.Connections
                     }
                     if (this.IsPostgresql)
                     {
-                        _npgstring = populateStrangeFormatThing(DBConType.NPGStr, temp);
+                        _npgstring = populateConnectionFormat(DBConType.NPGStr, temp);
                     }
                     logger.Debug("NPGString = " + maskPasswords(_npgstring, temp));
                 }

@@ -299,14 +299,14 @@ namespace Obridor.Studio.Controls.Preview
             // Halving uses integer division on the panel size before dividing by the scale. For
             // example, a 400 pixel wide panel spans about 148 map units, starting about 74 units
             // left of the centre.
-            var realworldtest = new Rectangle((int)(start.X - ((panelSize.Width / 2) / scaleX)),
+            var viewBounds = new Rectangle((int)(start.X - ((panelSize.Width / 2) / scaleX)),
                 (int)(start.Y - ((panelSize.Height / 2) / scaleY)),
                 (int)(panelSize.Width / scaleX),
                 (int)(panelSize.Height / scaleY));
 
             // Top of this rectangle is its smaller Y, which in map coordinates is the south edge,
             // so the first point is bottom-left.
-            return new Point[] { new Point(realworldtest.X, realworldtest.Top), new Point(realworldtest.Right, realworldtest.Bottom) };
+            return new Point[] { new Point(viewBounds.X, viewBounds.Top), new Point(viewBounds.Right, viewBounds.Bottom) };
         }
 
         private void UpdatePreview_Tick(object sender, EventBufferTickArgs<UpdatePreviewEventArgs> e)
@@ -398,7 +398,7 @@ namespace Obridor.Studio.Controls.Preview
             }
 
 
-            var realworldtest = new Rectangle((int)(start.X - ((panelSize.Width / 2) / scaleX)),
+            var viewBounds = new Rectangle((int)(start.X - ((panelSize.Width / 2) / scaleX)),
                 (int)(start.Y - ((panelSize.Height / 2) / scaleY)),
                 (int)(panelSize.Width / scaleX),
                 (int)(panelSize.Height / scaleY));
