@@ -488,7 +488,7 @@ namespace Obridor.Workflow.Studio
                 {
                     // Every failure, including an exception from Start, becomes the single code
                     // 9999.
-                    iErr = 9999; // Command not found
+                    iErr = Errors.ERROR_ERROR; // Command not found
                 }
             }
 

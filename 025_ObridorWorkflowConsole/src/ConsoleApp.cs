@@ -219,7 +219,7 @@ namespace Obridor.Workflow.Console
             {
                 if (bError)
                 {
-                    iReturn = 419;
+                    iReturn = Errors.ERROR_CONSOLE_SHELLEXECUTE_FAILURE;
                     sAdditionalInfo = string.Format("Task: '{0}' failed on ShellExecute command: '{1}', {2}, {3}",
                         sTaskName, sFilename, sArgument, sError);
                     OutputMessages(sAdditionalInfo, true);
@@ -290,7 +290,7 @@ namespace Obridor.Workflow.Console
                 {
                     // 426 is non-zero, so the "does not exist" check below does not overwrite it
                     // even though found stays false.
-                    nReturn = 426;
+                    nReturn = Errors.ERROR_CONSOLE_EXE_FILENOTFOUND;
                     var sMessage = string.Format("Task: '{0}' cannot run, as DataShare Synchronise Application cannot be found.", sTaskName);
                     OutputMessages(sMessage, true);
                     _sErrorMessage = sMessage;
@@ -354,7 +354,7 @@ namespace Obridor.Workflow.Console
 
             if (nReturn == 0 && found == false)
             {
-                nReturn = 413;
+                nReturn = Errors.ERROR_CONSOLE_FAIL_TASK_EXIST;
                 var sMessage = string.Format("Task: '{0}' does not exist.", sTaskName);
                 OutputMessages(sMessage, true);
                 _sErrorMessage = sMessage;
@@ -398,7 +398,7 @@ namespace Obridor.Workflow.Console
 
                 default:
                     sMessage = string.Format("Task: '{0}' type '{1}' not known.", tsk.Name, tsk.Type);
-                    nRval = 414;
+                    nRval = Errors.ERROR_CONSOLE_FAIL_TASK_TYPE;
                     OutputMessages(sMessage, true);
                     _sErrorMessage = sMessage;
                     break;
@@ -443,7 +443,7 @@ namespace Obridor.Workflow.Console
                 // run.
                 if (bLastTaskOK == false && th.isDependent)
                 {
-                    iReturn = 412;
+                    iReturn = Errors.ERROR_CONSOLE_FAIL_ON_DEPEND;
                     var sMessage = string.Format("Task: '{0}' is dependant on '{1}', which failed.", th.Name, sPrevious);
                     OutputMessages(sMessage, true);
                     _sErrorMessage = sMessage;
@@ -485,7 +485,7 @@ namespace Obridor.Workflow.Console
 
                 // 423 counts as success here, so a task that returns it does not block the
                 // dependent task after it.
-                bLastTaskOK = (nReturn == 0 || nReturn == 423) ? true : false;
+                bLastTaskOK = nReturn == Errors.ERROR_NOERROR || nReturn == Errors.ERROR_CONSOLE_OGRINFO_WARNING;
 
                 sPrevious = th.Name;
 
@@ -514,14 +514,14 @@ namespace Obridor.Workflow.Console
                     var sMessage = string.Format("Job: '{0}' does not exist.", sJobName);
                     OutputMessages(sMessage, true);
                     _sErrorMessage = sMessage;
-                    iReturn = 421;
+                    iReturn = Errors.ERROR_CONSOLE_FAIL_JOB_EXIST;
                 }
                 else if (TheJob.myTaskList.Count == 0)
                 {
                     var sMessage = string.Format("Job: '{0}' contains no tasks.", sJobName);
                     OutputMessages(sMessage, false);
                     _sErrorMessage = sMessage;
-                    iReturn = 422;
+                    iReturn = Errors.ERROR_CONSOLE_FAIL_JOB_NO_TASKS;
                 }
                 else
                 {
@@ -581,7 +581,7 @@ namespace Obridor.Workflow.Console
                 }
                 else
                 {
-                    iReturn = 411;
+                    iReturn = Errors.ERROR_CONSOLE_FAIL_JOBNAME;
                     sMessage = "Job: No job name to process.";
                     OutputMessages(sMessage, true);
                     _sErrorMessage = sMessage;

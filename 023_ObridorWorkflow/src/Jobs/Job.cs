@@ -152,7 +152,7 @@ namespace Obridor.Workflow.Jobs
 
                 // 423 means completed with warnings; every other non-zero code is reported as a
                 // failure.
-                if (iReturn == 423)
+                if (iReturn == Core.Errors.ERROR_CONSOLE_OGRINFO_WARNING)
                 {
                     sError = string.Format("{0} '{1}' completed but reported some warnings\n\nWould you like to see the log for more details?", sType, sMyName);
                 }
@@ -251,7 +251,7 @@ namespace Obridor.Workflow.Jobs
                 {
                     // All detected failures collapse to 9999; the text in sOut is not returned or
                     // logged.
-                    iReturn = 9999;
+                    iReturn = Core.Errors.ERROR_ERROR;
                 }
             }
 
