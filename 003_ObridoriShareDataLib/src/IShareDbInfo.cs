@@ -246,7 +246,6 @@ namespace Obridor.iShareData.Lib
         }
 
         /// <summary>
-        /// Fix for AS-36
         /// MS case normally isn't case sensitive but Jet doc says when the where clause includes 
         /// multiple field codes the expression is case sensitive. the Table Structure Editor doesn’t enforce 
         /// the MS DataType, AKA Band, case or any other fields. The fix is to wrap all fields with “[“ and “]”. 
@@ -917,7 +916,7 @@ namespace Obridor.iShareData.Lib
                                     }
                                 }
                                 break;
-                            case "text[]":  //OBRIDOR-1130 changed to cast as [] format
+                            case "text[]":  // cast in the [] format
                                 if (saValues[iCurrParam] == "NULL")
                                     sQuery += saValues[iCurrParam] + ",";
                                 else
@@ -970,7 +969,7 @@ namespace Obridor.iShareData.Lib
             string[] saValues = null;
             if (0 < sFieldValue.Length)
             {
-                sFieldValue = sFieldValue.Replace("\t", " "); //ref #OBRIDOR-289286
+                sFieldValue = sFieldValue.Replace("\t", " ");
                 int iValStart = 0;
                 for (int x = 0; x < sFieldValue.Length; x++)
                 {

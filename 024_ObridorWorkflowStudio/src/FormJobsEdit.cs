@@ -60,7 +60,7 @@ namespace Obridor.Workflow.Studio
         // Store the path to the console app so scheduled tasks can be created without relying on the current form
         private string _consoleAppPath = string.Empty;
 
-		// AB#3336 allow parent form to pass in login credentials if present and valid for source-agnostic scheduling
+		// Allow parent form to pass in login credentials if present and valid for source-agnostic scheduling
         public string SchedulerUsername = string.Empty;
 
         public string SchedulerPassword = string.Empty;
@@ -1125,8 +1125,7 @@ namespace Obridor.Workflow.Studio
             string mesg = ValidateJobName(txtboxJobName.Text);
             if (!string.IsNullOrEmpty(mesg))
             {
-                // AB#21059 "Workflow job doesn't appear to save tasks after OK" - this 
-                // is fixed, so turn into message rather than error and rollback
+                // A message rather than an error, and the change is rolled back
                 AutoMessageBox.Show(this, mesg, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 txtboxJobName.Text = _lastJobName;
 
@@ -1160,8 +1159,7 @@ namespace Obridor.Workflow.Studio
             string mesg = RenameJob(txtboxJobName.Text);
             if (!string.IsNullOrEmpty(mesg))
             {
-                // AB#21059 "Workflow job doesn't appear to save tasks after OK" - this 
-                // is fixed, so turn into message rather than error and rollback
+                // A message rather than an error, and the change is rolled back
                 AutoMessageBox.Show(this, mesg, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 txtboxJobName.Text = _lastJobName;
                 txtboxJobName.SelectAll();

@@ -105,7 +105,7 @@ namespace Obridor.Workflow.Tasks
                 }
                 else
                 {
-                    // Bug 329
+                    // A name ending in "()" loses its parentheses before the argument list is added.
                     if (sProc.EndsWith(")"))
                     {
                         sProc = sProc.Replace(")", "");
