@@ -427,7 +427,7 @@ namespace Obridor.iShareData.Admin
                 // A Bitmap built from a stream needs that stream open for its whole life, so
                 // bufMem must not be disposed while the image is shown.
                 Bitmap bm = new Bitmap(bufMem);
-                pboxSample.Image = (Image)bm;
+                pboxSample.Image = bm;
 
             }
             Cursor.Current = curCur;

@@ -60,7 +60,7 @@ namespace Obridor.iShareData.Lib
 			{
 				if (sKey.ToUpper().IndexOf(TABLETAG) != -1)
 				{
-					string[] sNameValue = sKey.ToString().Split(':');
+					string[] sNameValue = sKey.Split(':');
 					if (sNameValue.Length != 2)
 						continue;
 					table = sNameValue[1];

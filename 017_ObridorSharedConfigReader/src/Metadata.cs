@@ -243,7 +243,7 @@ namespace Obridor.Shared.ConfigReader
                 string externalUri = this.GetSerialisedValue<string>(dictionary, serializer, "external_uri");
                 // "layer_links_ids" is required. A missing or null key gives null, and the ToArray
                 // call below then throws.
-                var layerLinkIDs = (ArrayList)this.GetSerialisedValue<ArrayList>(dictionary, serializer, "layer_links_ids");
+                var layerLinkIDs = this.GetSerialisedValue<ArrayList>(dictionary, serializer, "layer_links_ids");
 
                 // Non-core Metadata elements
                 Dictionary<string, object> extendedMetadata = GetSerialisedValue<Dictionary<string, object>>(dictionary, serializer, "record");

@@ -383,9 +383,7 @@ namespace Obridor.Shared.Core
         /// </summary>
         public static string ChangesSlashes(string url)
         {
-            var slashMachine = new Regex(@"\\+");
-            var murderizedUrl = slashMachine.Replace(url, "/");
-            return murderizedUrl;
+            return new Regex(@"\\+").Replace(url, "/");
         }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace Obridor.Shared.DbConnection
 				}
 				else
 				{
-					tmpVer = this.MajorNumber + ((decimal)this.MinorNumber / 10M);
+					tmpVer = this.MajorNumber + (this.MinorNumber / 10M);
 				}
 				return tmpVer;
 			}

@@ -1692,7 +1692,7 @@ namespace Obridor.Workflow.Studio
         {
             if (this._ScheduledTasks.Count > 0)
             {
-                string taskName = (string)this._ScheduledTasks[0];
+                string taskName = this._ScheduledTasks[0];
 
                 logger.Debug("Getting properties of Scheduled Task " + taskName);
 

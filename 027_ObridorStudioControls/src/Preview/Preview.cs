@@ -406,7 +406,7 @@ namespace Obridor.Studio.Controls.Preview
             Bitmap image = new Bitmap(this.Width, this.Height);
             using (Graphics gfx = Graphics.FromImage(image))
             {
-                using (Image img = (Image)Bitmap.FromStream(e.responseStream))
+                using (Image img = Bitmap.FromStream(e.responseStream))
                 {
                     if (img != null)
                     {

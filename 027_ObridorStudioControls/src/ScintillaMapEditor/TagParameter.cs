@@ -136,7 +136,7 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
                 case TagParameterTypeEnum.Float:
                     // Rounds to six decimal places and formats with the shortest round-trip form
                     // so trailing zeros are dropped. For example, 1.2500000 becomes "1.25".
-                    value = Math.Round((double)float.Parse(control.Text), 6).ToString("R");
+                    value = Math.Round(float.Parse(control.Text), 6).ToString("R");
                     break;
                 case TagParameterTypeEnum.Double:
                     value = Math.Round(double.Parse(control.Text), 6).ToString("R");

@@ -142,7 +142,7 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
                 // Setting NumericUpDown.Value out of range would throw.
                 if (value.IsBetweenII((int)numWidth.Minimum, (int)numWidth.Maximum))
                 {
-                    numWidth.Value = (decimal)value;
+                    numWidth.Value = value;
                 }
             }
         }
