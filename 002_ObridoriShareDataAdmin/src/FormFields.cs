@@ -1005,11 +1005,11 @@ namespace Obridor.iShareData.Admin
 			}
 		}
 
-		private void swapFieldOrder(bool withupside, int index)
+		private void swapFieldOrder(bool moveUp, int index)
 		{
 			// -1 targets the item above and 1 the item below. Callers check that index+coef stays
 			// within the list.
-			int coef = withupside? -1 : 1;
+			int coef = moveUp? -1 : 1;
 			string sTmp = lstViewFields.Items[index+coef].Text;
 			int imageIndexTmp = lstViewFields.Items[index+coef].ImageIndex;
 			object tagTmp = lstViewFields.Items[index+coef].Tag;

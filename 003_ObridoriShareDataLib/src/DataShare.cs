@@ -93,13 +93,13 @@ namespace Obridor.iShareData.Lib
             Obridor.Workflow.Connections.DBConnection pgdbconn = cons["DataShare"] as Obridor.Workflow.Connections.DBConnection;
 
             // Load the Configurations
-            XmlNodeList xmlNodeList2 = xmlRootConfig.SelectNodes("Configurations");
+            XmlNodeList configurationsNodes = xmlRootConfig.SelectNodes("Configurations");
 
-            if (xmlNodeList2.Count > 0)
+            if (configurationsNodes.Count > 0)
             {
                 int i = 0;
 
-                XmlNodeList configNodes = xmlNodeList2[0].SelectNodes("Config");
+                XmlNodeList configNodes = configurationsNodes[0].SelectNodes("Config");
                 iShareDataConfigs = new iShareDataConfig[configNodes.Count];
 
                 foreach (XmlNode config in configNodes)

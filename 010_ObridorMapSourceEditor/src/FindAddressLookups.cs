@@ -497,16 +497,16 @@ namespace Obridor.MapSource.Editor
             _dirty = true; //settings of the editor are now changed!!
 		}
 
-		private void swapDatasource(bool withupside, int index)
+		private void swapDatasource(bool moveUp, int index)
 		{
 			// Moving the first row up or the last row down does nothing, though the calling
 			// handler still marks the editor dirty.
-			if (((withupside) && (index <= 0)) || ((!withupside) && (index >= lstDataSources.Items.Count - 1)))
+			if (((moveUp) && (index <= 0)) || ((!moveUp) && (index >= lstDataSources.Items.Count - 1)))
 			{
 				return;
 			}
 
-			int newpos = (withupside) ? -1 : 1;
+			int newpos = (moveUp) ? -1 : 1;
 
 			// Both rows are re-inserted as their ToString text.
 			string s1 = lstDataSources.Items[index + newpos].ToString();
@@ -526,14 +526,14 @@ namespace Obridor.MapSource.Editor
 			lstDataSources.Update();
 		}
 
-        private void swapLayerPosition(bool withupside, int index)
+        private void swapLayerPosition(bool moveUp, int index)
 		{
-			if (((withupside) && (index <= 0)) || ((!withupside) && (index >= lstDataSources.Items.Count - 1)))
+			if (((moveUp) && (index <= 0)) || ((!moveUp) && (index >= lstDataSources.Items.Count - 1)))
 			{
 				return;
 			}
 
-			int newpos = (withupside) ? -1 : 1;
+			int newpos = (moveUp) ? -1 : 1;
             // This uses the same bounds test as swapDatasource, so the model and the list swap
             // together or not at all.
             BaseLayerDefinition layer1 = _layerGroups[0].Layers[index + newpos];

@@ -74,8 +74,8 @@ namespace Obridor.Shared.Config
                 return;
             }
 
-            GridItem gi1 = gi.Parent;
-            if (gi1.Parent == null)
+            GridItem parentItem = gi.Parent;
+            if (parentItem.Parent == null)
             {
                  return;
             }
@@ -83,7 +83,7 @@ namespace Obridor.Shared.Config
             // Climbs two levels from the selected item. With categorized sorting this reaches the
             // root, so the items sorted here are the category rows. Sorting by label selects the
             // alphabetically first one: of 'General' and 'Advanced' it picks 'Advanced'.
-            List<GridItem> lgi = new List<GridItem>(gi1.Parent.GridItems.Cast<GridItem>());
+            List<GridItem> lgi = new List<GridItem>(parentItem.Parent.GridItems.Cast<GridItem>());
             lgi.Sort((left, right) => left.Label.CompareTo(right.Label));
             if (lgi.Count > 0)
             {

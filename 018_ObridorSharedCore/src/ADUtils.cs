@@ -146,18 +146,18 @@ namespace Obridor.Shared.Core
                     {
                         // For a path like Win32_UserAccount.Domain="D",Name="U", the second comma
                         // part gives U once its quotes are replaced by spaces and trimmed.
-                        string[] values1 = path.RelativePath.Split(',');
-                        string sUser = values1[1].Substring(values1[1].IndexOf("=") + 1).Replace('"', ' ').Trim();
+                        string[] pathParts = path.RelativePath.Split(',');
+                        string sUser = pathParts[1].Substring(pathParts[1].IndexOf("=") + 1).Replace('"', ' ').Trim();
                         foundUsers.Add(sUser);
                         logger.Debug("found user " + sUser);
                     }
                     if (path.ClassName == "Win32_Group")
                     {
-                        string[] values1 = path.RelativePath.Split(',');
-                        string sName = values1[1].Substring(values1[1].IndexOf("=") + 1).Replace('"', ' ').Trim();
+                        string[] pathParts = path.RelativePath.Split(',');
+                        string sName = pathParts[1].Substring(pathParts[1].IndexOf("=") + 1).Replace('"', ' ').Trim();
                         // A nested group is expanded by recursing with its own domain and name, so
                         // its users count as members of the outer group too.
-                        GetUsers(values1[0].Substring(values1[0].IndexOf("=") + 1).Replace('"', ' ').Trim(), sName);
+                        GetUsers(pathParts[0].Substring(pathParts[0].IndexOf("=") + 1).Replace('"', ' ').Trim(), sName);
                     }
                 }
 

@@ -211,10 +211,10 @@ namespace Obridor.Shared.Core
         // A fresh cookie jar per call, so cookies are not carried across redirects handled by the
         // recursion below.
         myRequest.CookieContainer = cookieJar;
-                using (StreamReader streamReader2 = new StreamReader(myRequest.GetResponse().GetResponseStream()))
+                using (StreamReader streamReader = new StreamReader(myRequest.GetResponse().GetResponseStream()))
                 {
-                    sResponse = streamReader2.ReadToEnd();
-                    streamReader2.Close();
+                    sResponse = streamReader.ReadToEnd();
+                    streamReader.Close();
                 }
             }
             catch (WebException ex)

@@ -729,7 +729,7 @@ namespace Obridor.Workflow.Studio
         private TreeNode CreateAdditionalTaskTreeNode(AdditionalTask task)
         {
             TreeNode myTNRoot = _nodeRoot;
-            int imageIndexRoot = ((StudioTreeNode)myTNRoot.Tag).TypeIndex;
+            int typeIndexRoot = ((StudioTreeNode)myTNRoot.Tag).TypeIndex;
             int imageIndex = 1;
 
             TreeNode myTNChild = new TreeNode(task.Name)
@@ -740,7 +740,7 @@ namespace Obridor.Workflow.Studio
             StudioTreeNode myTagChild = new StudioTreeNode();
             myTagChild.Type = StudioTreeNodeType.DataShareTask;
             myTagChild.Tag = "DataShareTask";
-            myTagChild.TypeIndex = imageIndexRoot;
+            myTagChild.TypeIndex = typeIndexRoot;
             myTNChild.Tag = myTagChild;
 
             return myTNChild;

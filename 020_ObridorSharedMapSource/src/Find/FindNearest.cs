@@ -93,18 +93,18 @@ namespace Obridor.Shared.MapSource.Find
 		{
 			get 
 			{ 
-			    FindNearestSourceDefinition Loc_ret_FNSD = null;
+			    FindNearestSourceDefinition found = null;
 
 			    foreach (FindNearestSourceDefinition tmpFNSD in this.InnerList)
 			    {
 			        if (StringUtils.IsEqual(tmpFNSD.LayerName, layer))
 			        {
-			            Loc_ret_FNSD = tmpFNSD;
+			            found = tmpFNSD;
 			            break;
 			        }
 			    }
 
-			    return Loc_ret_FNSD;
+			    return found;
 			}
 		}
 	}

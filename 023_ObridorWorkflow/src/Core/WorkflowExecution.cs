@@ -77,13 +77,13 @@ namespace Obridor.Workflow.Core
                     // already be valid SQL argument text, e.g. "select myproc(1, 'x')".
                     string sq = "select " + sStoredProc + "(" + sptask.AdditionalParams + ")";
 
-                    ObridorPGDBConnection poOracle = new ObridorPGDBConnection(sptask.Connection.DSNString, "");
+                    ObridorPGDBConnection pgConnection = new ObridorPGDBConnection(sptask.Connection.DSNString, "");
                     // 3601 seconds is one hour plus one second, so procedures that run for up to
                     // an hour are not cut off by the command timeout.
-                    poOracle.SetConnectionProperty("CommandTimeout", 3601);     // allow hour and a bit
+                    pgConnection.SetConnectionProperty("CommandTimeout", 3601);     // allow hour and a bit
 
                     //execute command, and check for errors
-                    DataTable oDataTable = poOracle.Retrieve(sq);
+                    DataTable oDataTable = pgConnection.Retrieve(sq);
                     // Only the first column of the first row is read; an empty result throws here
                     // and ends up reported as an SPTASK exception.
                     string sOut = oDataTable.Rows[0][0].ToString();
@@ -335,7 +335,7 @@ namespace Obridor.Workflow.Core
         public int DoSDTTask(SDTTask sdttask, string sOgrDirectory, string sGDalData, string sGDalCoreDirectory, string sProjLibDirectory, string sShptreeDirectory, string sErrorConfig, bool bDebug)
         {
             int iError = 0;
-            OgrUtils oloOgr = new Obridor.Shared.Core.OgrUtils(sOgrDirectory);
+            OgrUtils ogrUtils = new Obridor.Shared.Core.OgrUtils(sOgrDirectory);
             // The checks run in this order and the first one that matches sets the code; later
             // conditions assume both connections are non-null.
             if (sdttask.SourceConnection == null || sdttask.DestConnection == null)
@@ -354,7 +354,7 @@ namespace Obridor.Workflow.Core
             {
                 iError = Errors.ERROR_CONNECTION_PUBLIC_CREATE_NOT_ALLOWED;
             }
-            else if (oloOgr == null)
+            else if (ogrUtils == null)
             {
                 iError = Errors.ERROR_TASK_OGRINSTANCE;
             }
@@ -370,68 +370,68 @@ namespace Obridor.Workflow.Core
             }
 
             // Initialize the OGR object with appropriate members for source/destination
-            oloOgr.GDalData = sGDalData;
-            oloOgr.GdalCore = sGDalCoreDirectory;
-            oloOgr.ShptreeDir = sShptreeDirectory;
-            oloOgr.ProjLib = sProjLibDirectory;
+            ogrUtils.GDalData = sGDalData;
+            ogrUtils.GdalCore = sGDalCoreDirectory;
+            ogrUtils.ShptreeDir = sShptreeDirectory;
+            ogrUtils.ProjLib = sProjLibDirectory;
 
-            oloOgr.SourceIsFileBased = (sdttask.SourceConnection.Type != "DBCon");
-            oloOgr.SourceConnection = sdttask.SourceConnection.FormattedOutput;
-            oloOgr.SourceType = sdttask.SourceConnection.FormatName;
-            oloOgr.SourceName = sdttask.SourceValue;
+            ogrUtils.SourceIsFileBased = (sdttask.SourceConnection.Type != "DBCon");
+            ogrUtils.SourceConnection = sdttask.SourceConnection.FormattedOutput;
+            ogrUtils.SourceType = sdttask.SourceConnection.FormatName;
+            ogrUtils.SourceName = sdttask.SourceValue;
 
-            oloOgr.DestConnection = sdttask.DestConnection.FormattedOutput;
-            oloOgr.DestIsFileBased = (sdttask.DestConnection.Type != "DBCon");
-            oloOgr.DestFormat = sdttask.DestConnection.FormatName;
+            ogrUtils.DestConnection = sdttask.DestConnection.FormattedOutput;
+            ogrUtils.DestIsFileBased = (sdttask.DestConnection.Type != "DBCon");
+            ogrUtils.DestFormat = sdttask.DestConnection.FormatName;
             // A database destination takes the value as a new layer name, while a file destination
             // takes it as the output name.
             if (sdttask.DestConnection.Type == "DBCon")
             {
-                oloOgr.NewLayerName = sdttask.DestValue;
+                ogrUtils.NewLayerName = sdttask.DestValue;
             }
             else
             {
-                oloOgr.DestName = sdttask.DestValue;
+                ogrUtils.DestName = sdttask.DestValue;
             }
 
             // OGR2OGR defaults to lower case; preserve case only for database destinations when requested
-            oloOgr.PreserveCase = ((!oloOgr.DestIsFileBased) && (sdttask.bPreserveCase));
+            ogrUtils.PreserveCase = ((!ogrUtils.DestIsFileBased) && (sdttask.bPreserveCase));
 
-            oloOgr.Overwrite = sdttask.bOverwrite;
+            ogrUtils.Overwrite = sdttask.bOverwrite;
 
-            oloOgr.SkipFailures = sdttask.bSkipFailures;
+            ogrUtils.SkipFailures = sdttask.bSkipFailures;
 
             if (sdttask.bProjectionBNG)
             {
                 // force to British National Grid
-                oloOgr.ProjectionBNG = " -a_srs \"EPSG:27700\"";
+                ogrUtils.ProjectionBNG = " -a_srs \"EPSG:27700\"";
             }
 
             if (sdttask.bLegacyGeometryColumnName)
             {
                 // keep the legacy geometry column name
-                oloOgr.GeometryColumnName = " -lco GEOMETRY_NAME=wkb_geometry";
+                ogrUtils.GeometryColumnName = " -lco GEOMETRY_NAME=wkb_geometry";
             }
 
             if (sdttask.bForceGeometry)
             {
-                oloOgr.ForceGeometry = sdttask.ForceGeometry;
+                ogrUtils.ForceGeometry = sdttask.ForceGeometry;
             }
 
             // There is an "sql" option to OGR2OGR, allow that through
             if (sdttask.bUseSQLStatement)
             {
-                oloOgr.SQLStatement = sdttask.SQLStatement;
+                ogrUtils.SQLStatement = sdttask.SQLStatement;
             }
 
             // use a "where" to ensure just the required subset of output lines
             if (sdttask.bUseWhereStatement)
             {
-                oloOgr.WhereStatement = sdttask.WhereStatement;
+                ogrUtils.WhereStatement = sdttask.WhereStatement;
             }
 
             // Additional parameters, such as SPAT bbox
-            oloOgr.AdditionalParams = sdttask.AdditionalParams;
+            ogrUtils.AdditionalParams = sdttask.AdditionalParams;
 
             // Set the PostgreSQL client encoding from the task's InputEncoding, or clear it when none is set
             if (string.IsNullOrEmpty(sdttask.InputEncoding))
@@ -446,19 +446,19 @@ namespace Obridor.Workflow.Core
             }
 
             // Error handler XML file
-            oloOgr.ErrorConfig = sErrorConfig;
+            ogrUtils.ErrorConfig = sErrorConfig;
 
             // Perform OGR2OGR
-            bool bOk = oloOgr.Ogr2Ogr();
+            bool bOk = ogrUtils.Ogr2Ogr();
 
             if (!bOk)
             {
                 // Permission errors on a schema get their own code so they can be told apart from
                 // general copy failures.
-                iError = oloOgr.LastError.ErrorOutput.ToLower().Contains("permission denied for schema") ? Errors.ERROR_CONSOLE_OGR2OGR_SCHEMA_PERMISSION : Errors.ERROR_CONSOLE_OGR2OGR_FAILURE;
+                iError = ogrUtils.LastError.ErrorOutput.ToLower().Contains("permission denied for schema") ? Errors.ERROR_CONSOLE_OGR2OGR_SCHEMA_PERMISSION : Errors.ERROR_CONSOLE_OGR2OGR_FAILURE;
                 // BuildOgrString(true) produces the command text recorded in the failure message.
-                string sT = string.Format("Task: '{0}' failed on Ogr2Ogr command. '{1}'", sdttask.Name, oloOgr.BuildOgrString(true));
-                logger.Debug(oloOgr.LastError);
+                string sT = string.Format("Task: '{0}' failed on Ogr2Ogr command. '{1}'", sdttask.Name, ogrUtils.BuildOgrString(true));
+                logger.Debug(ogrUtils.LastError);
                 OutputMessages(sT, true, bDebug);
                 sErrorMessage = sT;
             }

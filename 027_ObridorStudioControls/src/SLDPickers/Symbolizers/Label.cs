@@ -406,28 +406,28 @@ namespace Obridor.Studio.Controls.SLDPickers.Symbolizers
             logger.Debug("Getting Label SLD");
 
             /* Get a list of parameters */
-            XsltArgumentList aXmlNAP = new XsltArgumentList();
-            aXmlNAP.AddParam("field", "", Field);
+            XsltArgumentList xsltArgs = new XsltArgumentList();
+            xsltArgs.AddParam("field", "", Field);
 
-            aXmlNAP.AddParam("font-family", "", FontIdentifier);
-            aXmlNAP.AddParam("font-size", "", FontSize);
+            xsltArgs.AddParam("font-family", "", FontIdentifier);
+            xsltArgs.AddParam("font-size", "", FontSize);
             // Make sure the colour is formatted correctly
             if (FontColour != Color.Transparent)
-                aXmlNAP.AddParam("font-fill", "", string.Format("#{0}{1}{2}", FontColour.R.ToString("X2"), FontColour.G.ToString("X2"), FontColour.B.ToString("X2")));
+                xsltArgs.AddParam("font-fill", "", string.Format("#{0}{1}{2}", FontColour.R.ToString("X2"), FontColour.G.ToString("X2"), FontColour.B.ToString("X2")));
 
-            aXmlNAP.AddParam("font-rotation", "", FontRotation);
+            xsltArgs.AddParam("font-rotation", "", FontRotation);
 
-            aXmlNAP.AddParam("halo-size", "", HaloSize);
+            xsltArgs.AddParam("halo-size", "", HaloSize);
             // Now get the Halo Colour and make sure it is formatted correctly
             if (HaloColour != Color.Transparent)
-                aXmlNAP.AddParam("halo-colour", "", string.Format("#{0}{1}{2}", HaloColour.R.ToString("X2"), HaloColour.G.ToString("X2"), HaloColour.B.ToString("X2")));
+                xsltArgs.AddParam("halo-colour", "", string.Format("#{0}{1}{2}", HaloColour.R.ToString("X2"), HaloColour.G.ToString("X2"), HaloColour.B.ToString("X2")));
 
-            aXmlNAP.AddParam("anchor-point-x", "", AnchorPoint.X);
-            aXmlNAP.AddParam("anchor-point-y", "", AnchorPoint.Y);
-            aXmlNAP.AddParam("displacement-x", "", Displacement.X);
-            aXmlNAP.AddParam("displacement-y", "", Displacement.Y);
+            xsltArgs.AddParam("anchor-point-x", "", AnchorPoint.X);
+            xsltArgs.AddParam("anchor-point-y", "", AnchorPoint.Y);
+            xsltArgs.AddParam("displacement-x", "", Displacement.X);
+            xsltArgs.AddParam("displacement-y", "", Displacement.Y);
             /* And generate the node with the parameters */
-            return GetSLD(aXmlNAP);
+            return GetSLD(xsltArgs);
         }
 
         public void UpdateControls(XmlNode sld)
