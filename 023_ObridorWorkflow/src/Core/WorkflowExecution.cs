@@ -157,8 +157,7 @@ namespace Obridor.Workflow.Core
                 try
                 {
                     // If the file path to be used has a space in it, it needs to be in " " else the call will fail
-                    string _str = " ";
-                    char[] c = _str.ToCharArray();
+                    char[] c = { ' ' };
 
                     string sArguments = string.Empty;
 

@@ -195,8 +195,7 @@ namespace Obridor.Workflow.Jobs
             string sOut = "";
             bool bError = false;
 
-            string sSpace = " ";
-            char[] chcSpace = sSpace.ToCharArray();
+            char[] chcSpace = { ' ' };
 
             Process myProc = new Process();
             // Arguments containing a space are quoted so they reach the program as one argument.

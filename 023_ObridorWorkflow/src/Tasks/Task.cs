@@ -193,8 +193,7 @@ namespace Obridor.Workflow.Tasks
             string sTaskError = string.Empty;
             bool bReportError = false;
 
-            String seperators = " ";
-            char[] delimiters = seperators.ToCharArray();
+            char[] delimiters = { ' ' };
 
             try
             {

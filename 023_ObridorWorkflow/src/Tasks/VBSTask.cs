@@ -64,8 +64,7 @@ namespace Obridor.Workflow.Tasks
                 string sError = string.Empty;
                 try
                 {
-                    String seperators = " ";
-                    char[] delimiters = seperators.ToCharArray();
+                    char[] delimiters = { ' ' };
                     string sCommandLine = string.Empty;
 
                     // Check for path to script with spaces in it
