@@ -837,7 +837,6 @@ namespace Obridor.Shared.ConfigReader
             Type type = method.DeclaringType;
             LastUpdatedBy = method.Name;
 
-            refreshing = true;
             try {
                 log.DebugFormat("Populating static data");
                 JavaScriptSerializer jsonSerializer = new JavaScriptSerializer();
