@@ -295,7 +295,7 @@ namespace Obridor.Graphics.Core
                 this._graphPane.YAxis.Scale.MajorStep = (this._graphPane.YAxis.Scale.Max - this._graphPane.YAxis.Scale.Min)/2;
                 // With no title, the top of the Y scale is raised by a twelfth, so a maximum of
                 // 120 becomes 130.
-                if (Title.Length == 0)
+                if (string.IsNullOrEmpty(Title))
                 {
                     this._graphPane.YAxis.Scale.Max += this._graphPane.YAxis.Scale.Max / 12;
                 }

@@ -299,6 +299,7 @@ namespace Obridor.iShareData.Admin
                 labelTitle.Text = _datasource.sDisplayName + " > Chart Information"; 
 
                 // 1. Prepare the list of fields that are in the data
+                _dbInfo?.Dispose();
                 if (datasource.DSType == DataSourceTypes.DS_Standard) // 1
                 {
                     //Get a connection that takes the datasource's database as default

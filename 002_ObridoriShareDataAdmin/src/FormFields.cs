@@ -503,6 +503,7 @@ namespace Obridor.iShareData.Admin
 				IgnoreChanges = true;
 				this.labelFieldTitle.Text = _datasource.sDisplayName + " > Field Information";
 
+				_dbInfo?.Dispose();
 				// getting the column names for the Source Table or SQL statement
 				if(datasource.DSType == DataSourceTypes.DS_Standard)
 				{

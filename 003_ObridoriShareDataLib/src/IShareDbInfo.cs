@@ -14,7 +14,7 @@ using Obridor.Shared.DbConnection;
 
 namespace Obridor.iShareData.Lib
 {
-    public class IShareDbInfo
+    public class IShareDbInfo : IDisposable
     {
         private static readonly ILog logger = LogManager.GetLogger("iShareDataLib");
         private OleDbConnection _oleDbConn;
@@ -102,6 +102,15 @@ namespace Obridor.iShareData.Lib
             {
                 logger.Fatal("iShareDBInfo: Error closing database connection", error.InnerException);
             }
+        }
+
+        /// <summary>
+        /// Closes the OLE DB connection that the DSN constructor opened.
+        /// </summary>
+        public void Dispose()
+        {
+            _oleDbConn?.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         public static string GetDatabaseType(string dsn)

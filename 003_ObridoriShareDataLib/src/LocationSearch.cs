@@ -843,6 +843,21 @@ namespace Obridor.iShareData.Lib
                     }
                     else
                     {
+                        // The metaphone searches take their find text as SQL built from the parsed
+                        // words, as the smart search builds it; each value stands in a quoted literal.
+                        if (sSearchType == "Metaphone")
+                        {
+                            sFind = GetSmartFindStringMetaphone(_bNumbers, _bWords, _bPostcode, false);
+                        }
+                        else if (sSearchType == "AllMetaphone")
+                        {
+                            sFind = GetSmartFindStringAllMetaphone(_bNumbers, _bWords, _bPostcode, false);
+                            if (sDataType != "")
+                            {
+                                sFind += " AND type='" + EscapeSqlLiteral(sDataType) + "'";
+                            }
+                            sDataType = "";
+                        }
                         if (iNumberOnPage == 1)
                         {
                             lTotal = 1;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
+using System.Net;
 using System.Xml;
 using System.Data.Common;
 
@@ -751,11 +752,11 @@ namespace Obridor.iShareData.Lib
 									string thisTarget = (target.Length > 0 ? "Target=\"" + target + "\"" : "");
 									if (baseUrl.IndexOf("{0}") > -1)
 									{
-										string thisLinkUrl = baseUrl.Replace("{0}", thisLinkValue);
-										drOutputRow[thisFieldName] = "<a " + thisTarget + " href=\"" + thisLinkUrl + "\">" + drInputRow[thisFieldName].ToString() + "</a>";
+										string thisLinkUrl = baseUrl.Replace("{0}", WebUtility.HtmlEncode(thisLinkValue));
+										drOutputRow[thisFieldName] = "<a " + thisTarget + " href=\"" + thisLinkUrl + "\">" + WebUtility.HtmlEncode(drInputRow[thisFieldName].ToString()) + "</a>";
 									}
 									else
-										drOutputRow[thisFieldName] = "<a " + thisTarget + " href=\"" + baseUrl + thisLinkValue + "\">" + drInputRow[thisFieldName].ToString() + "</a>";
+										drOutputRow[thisFieldName] = "<a " + thisTarget + " href=\"" + baseUrl + WebUtility.HtmlEncode(thisLinkValue) + "\">" + WebUtility.HtmlEncode(drInputRow[thisFieldName].ToString()) + "</a>";
 
 								}
 							}

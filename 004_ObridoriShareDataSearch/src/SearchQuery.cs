@@ -95,10 +95,10 @@ namespace Obridor.iShareData.Search
                 {
                     var re = new Regex(field.RegExp, RegexOptions.IgnoreCase);
                     var matches = re.Matches(strWhereClauses);
-                    string sWhereClauseRemove = string.Empty;
+                    string sWhereClauseRemove = strWhereClauses;
                     foreach (Match match in matches)
                     {
-                        sWhereClauseRemove = strWhereClauses.Replace(match.Value, "");
+                        sWhereClauseRemove = sWhereClauseRemove.Replace(match.Value, "");
                         field.SearchValues.Add(match.Value);
                     }
                     if (matches.Count > 0)
@@ -435,7 +435,7 @@ namespace Obridor.iShareData.Search
                         // Only ILIKE conditions add to the free-text words. For example "ILIKE
                         // '%oo%'" adds "oo", with the quotes and % removed and the text
                         // lowercased.
-                        strWhereClauses += strActualConditions[1].Trim().Substring(5).Trim().Replace("%", "").Replace("'", "").ToLower();
+                        strWhereClauses += strActualConditions[1].Trim().Substring(5).Trim().Replace("%", "").Replace("'", "").ToLower() + " ";
                     }
                     else if (strActualConditions[1].Trim().ToUpper().StartsWith("="))
                     {

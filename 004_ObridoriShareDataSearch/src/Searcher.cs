@@ -229,12 +229,12 @@ namespace Obridor.iShareData.Search
 
                         foreach (DataColumn dc in dt.Columns)
                         {
-                            // This is a substring test on the "~"-joined list, so a field name
-                            // contained in another field's name can match by mistake.
-                            bool isAdate = datefields.IndexOf(dc.Caption + "RAW") >= 0;
+                            // Whole names are matched in the "~"-joined list, so a field name
+                            // contained in another field's name does not match.
+                            bool isAdate = (datefields + "~").IndexOf("~" + dc.Caption + "RAW~") >= 0;
                             string fieldValue = string.Empty;
 
-                            if (doc.GetField(dc.Caption + "RAW") != null && highlightFields.IndexOf(dc.Caption + "RAW") >= 0) // Check for fields that are to be highlighted
+                            if (doc.GetField(dc.Caption + "RAW") != null && (highlightFields + "~").IndexOf("~" + dc.Caption + "RAW~") >= 0) // Check for fields that are to be highlighted
                             {
 
                                 string theval = doc.Get(dc.Caption + "RAW");

@@ -387,7 +387,7 @@ namespace Obridor.iShareData.Sync
                 logger.Info($"DSN: {MaskDsn(sDsn)}");
                 logger.Info($"SQL: {sSql}");
 
-                IShareDbInfo dbinfo = new IShareDbInfo(sDsn);
+                using IShareDbInfo dbinfo = new IShareDbInfo(sDsn);
 
                 string[] astrFields = dbinfo.GetFieldList(sSql);
                 string sTableName = dbinfo.GetTableName(sSql);

@@ -63,8 +63,8 @@ namespace Obridor.Shared.Config
 
         /// <summary>
         /// Recursive merge: a null or empty-string value in origin never overwrites target, so a
-        /// partial config only changes what it sets. Value types always overwrite, so an unset int
-        /// such as 0 or a false bool in the partial still replaces the current value.
+        /// partial config only changes what it sets. Likewise a value type left at its default,
+        /// such as an unset int 0 or a false bool, keeps the current value.
         /// </summary>
         private void UpdateProperties(Type t, object target, object origin)
         {
@@ -77,7 +77,7 @@ namespace Obridor.Shared.Config
                 {
                     if (IsSimple(pi.PropertyType))
                     {
-                        if (val != null) pi.SetValue(target, val);
+                        if (!pi.PropertyType.IsValueType || !val.Equals(Activator.CreateInstance(pi.PropertyType))) pi.SetValue(target, val);
                     }
                     else
                     {
@@ -113,7 +113,10 @@ namespace Obridor.Shared.Config
         public void Update(ConfigurationDefinition partialConfig)
         {
             var configType = typeof(ConfigurationDefinition);
+            // The partial's own load time is not this config's.
+            var lastLoaded = LastLoaded;
             UpdateProperties(configType, this, partialConfig);
+            LastLoaded = lastLoaded;
             // Stamped after the merge, even when the partial changed nothing.
             LastModified = DateTime.UtcNow;
         }

@@ -453,7 +453,7 @@ namespace Obridor.Shared.Core
         public static String Encrypt(String plainText, String salt)
         { 
             byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
-            byte[] saltBytes = Encoding.ASCII.GetBytes(salt);
+            byte[] saltBytes = Encoding.ASCII.GetBytes(salt.PadRight(8));
 
             Byte[] key = new Rfc2898DeriveBytes(PASSWORD_HASH, saltBytes).GetBytes(32);
 
@@ -488,7 +488,7 @@ namespace Obridor.Shared.Core
         public static String Decrypt(String encryptedText, String salt)
         {
             byte[] encryptedTextBytes = Convert.FromBase64String(encryptedText);
-            byte[] saltBytes = Encoding.ASCII.GetBytes(salt);
+            byte[] saltBytes = Encoding.ASCII.GetBytes(salt.PadRight(8));
 
             Byte[] key = new Rfc2898DeriveBytes(PASSWORD_HASH, saltBytes).GetBytes(32);
 

@@ -1119,6 +1119,7 @@ namespace Obridor.Workflow.Studio
                 _ogrUtils.SourceName = string.Empty;
                 _ogrUtils.SourceType = string.Empty;
                 _ogrUtils.SQLStatement = string.Empty;
+                _ogrUtils.WhereStatement = string.Empty;
                 _ogrUtils.Overwrite = true;
             }
         }
@@ -1268,20 +1269,20 @@ namespace Obridor.Workflow.Studio
                 }
 
                 // The destination target is mapped only when both sides are valid. A file
-                // destination goes into NewLayerName with DestName empty, and a database
-                // destination goes into DestName with NewLayerName empty.
+                // destination goes into DestName with NewLayerName empty, and a database
+                // destination goes into NewLayerName with DestName empty, as the console runs it.
                 if (_bSourceValid && _bDestValid)
                 {
                     _ogrUtils.DestIsFileBased = _sdttask.DestConnection.Type.Equals("FileCon");
                     if (_ogrUtils.DestIsFileBased)
                     {
-                        _ogrUtils.DestName = string.Empty;
-                        _ogrUtils.NewLayerName = _sdttask.DestValue;
+                        _ogrUtils.DestName = _sdttask.DestValue;
+                        _ogrUtils.NewLayerName = string.Empty;
                     }
                     else
                     {
-                        _ogrUtils.DestName = _sdttask.DestValue;
-                        _ogrUtils.NewLayerName = string.Empty;
+                        _ogrUtils.DestName = string.Empty;
+                        _ogrUtils.NewLayerName = _sdttask.DestValue;
                     }
                 }
 
@@ -1331,8 +1332,7 @@ namespace Obridor.Workflow.Studio
                     _ogrUtils.SQLStatement = _sdttask.SQLStatement;
                 }
 
-                // The where statement follows the same rule, and Initialize does not reset
-                // WhereStatement in OgrUtils.
+                // The where statement follows the same rule.
                 if (_sdttask.bUseWhereStatement)
                 {
                     _ogrUtils.WhereStatement = _sdttask.WhereStatement;
@@ -1992,8 +1992,8 @@ namespace Obridor.Workflow.Studio
         {
             if (_ogrUtils != null)
             {
-                // This mapping is the reverse of the one in UpdateOgrUtils. A database destination
-                // fills NewLayerName here, and anything else fills DestName. It reads the textbox
+                // As in UpdateOgrUtils, a database destination fills NewLayerName here, and
+                // anything else fills DestName. It reads the textbox
                 // rather than the task value.
                 if (_sdttask.DestConnection != null && _sdttask.DestConnection.Type == "DBCon")
                 {

@@ -548,12 +548,12 @@ namespace Obridor.Workflow.Console
         private int StartJob()
         {
             var iReturn = 0;
-            // Startup errors come from LoadSettings. In that case no job runs, and the return code
-            // stays 0.
+            // Startup errors come from LoadSettings. In that case no job runs, and the run fails.
             if (_bStartupErrors)
             {
+                iReturn = Errors.ERROR_ERROR;
                 var sMessage = "Workflow cannot start due to errors on configuration";
-                OutputMessages(sMessage, false);
+                OutputMessages(sMessage, true);
                 _sErrorMessage = sMessage;
             }
             else

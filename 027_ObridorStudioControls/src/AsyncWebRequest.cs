@@ -106,7 +106,7 @@ namespace Obridor.Studio.Controls
                     }
                     // This is set before GetResponse, so a failure from here on ends the loop.
                     // Only failures while building or sending are retried, for at most three
-                    // attempts. If every attempt fails, no event is raised.
+                    // attempts. A failure that ends the loop is raised with its status.
                     retry = true;
                     var response = (HttpWebResponse)request.GetResponse();
                     if (response.StatusCode != HttpStatusCode.OK)
@@ -119,9 +119,18 @@ namespace Obridor.Studio.Controls
                     // or closes it. Nothing here disposes the response.
                     RaiseFinishedEvent(response.StatusCode, response.StatusDescription, GetHeaderCollection(response.Headers), response.ContentLength, response.GetResponseStream());
                 }
-                catch
+                catch (Exception ex)
                 {
                     retryCount--;
+                    if (retry || retryCount == 0)
+                    {
+                        // An error status comes with its response; an unreachable host or a
+                        // timeout has none.
+                        var errorResponse = (ex as WebException)?.Response as HttpWebResponse;
+                        RaiseFinishedEvent(errorResponse?.StatusCode ?? HttpStatusCode.ServiceUnavailable, ex.Message,
+                            errorResponse == null ? new KeyValuePair<string, string>[0] : GetHeaderCollection(errorResponse.Headers));
+                        errorResponse?.Close();
+                    }
                 }
             }
             return;

@@ -93,6 +93,11 @@ namespace Obridor.Tests
             DataTable all = client.LocationSearch("bridge", "Property", "Location", 0, 5, false, true)[0].RawTableContent;
             Assert.Equal(new[] { 3, 24 }, new[] { Convert.ToInt32(all.ExtendedProperties["Level"]), Convert.ToInt32(all.ExtendedProperties["GrandTotal"]) });
 
+            // the public sounds-like searches build their conditions from the parsed words
+            DataTable mpAll = client.LocationSearch("chirch lane", "Property", "AllMetaphone", 0, 10)[0].RawTableContent;
+            Assert.Equal("2 Church Lane, Kingsbridge, KB1 2DE", mpAll.Rows[0]["DisplayName"]);
+            Assert.NotEmpty(client.LocationSearch("chirch lane", "Property", "Metaphone", 0, 10)[0].RawTableContent.Rows);
+
             Assert.Equal(0, client.LocationSearch("zzqx", "Property", "Location", 0, 10).Count);
             Assert.Equal(30L, client.LocationSearchTotal());
         }

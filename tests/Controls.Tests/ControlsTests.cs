@@ -52,6 +52,12 @@ namespace Obridor.Tests
 
                 var text = All(editor).OfType<ScintillaNET.Scintilla>().Single();
                 text.AppendText(Environment.NewLine + "END");
+                // the new line, before the next parse: Ctrl+Enter and the context menu offer no edit
+                text.SelectionStart = text.TextLength;
+                var own = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                typeof(MapEditor).GetMethod("OpenEditDialog", own).Invoke(editor, null);
+                typeof(MapEditor).GetMethod("ctxtmnuEditor_Opening", own).Invoke(editor, new object[] { null, new System.ComponentModel.CancelEventArgs() });
+                Assert.False(((ToolStripMenuItem)typeof(MapEditor).GetField("mnuEdit", own).GetValue(editor)).Enabled);
                 TabPage errors = All(editor).OfType<TabPage>().First(t => t.Name == "tabErrors");
                 WaitFor(() => errors.Text == "Errors (1)");
                 Assert.Equal("Errors (1)", errors.Text);
@@ -144,6 +150,33 @@ namespace Obridor.Tests
             Assert.Equal("circle", combo.Text);
             combo.Text = "triangle";
             Assert.Contains("<WellKnownName>triangle</WellKnownName>", picker.GetSLD());
+        }
+
+        [Fact]
+        public void AsyncWebRequest_ReportsAnErrorStatus()
+        {
+            StartMapServer();
+            var request = new Obridor.Studio.Controls.AsyncWebRequest();
+            var finished = new ManualResetEvent(false);
+            var status = System.Net.HttpStatusCode.OK;
+            request.RequestFinished += (s, e) => { status = e.StatusCode; finished.Set(); };
+
+            request.MakeWebRequest("http://127.0.0.1/no-such-page");
+
+            Assert.True(finished.WaitOne(30000));
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, status);
+        }
+
+        [Fact]
+        public void CollapsibleGroupBox_DisabledDisablesItsChildren()
+        {
+            var group = new Obridor.Studio.Controls.CollapsibleGroupBox.CollapsibleGroupBox();
+            var child = new TextBox();
+            group.Controls.Add(child);
+
+            group.Enabled = false;
+
+            Assert.False(child.Enabled);
         }
 
         [Fact]

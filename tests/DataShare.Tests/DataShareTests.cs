@@ -95,6 +95,50 @@ namespace Obridor.DataShare.Tests
         }
 
         [Fact]
+        public void SearchTextKeepsEachIlikeWordAndDropsEveryPatternMatch()
+        {
+            var config = new Obridor.iShareData.Search.SearchConfig();
+            config.searchFields.Add(new Obridor.iShareData.Search.SearchField { FieldName = "name", SearchType = "FULLTEXT" });
+            config.searchFields.Add(new Obridor.iShareData.Search.SearchField { FieldName = "postcode", SearchType = "EXACTMATCH", RegExp = @"[a-z]{2}\d \d[a-z]{2}" });
+            var query = new Obridor.iShareData.Search.SearchQuery("^name^ ILIKE '%northgate kb1 1ab%'^,^name^ ILIKE '%kb2 2cd library%'^", null);
+
+            query.BuildSearchQuery(config, true, "");
+
+            Assert.Equal(new[] { "northgate", "library" }, query.SearchWords);
+        }
+
+        [Fact]
+        public void LinkFieldShowsItsValueAsTextInTheLink()
+        {
+            var table = new System.Data.DataTable("places");
+            table.Columns.Add("name");
+            table.Rows.Add("Fish & Chips");
+            var links = new Obridor.Shared.Core.LinkFieldsCollection { new Obridor.Shared.Core.LinkFieldDefinition { Name = "name", BaseUrl = "http://localhost/place?name={0}" } };
+
+            new iShareDataSource().SetLinkFields(ref table, links);
+
+            Assert.Equal("<a  href=\"http://localhost/place?name=Fish &amp; Chips\">Fish &amp; Chips</a>", table.Rows[0]["name"]);
+        }
+
+        [Fact]
+        public void SimplifiedFilledLineChartWithoutATitleRaisesItsTop()
+        {
+            var table = new System.Data.DataTable("population");
+            table.Columns.Add("year", typeof(double));
+            table.Columns.Add("people", typeof(double));
+            table.Rows.Add(2020.0, 60.0);
+            table.Rows.Add(2021.0, 120.0);
+            var chart = new Obridor.Graphics.Core.ZedGraphUtils { Width = 400, Height = 300 };
+            chart.AddLinePlot(ref table, "population", "year", "people", System.Drawing.Color.Blue, false, "Line-Symbol-Fill", 0, 0, 1, false, 0, "");
+            chart.RefreshChart("Line-Symbol-Fill");
+            double top = ((ZedGraph.GraphPane)chart.GraphPanes[0]).YAxis.Scale.Max;
+
+            chart.SimplifyXAxis();
+
+            Assert.Equal(top * 13 / 12, ((ZedGraph.GraphPane)chart.GraphPanes[0]).YAxis.Scale.Max);
+        }
+
+        [Fact]
         public void ConsoleArgumentsUsageAndVersion()
         {
             Assert.Contains("ERROR: Invalid usage.  Use '-help' for proper usage", RunConsole("-f", Config));

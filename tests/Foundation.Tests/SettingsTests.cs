@@ -47,6 +47,28 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void UpdateTakesOnlyWhatAPartialConfigSets()
+        {
+            var config = new ConfigurationDefinition { isExternal = true };
+            config.MapServer.Version = 7.6m;
+            config.LastLoaded = new System.DateTime(2026, 1, 2, 3, 4, 5, System.DateTimeKind.Utc);
+            var partial = new ConfigurationDefinition();
+            partial.External.PythonPath = "/usr/bin/python3";
+
+            config.Update(partial);
+
+            Assert.Equal("/usr/bin/python3", config.External.PythonPath);
+            Assert.Equal((true, 7.6m, new System.DateTime(2026, 1, 2, 3, 4, 5, System.DateTimeKind.Utc)), (config.isExternal, config.MapServer.Version, config.LastLoaded));
+        }
+
+        [Fact]
+        public void EncryptAndDecryptTakeASaltShorterThanEightCharacters()
+        {
+            string secret = Obridor.Shared.Core.StringUtils.Encrypt("map key", "abc");
+            Assert.Equal("map key", Obridor.Shared.Core.StringUtils.Decrypt(secret, "abc"));
+        }
+
+        [Fact]
         public void FileVersionsListsTheObridorAssemblies()
         {
             Assert.NotNull(App.Config);

@@ -139,6 +139,18 @@ namespace Obridor.Workflow.Tests
             Assert.Contains("ConsoleApp.exe <job-name>", help);
             Assert.Contains("Obridor.Workflow: ", version);
             Assert.Equal(421, unknownCode);
+
+            // no ConTypes setting: no job runs, and the run fails
+            string conTypes = Obridor.Shared.Config.App.Config.Workflow.ConTypes;
+            Obridor.Shared.Config.App.Config.Workflow.ConTypes = string.Empty;
+            try
+            {
+                Assert.Equal(Obridor.Workflow.Core.Errors.ERROR_ERROR, Run("Load places", "-nodebug"));
+            }
+            finally
+            {
+                Obridor.Shared.Config.App.Config.Workflow.ConTypes = conTypes;
+            }
         }
     }
 }

@@ -67,6 +67,24 @@ namespace Obridor.Tests
         }
 
         [Fact]
+        public void TransferFormMapsTheDestinationAsTheConsoleRunsIt()
+        {
+            var studio = new Obridor.Workflow.Studio.Studio(null, null);
+            var ogrUtils = typeof(FormTaskSDT).GetField("_ogrUtils", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var tasks = new TreeNode("Tasks");
+            using (var form = new FormTaskSDT())
+            {
+                studio.EditSDTTask("Export places", form, tasks.Nodes.Add("Export places"), -1, tasks, null);
+                var toFile = (Obridor.Shared.Core.OgrUtils)ogrUtils.GetValue(form);
+                Assert.Equal(("config/workflow/data/out/places.shp", ""), (toFile.DestName, toFile.NewLayerName));
+
+                studio.EditSDTTask("Load places", form, tasks.Nodes.Add("Load places"), -1, tasks, null);
+                var toTable = (Obridor.Shared.Core.OgrUtils)ogrUtils.GetValue(form);
+                Assert.Equal(("", "workflow_demo.places"), (toTable.DestName, toTable.NewLayerName));
+            }
+        }
+
+        [Fact]
         public void FailedJobRunOffersTheConsoleLogFromTheSharedLogsFolder()
         {
             var studio = new Obridor.Workflow.Studio.Studio(null, null);

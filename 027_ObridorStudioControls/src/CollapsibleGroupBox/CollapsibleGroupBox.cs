@@ -176,8 +176,7 @@ namespace Obridor.Studio.Controls.CollapsibleGroupBox
             Color shadow_Colour = Color.Black, 
                   text_Colour = ForeColor;
 
-            // Enabled here is the shadowing property, so a disabled box is only greyed and drawn
-            // differently; the base control still takes input.
+            // A disabled box, whose children are disabled with it, is greyed and drawn differently.
             if (!Enabled)
             {
                 text_Colour = SystemColors.GrayText;
@@ -443,7 +442,7 @@ namespace Obridor.Studio.Controls.CollapsibleGroupBox
         /// </summary>
         [DefaultValue(true)]
         [Description("Is this group box enabled?")]
-        public new bool Enabled { get; set; }
+        public new bool Enabled { get { return base.Enabled; } set { base.Enabled = value; } }
 
         /// <summary>
         /// Reorganises the controls within the parent by the movement value so that

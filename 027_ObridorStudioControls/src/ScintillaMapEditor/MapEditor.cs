@@ -305,11 +305,11 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
             string lineText = scintilla1.Lines.FromPosition(scintilla1.CurrentPos).Text;
 
             //Show the tag edit dialog
-            DomElement element = definition.DOMList[currentLine];
+            DomElement element = currentLine < definition.DOMList.Count ? definition.DOMList[currentLine] : null;
 
-            // Lines without a recognised tag, such as blank, comment or unknown lines, have no
-            // dialog.
-            if (element.Tag == null)
+            // Lines without a recognised tag, such as blank, comment or unknown lines, and lines
+            // typed after the last parse have no dialog.
+            if (element == null || element.Tag == null)
                 return;
 
             bool update = false;
@@ -537,8 +537,8 @@ namespace Obridor.Studio.Controls.ScintillaMapEditor
             mnuPaste.Enabled = false;
 
             // Edit is enabled only when the element on the current line is editable. DOMList is
-            // indexed by line.
-            if (definition.DOMList[scintilla1.Lines.Current.Number].Editable)
+            // indexed by line, and lines typed after the last parse are past its end.
+            if (scintilla1.Lines.Current.Number < definition.DOMList.Count && definition.DOMList[scintilla1.Lines.Current.Number].Editable)
                 mnuEdit.Enabled = true;
 
             if (scintilla1.Clipboard.CanCut)
