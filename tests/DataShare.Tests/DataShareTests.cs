@@ -108,6 +108,21 @@ namespace Obridor.DataShare.Tests
         }
 
         [Fact]
+        public void SearchShowsAPlainFieldWhoseNameEndsAHighlightedOne()
+        {
+            var source = new System.Xml.XmlDocument();
+            source.LoadXml("<DataSource><Name>parks</Name><DisplayName>Parks</DisplayName><SearchFields IndexDirectory=\"Temp/index/parks\">" +
+                "<SearchField Name=\"parkname\" SearchType=\"FULLTEXT\" Highlight=\"YES\"><Index Name=\"parkname\" Store=\"YES\" Tokenized=\"YES\" /></SearchField>" +
+                "<SearchField Name=\"name\" SearchType=\"FULLTEXT\"><Index Name=\"name\" Store=\"YES\" Tokenized=\"YES\" /></SearchField></SearchFields></DataSource>");
+            var indexer = new Obridor.iShareData.Search.Indexer(source.DocumentElement, "SELECT 'Castle Park Gardens' AS parkname, 'Castle Park' AS name",
+                new Obridor.Shared.DbConnection.ObridorPGDBConnection(RepoRoot.ConnectionString));
+
+            var found = new Obridor.iShareData.Search.Searcher(source.DocumentElement, indexer).Search("^parkname^ ILIKE '%gardens%'", "", true, 1, 10, true);
+
+            Assert.Equal("Castle Park", found.Rows[0]["name"]);
+        }
+
+        [Fact]
         public void LinkFieldShowsItsValueAsTextInTheLink()
         {
             var table = new System.Data.DataTable("places");
