@@ -165,6 +165,8 @@ namespace Obridor.MyAlerts.NotifyRule
             // children here. An element with text therefore recurses into its text node, and that
             // text node is the leaf that gets added.
             XmlNodeList Child = rootNode.ChildNodes;
+            // The rules' document is the configuration that SaveAs writes.
+            this._xmlConfig = rootNode as XmlDocument ?? rootNode.OwnerDocument;
             XmlNode addrNode = rootNode.SelectNodes("FindAddress")[0];
             foreach (XmlNode mChild in Child)
             {

@@ -93,6 +93,17 @@ namespace MapSources.Tests
                 (rule.sName, rule.bCheckChildAdd, rule.bCheckChildRemove, rule.bCheckChildNumber, rule.bCheckTextChange, rule.iTolerance));
             Assert.Equal(2.0, rules.GetSpatialTolerance(xpath, ref planning));
             Assert.Null(rules.GetRuleViaXPath("/MapSource/LayerGroups/LayerGroup/Layer[Name=\"None\"]", ref planning));
+
+            // rules read from a rules file are saved with it
+            var ruleFile = new XmlDocument();
+            ruleFile.LoadXml("<Rules><Rule type=\"default\">FindAddress/Layer[Name=\"Addresses\"]</Rule></Rules>");
+            rules.generateAllNodes(ruleFile.DocumentElement);
+            string copy = Path.GetTempFileName();
+            Assert.True(rules.SaveAs(copy));
+            var saved = new XmlDocument();
+            saved.Load(copy);
+            Assert.Equal(ruleFile.DocumentElement.OuterXml, saved.DocumentElement.OuterXml);
+            File.Delete(copy);
         }
 
         [Fact]
