@@ -1993,8 +1993,7 @@ namespace Obridor.Workflow.Studio
             if (_ogrUtils != null)
             {
                 // As in UpdateOgrUtils, a database destination fills NewLayerName here, and
-                // anything else fills DestName. It reads the textbox
-                // rather than the task value.
+                // anything else fills DestName. It reads the textbox rather than the task value.
                 if (_sdttask.DestConnection != null && _sdttask.DestConnection.Type == "DBCon")
                 {
                     _ogrUtils.DestName = string.Empty;
